@@ -1,0 +1,36 @@
+namespace Bellalin.Unity.Assets.Games
+{
+    using Bellalin.Unity.Assets.Ads;
+    using Bellalin.Unity.Assets.Input;
+    using UnityEngine;
+    using Common.Models.Games.States;
+    using Common.Models.Spawners;
+    using Common.Settings;
+    using Bellalin.Common.Models.Commands;
+    using Bellalin.Common.Models.Games;
+    using Bellalin.Common.Models.Maps;
+    using Bellalin.Common.Models.Spawners.Totems;
+    using Input;
+    using Layout;
+    using Libraries;
+    using Bellalin.Common.Models.Games.Modifiers;
+    using Bellalin.Common.Models.Games.Challenges;
+    using Ads;
+    using Saving;
+    using Bellalin.Common.Models.Games.Chimes;
+
+    public class SelectModeView : UnityMenuViewBase<MenuGameStateBase>
+    {
+        public SelectModeView() : base()
+        {
+
+        }
+        protected override void OnInitialize()
+        {
+            // Refreshed on each initialization, before the base initialization runs, so anything
+            // the base reads while building the menu sees the current ad state.
+            SelectMode.HasDisabledAds = UnityAdManager.Instance.HasDisabledAds();
+            base.OnInitialize();
+        }
+    }
+}

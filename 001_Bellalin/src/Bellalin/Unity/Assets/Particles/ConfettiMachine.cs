@@ -1,0 +1,84 @@
+using Bellalin.Common.Models;
+using Bellalin.Common.Models.BoardPieces;
+using Bellalin.Common.Models.Particles;
+
+namespace Bellalin.Unity.Assets.Particles
+{
+	/// <summary>
+	/// Static helpers that fire celebration confetti into the scene object named "GlobalParticles".
+	/// Each burst adds several particle descriptions, one per shape and side.
+	/// </summary>
+	internal static class ConfettiMachine
+	{
+		/// <summary>
+		/// Looked up on the first fire and cached for later calls. It stays null until one of the
+		/// Fire methods runs.
+		/// </summary>
+		private static ParticleContainerView particles;
+
+		public static void FireConfettiFromBottomCorners()
+		{
+			bool flag = ConfettiMachine.particles == null;
+			if (flag)
+			{
+				// GameObject.Find returns null when no active object has this name, so
+				// "GlobalParticles" must be in the scene before any confetti fires.
+				ConfettiMachine.particles = UnityEngine.GameObject.Find("GlobalParticles").GetComponent<ParticleContainerView>();
+			}
+			// Left side first, then right, three shapes each: 6 descriptions of 30 particles, 180
+			// particles per burst.
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Square, true);
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Circle, true);
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Triangle, true);
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Square, false);
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Circle, false);
+			ConfettiMachine.AddParticlesFromCorner(ConfettiMachine.particles, ParticleName.Triangle, false);
+		}
+
+		public static void FireConfettiFromTop()
+		{
+			bool flag = ConfettiMachine.particles == null;
+			if (flag)
+			{
+				ConfettiMachine.particles = UnityEngine.GameObject.Find("GlobalParticles").GetComponent<ParticleContainerView>();
+			}
+			// Each shape is added twice: 6 descriptions of 30 particles, 180 particles from the
+			// same top band.
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Square);
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Circle);
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Triangle);
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Square);
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Circle);
+			ConfettiMachine.AddParticlesFromTop(ConfettiMachine.particles, ParticleName.Triangle);
+		}
+
+		private static void AddParticlesFromCorner(ParticleContainerView particles, ParticleName name, bool leftSide)
+		{
+			int numberOfParticles = 30;
+			ParticleDescription particleDescription = new ParticleDescription(name, false);
+			// The right side mirrors the left about 90: 180 - 40 = 140 and 180 - 80 = 100. The
+			// speed pair 14 to 24 is shared.
+			int num2 = leftSide ? 40 : 140;
+			int num3 = leftSide ? 80 : 100;
+			int num4 = 14;
+			int num5 = 24;
+			// Starting x band is -11 to -10 on the left and 9 to 10 on the right, with y at -4 on
+			// both sides.
+			int num6 = leftSide ? -11 : 9;
+			int num7 = leftSide ? -10 : 10;
+			particleDescription.Emit(numberOfParticles).Over(0.125f).RunFor(4f).Spin(96f).WithFriction(0.0225f).FadeOut(5f).StartingSpeedUsingTheta(num2, num3, num4, num5).WithGravity(-0.08f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).StartingBetween(num6, -4f, num7, -4f).AtZ(0f);
+			particles.AddParticle(particleDescription);
+		}
+
+		private static void AddParticlesFromTop(ParticleContainerView particles, ParticleName name)
+		{
+			int numberOfParticles = 30;
+			ParticleDescription particleDescription = new ParticleDescription(name, false);
+			// Top bursts start across x -10 to 10 at y 7.
+			int num4 = -10;
+			int num5 = 10;
+			particleDescription.Emit(numberOfParticles).Over(0.5f).RunFor(8f).Spin(48f).StartingSpeedsBetween(0f, 0f, -1f, -2f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).FadeOut(4f).StartingBetween(num4, 7f, num5, 7f).AtZ(0f);
+			particles.AddParticle(particleDescription);
+		}
+	}
+}

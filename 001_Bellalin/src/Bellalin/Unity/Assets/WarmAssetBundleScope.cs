@@ -1,0 +1,14 @@
+using Bellalin.Common.Models.Configs;
+using Bellalin.Common.Models.Games;
+using UnityEngine;
+
+namespace Bellalin.Unity.Assets {
+    public class WarmAssetBundleScope : ResourceScope {
+        public WarmAssetBundleScope() {}
+
+        public override bool ShouldUnloadAsset(Game game) {
+            // Releases the asset as soon as its request has finished.
+            return Request.IsDone;
+        }
+    }
+}
