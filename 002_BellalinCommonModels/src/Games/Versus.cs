@@ -374,7 +374,7 @@ namespace Bellalin.Common.Models.Games
                     return new States.ConnectToPendingSession(this, localController, soundPlayer, settings.GameServiceSettings.PlatformServicesType);
                 case GameStateType.LobbyMenu:
                     return new States.LobbyMenu(localController, soundPlayer, this, settings, this.profileManager.PrimaryProfile, platformServices.PlatformOverlay);
-                case GameStateType.LobbySettings:
+                case GameStateType.LobbySettingsMenu:
                     if (settings.MatchModeSettings.ModeType == ModeType.Battle || settings.MatchModeSettings.ModeType == ModeType.Elimination)
                     {
                         return new States.BattleSettings(localController, soundPlayer, this, settings, this.profileManager.PrimaryProfile);
@@ -403,7 +403,7 @@ namespace Bellalin.Common.Models.Games
                     return new States.SelectModifierFlowMenu(localController, soundPlayer, this, this.settings, this.profileManager.PrimaryProfile);
                 case GameStateType.ChallengeUnlockedMenu:
                     return new States.ChallengeUnlockedMenu(localController, soundPlayer, this, settings, platformServices, recordingRepository);
-                case GameStateType.PracticePuzzleDifficultySelectionMenu:
+                case GameStateType.PracticePuzzlesDifficultySelectionMenu:
                     return new States.PracticePuzzleDifficultySelectionMenu(localController, soundPlayer, this, this.settings, this.profileManager.PrimaryProfile, this.settings.PuzzleSettings, random);
                 case GameStateType.AvatarUnlockedMenu:
                     return new States.AvatarUnlockedMenu(GameServiceSettings, this.profileManager.PrimaryProfile);

@@ -35,7 +35,7 @@ namespace Bellalin.Common.Models.Lobby
 			for (int i = 0; i < ChallengeMaker.ActiveChallenges.Length; i++)
 			{
 				if (ChallengeMaker.ActiveChallenges[i] != null
-					&& ChallengeMaker.ActiveChallenges[i].Id != ChallengeId.Null
+					&& ChallengeMaker.ActiveChallenges[i].Id != ChallengeAndMedalId.Null
 					&& !ChallengeMaker.ActiveChallenges[i].HasBeenCompleted)
 				{
 					best.Add(ChallengeMaker.ActiveChallenges[i]);

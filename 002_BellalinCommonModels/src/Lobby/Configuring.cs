@@ -231,7 +231,7 @@ namespace Bellalin.Common.Models.Lobby
             this.soundPlayer = soundPlayer;
             this.numberOfSlots = 0;
             this.medalMaker = new MedalMaker();
-            this.backgroundType = BackgroundType.Default;
+            this.backgroundType = Games.BackgroundType.Default;
             this.platformServices = platformServices;
             this.scoreboardService = scoreboardService;
             this.platformOverlay = platformOverlay;
@@ -799,7 +799,7 @@ namespace Bellalin.Common.Models.Lobby
             this.startingGame = false;
 
             int[] placements = new int[4];
-            Tuple<IPlayer, IMedal[]>[] awardsForPlayers = new Tuple<IPlayer, IMedal[]>[4];
+            Utilities.Tuple<IPlayer, IMedal[]>[] awardsForPlayers = new Utilities.Tuple<IPlayer, IMedal[]>[4];
 
             Versus.CanShowFireworks = true;
 
@@ -1034,7 +1034,7 @@ namespace Bellalin.Common.Models.Lobby
 
                 for (var playerIndex = 0; playerIndex < awardsForPlayers.Length; ++playerIndex)
                 {
-                    Tuple<IPlayer, IMedal[]> medalsForPlayer = awardsForPlayers[playerIndex];
+                    Utilities.Tuple<IPlayer, IMedal[]> medalsForPlayer = awardsForPlayers[playerIndex];
                     // A player without medals carries a null array and is skipped.
                     for (var medalIndex = 0; medalsForPlayer.Two != null && medalIndex < medalsForPlayer.Two.Length;
                          ++medalIndex)
@@ -1740,7 +1740,7 @@ namespace Bellalin.Common.Models.Lobby
                             StringId.TrialExtrasUpgradeHeaderXbox,
                             StringId.TrialNoLimitsUpgradeHeaderXbox,
                             StringId.FullGameUpgradeHeader,
-                            FullGameTrialUpgradePanel.HelpTextXbox,
+                            StringId.Null,
                             new IconId[]
                             {
                                 IconId.UpsellCharacters,
@@ -1818,7 +1818,7 @@ namespace Bellalin.Common.Models.Lobby
                                     StringId.TrialExtrasUpgradeHeaderXbox,
                                     StringId.TrialNoLimitsUpgradeHeaderXbox,
                                     StringId.FullGameUpgradeHeader,
-                                    FullGameTrialUpgradePanel.HelpTextXbox,
+                                    StringId.Null,
                                     new IconId[]
                                     {
                                         IconId.UpsellNoLimit,
@@ -3284,7 +3284,7 @@ namespace Bellalin.Common.Models.Lobby
                             StringId.TrialExtrasUpgradeHeaderXbox,
                             StringId.TrialNoLimitsUpgradeHeaderXbox,
                             StringId.FullGameUpgradeHeader,
-                            FullGameTrialUpgradePanel.HelpTextXbox,
+                            StringId.Null,
                             new IconId[]
                             {
                                 IconId.UpsellNoLimit,

@@ -35,7 +35,7 @@ namespace Bellalin.Common.Models.Persistence
         /// Network data that arrived before the local read; it is merged only after local data so
         /// local merging cannot overwrite it.
         /// </summary>
-        private Tuple<IPlayerSettings, IStatTracker, ChallengeData> pendingNetworkData;
+        private Utilities.Tuple<IPlayerSettings, IStatTracker, ChallengeData> pendingNetworkData;
 
         private bool localDataIsLegacySave;
 
@@ -210,7 +210,7 @@ namespace Bellalin.Common.Models.Persistence
             {
                 if (!hasMergedLocalData)
                 {
-                    pendingNetworkData = new Tuple<IPlayerSettings, IStatTracker, ChallengeData>(networkSettings, networkStats, networkChallenges);
+                    pendingNetworkData = new Utilities.Tuple<IPlayerSettings, IStatTracker, ChallengeData>(networkSettings, networkStats, networkChallenges);
                     return;
                 }
 
@@ -236,7 +236,7 @@ namespace Bellalin.Common.Models.Persistence
             {
                 if (!hasMergedLocalData)
                 {
-                    pendingNetworkData = new Tuple<IPlayerSettings, IStatTracker, ChallengeData>(networkSettings, networkStats, networkChallenges);
+                    pendingNetworkData = new Utilities.Tuple<IPlayerSettings, IStatTracker, ChallengeData>(networkSettings, networkStats, networkChallenges);
                     return;
                 }
 
@@ -296,7 +296,7 @@ namespace Bellalin.Common.Models.Persistence
             {
                 if (this.Challenges.ActiveChallenges[i] != null &&
                     !this.Challenges.ActiveChallenges[i].HasBeenCompleted &&
-                    this.Challenges.ActiveChallenges[i].StartingStat != StringId.None &&
+                    this.Challenges.ActiveChallenges[i].StartingStat != StatType.Invalid &&
                     this.Challenges.ActiveChallenges[i].StartingValue > this.Stats.Get(this.Challenges.ActiveChallenges[i].StartingStat))
                 {
                     this.Challenges.ActiveChallenges[i].CalculateStartingValue(this.Challenges.ActiveChallenges[i], Profile);

@@ -9,7 +9,6 @@ using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Challenges;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Games.Modes;
-using CSharpUtils;
 
 namespace Bellalin.Common.Models.Persistence
 {

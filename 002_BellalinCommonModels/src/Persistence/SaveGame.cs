@@ -38,7 +38,7 @@ namespace Bellalin.Common.Models.Persistence
         /// <summary>
         /// Unused in the shown save flow, kept in the shape of INetworkGameLoader.
         /// </summary>
-        private Tuple<IPlayerSettings, IStatTracker, ChallengeData> pendingNetworkData;
+        private Utilities.Tuple<IPlayerSettings, IStatTracker, ChallengeData> pendingNetworkData;
 
         private Stopwatch stopwatch;
 

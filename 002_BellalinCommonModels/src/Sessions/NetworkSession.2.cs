@@ -1,26 +1,17 @@
 using System;
 using System.Collections.Generic;
 
-using Bellalin.Common.Models.GameServices;
-using Bellalin.Common.Models.GameServices.Authentication;
-using Bellalin.Common.Models.GameServices.CapabilityChecks;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Matches;
-using Bellalin.Common.Models.Matches.Results;
 using Bellalin.Common.Models.Matches.Targeters;
-using Bellalin.Common.Models.Monetization;
-using Bellalin.Common.Models.Monetization.Slate;
 using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Persistence;
 using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.Players.Characters;
 using Bellalin.Common.Models.Players.History;
 using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.Scores;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Utilities;
-using UnityEngine;
 
 namespace Bellalin.Common.Models.Sessions
 {
@@ -109,7 +100,7 @@ namespace Bellalin.Common.Models.Sessions
                 {
                     if (localPlayerStates[i].Profile != null && localPlayerStates[i].Profile.PlayerId == player.Profile.PlayerId)
                     {
-                        bool isTugOfWar = Settings.MatchModeSettings.NewRowAdditionStyle == NewRowAdditionStyle.TugOfWar;
+                        bool isTugOfWar = Settings.MatchModeSettings.NewRowAdditionStyle == Models.Settings.NewRowAdditionStyle.TugOfWar;
                         // The first flag is false in tug-of-war mode. The seed is taken at
                         // checkpoint time so the other machines can replay from the same random
                         // state.
@@ -505,7 +496,7 @@ namespace Bellalin.Common.Models.Sessions
                         
                         // Pending local players are introduced before they are confirmed, unless
                         // they are already in profiles and were introduced above.
-                        foreach (Tuple<IController, IPlayerProfile, INetworkProfile> pendingPlayerSet in pendingLocalPlayers)
+                        foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> pendingPlayerSet in pendingLocalPlayers)
                         {
                             INetworkProfile localProfile = pendingPlayerSet.Three;
 
@@ -521,8 +512,8 @@ namespace Bellalin.Common.Models.Sessions
                             // The slot layout goes only to peers that still need their initial
                             // state. Empty slots send PlayerId.Empty and round 0.
                             if (currentProfile.HistoryAckManager.StateAckTick < localSlotTick &&
-                                ((currentProfile.MultiplayerProfileState & MultiplayerProfileStateFlags.NeedsInitialState) ==
-                                        MultiplayerProfileStateFlags.NeedsInitialState))
+                                ((currentProfile.MultiplayerProfileState & MultiplayerProfileState.Slot) ==
+                                        MultiplayerProfileState.Slot))
                             {
                                 PlayerId[] profileIds = new PlayerId[players.Count];
                                 int[]  characters = new int[players.Count];
@@ -575,8 +566,8 @@ namespace Bellalin.Common.Models.Sessions
                     // Input history is sent only when no state messages are pending, the peer has
                     // its initial state, and a game is running. State is settled before input.
                     if (stateMessageList.Count == 0 &&
-                            ((currentProfile.MultiplayerProfileState & MultiplayerProfileStateFlags.NeedsInitialState) ==
-                                    MultiplayerProfileStateFlags.NeedsInitialState) &&
+                            ((currentProfile.MultiplayerProfileState & MultiplayerProfileState.Slot) ==
+                                    MultiplayerProfileState.Slot) &&
                             SessionState == SessionState.InGame)
                     {
                         if (currentProfile.HistoryAckManager.AckAck < currentProfile.HistoryAckManager.HistoryTick)
@@ -880,7 +871,7 @@ namespace Bellalin.Common.Models.Sessions
                     // The pending entry keeps the generated network representation, so the
                     // introduction has the IntroductionTick set here.
                     controller.IsJoining = true;
-                    pendingLocalPlayers.Add(new Tuple<IController, IPlayerProfile, INetworkProfile>(
+                    pendingLocalPlayers.Add(new Utilities.Tuple<IController, IPlayerProfile, INetworkProfile>(
                             controller, newProfile, networkRepresentation));
                     
                     newInputSinceLastNetworkMessage = true;
@@ -923,7 +914,7 @@ namespace Bellalin.Common.Models.Sessions
                     // This branch keeps networkProfile as the pending representation, which is
                     // null when the profile is not an INetworkProfile.
                     controller.IsJoining = true;
-                    pendingLocalPlayers.Add(new Tuple<IController, IPlayerProfile, INetworkProfile>(
+                    pendingLocalPlayers.Add(new Utilities.Tuple<IController, IPlayerProfile, INetworkProfile>(
                             controller, newProfile, networkProfile));
                     NetworkMessage message = networkMessageFactory.CreateNetworkJoinSession(
                                                         SessionId, 

@@ -1,32 +1,17 @@
 using System;
 using System.Collections.Generic;
-using Bellalin.Common.Models.Cameras;
 using Bellalin.Common.Models.Commands;
-using Bellalin.Common.Models.Commands.PhaseCommands;
-using Bellalin.Common.Models.Commands.PhaseCommands.Consequences;
 using Bellalin.Common.Models.Games.Modes;
-using Bellalin.Common.Models.Games.Phases;
-using Bellalin.Common.Models.HighScores;
 using Bellalin.Common.Models.Input;
-using Bellalin.Common.Models.Lifecycle;
 using Bellalin.Common.Models.Matches;
 using Bellalin.Common.Models.Matches.Targeters;
-using Bellalin.Common.Models.Milestones;
 using Bellalin.Common.Models.Network;
 using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Notifications;
-using Bellalin.Common.Models.Pictures;
 using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.Players.Acks;
 using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.Progressions;
-using Bellalin.Common.Models.Prominences;
-using Bellalin.Common.Models.Puzzles;
-using Bellalin.Common.Models.Puzzles.Databases;
-using Bellalin.Common.Models.Random;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
-using Bellalin.Common.Models.Simulations.History;
 using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Utilities;
 
@@ -72,8 +57,8 @@ namespace Bellalin.Common.Models.Sessions {
                                 foreach (var tuple in pendingSwappingPlayers) {
                                     NetworkMessage message = networkMessageFactory.CreateMatchAction(LocalProfile.PlayerId,
                                         tuple.One, PlayerId.Empty, 0, 0, tuple.Two
-                                            ? MatchActionType.SwapFromBench
-                                            : MatchActionType.SwapToBench, null, null, roundId, 0, 0);
+                                            ? MatchActionType.SwapSimulations
+                                            : MatchActionType.SwapSimulationsLeft, null, null, roundId, 0, 0);
                                     SendMessageReliable(message, HostProfile);
                                 }
                             }
@@ -222,7 +207,7 @@ namespace Bellalin.Common.Models.Sessions {
                     // We're just now knowing that we've left the session, so add the
                     // local profile back in and update state accordingly
                     if (((int) LocalProfile.MultiplayerProfileState
-                        & (int) MultiplayerProfileState.InSession) == 0) {
+                        & (int) MultiplayerProfileState.InPlayer) == 0) {
                         // Only a host may assign itself a slot. A non-host waits for the host to
                         // assign one.
                         if (IsLocalPlayerHost) {
@@ -293,7 +278,7 @@ namespace Bellalin.Common.Models.Sessions {
             } else {
                 // check if pending connection
                 bool wasGuest = false;
-                foreach (Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
+                foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
                     if (tuple.Two.PlayerId == playerId) {
                         profile = tuple.Three;
                         break;
@@ -316,7 +301,7 @@ namespace Bellalin.Common.Models.Sessions {
                             networkTransport.SendServiceMessage(message);
                             Notification notification = notificationFactory.CreatePlayerRejectedNotification();
                             notificationManager.AddNotification(notification);
-                            Tuple<IController, IPlayerProfile, INetworkProfile> localTuple = null;
+                            Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> localTuple = null;
                             for (int i = 0; i < pendingLocalPlayers.Count; i++) {
                                 if (pendingLocalPlayers[i].Two.PlayerId == playerId) {
                                     localTuple = pendingLocalPlayers[i];
@@ -348,7 +333,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                 profile.MachineId = machineId;
                 profile.IsReady = false;
-                profile.MultiplayerProfileState |= MultiplayerProfileState.InSession;
+                profile.MultiplayerProfileState |= MultiplayerProfileState.InPlayer;
 
                 // Voice state;
                 if (playerId.HasParent) {
@@ -645,7 +630,7 @@ namespace Bellalin.Common.Models.Sessions {
                     }
                 }
                 // During jumping in we need to send this too
-                foreach (Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
+                foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
                     if (tuple.Two.PlayerId.PlayerType == PlayerType.Network) {
                         localPlayers.Add(tuple.Two.PlayerId);
                     }
@@ -705,7 +690,7 @@ namespace Bellalin.Common.Models.Sessions {
                 controller.IsJoining = false;
             }
 
-            foreach (Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
+            foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers) {
                 tuple.One.IsJoining = false;
             }
 

@@ -1,5 +1,4 @@
 using System;
-using Bellalin.Common.Extensions;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Matches;
 using Bellalin.Common.Models.Matches.Targeters;
@@ -24,7 +23,7 @@ namespace Bellalin.Common.Models.Sessions {
         private void HandleMessage(NetworkMessage networkMessage) {
 
             // ReSharper disable once InvertIf
-            if (SessionState == SessionState.NoSession || IsSessionConnected) {
+            if (SessionState == SessionState.None || IsSessionConnected) {
                 // Once a session id exists, the full set of game, lobby and voice messages is
                 // dispatched. Each case casts with "as", so a message whose type tag does not
                 // match its class reaches the handler as null.
@@ -186,7 +185,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                 if (message.MatchModeLimitSettings != null) {
                     Settings.MatchModeSettings.MatchLimitSetting.UpdateTo(
-                        message.MatchModeLimitSettings);
+                        message.MatchModeLimitSettings, null);
                 }
 
                 // The host's puzzle settings take priority, and their position is kept for the
@@ -219,7 +218,7 @@ namespace Bellalin.Common.Models.Sessions {
                 // to the lobby.
                 inProgressSettings = message;
 
-                UpdatePlayersFromProfiles();
+                UpdatePlayersFromProfiles(false);
             }
         }
 
@@ -236,12 +235,12 @@ namespace Bellalin.Common.Models.Sessions {
                 // is true and DefeatAll otherwise, and is skipped when no handler is attached or
                 // the player is gone. The queue is cleared either way.
                 foreach (var swapping in pendingSwappingPlayers) {
-                    if (nc != null) {
+                    if (MatchAction != null) {
                         IPlayer player = GetPlayer(swapping.One);
 
                         if (player != null) {
-                            MatchAction action = new MatchAction((swapping.Two) ? MatchActionType.Defeat : MatchActionType.DefeatAll, 0, null, null, player);
-                            nc(this, new MatchActionEventArgs(action, roundId));
+                            MatchAction action = new MatchAction((swapping.Two) ? MatchActionType.Defeat : MatchActionType.DefeatAll, 0, null, null, player, null, 0, 0);
+                            MatchAction(this, new MatchActionEventArgs(action, roundId));
                         }
                     }
                 }
@@ -268,7 +267,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                 if (message.MatchModeLimitSettings != null) {
                     Settings.MatchModeSettings.MatchLimitSetting.UpdateTo(
-                        message.MatchModeLimitSettings);
+                        message.MatchModeLimitSettings, null);
                 }
 
                 if (message.PuzzleSettings != null) {
@@ -288,8 +287,8 @@ namespace Bellalin.Common.Models.Sessions {
                     networkMessageFactory.CreateEventGameStart(Settings.MatchModeSettings.ModeType);
                 networkTransport.SendServiceMessage(networkMessage);
 
-                if (nd != null)
-                    nd(this,
+                if (RoundChange != null)
+                    RoundChange(this,
                         new RoundChangeEventArgs(RoundChangeType.GameStart, null, 0, message.RoundId));
             }
         }
@@ -334,7 +333,7 @@ namespace Bellalin.Common.Models.Sessions {
 
             ClearAllPlayerReady();
 
-            UpdatePlayersFromProfiles();
+            UpdatePlayersFromProfiles(false);
         }
 
         /// <summary>
@@ -356,7 +355,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                     MatchActionNetworkMessage networkMessage =
                         networkMessageFactory.CreateMatchAction(
-                            HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0u, id,
+                            HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0, id,
                             MatchActionType.BonusCheckpoint, null, null, roundId,
                             message.AdditionalInfo1, message.AdditionalInfo2) as MatchActionNetworkMessage;
 
@@ -376,7 +375,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                     MatchActionNetworkMessage networkMessage =
                         networkMessageFactory.CreateMatchAction(
-                            HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0u, id,
+                            HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0, id,
                             MatchActionType.HasData, null, null, roundId, 0, 0) as MatchActionNetworkMessage;
 
                     matchActionsPending.Add(networkMessage);
@@ -406,7 +405,7 @@ namespace Bellalin.Common.Models.Sessions {
                     case HistoryType.PlayerDefeated:
                         // In BeatYourScore mode, AdditionalInfo1 is the defeated player's final
                         // score and is recorded as a stat. No tick is consumed.
-                        if (Settings.MatchModeSettings.ModeType == MatchModeType.BeatYourScore)
+                        if (Settings.MatchModeSettings.ModeType == Games.Modes.ModeType.BeatYourScore)
                         {
                             int finalScore = message.AdditionalInfo1;
                             player.Stats.Set(StatType.ScoreGreaterThanLowestScore, finalScore);
@@ -422,7 +421,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                                 MatchActionNetworkMessage networkMessage =
                                     networkMessageFactory.CreateMatchAction(
-                                        HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0u, id,
+                                        HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0, id,
                                         MatchActionType.AddRow, null, null, roundId,
                                         message.AdditionalInfo1, message.AdditionalInfo2) as MatchActionNetworkMessage;
 
@@ -440,7 +439,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                         MatchActionNetworkMessage networkMessage =
                             networkMessageFactory.CreateMatchAction(
-                                HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0u, id,
+                                HostProfile.PlayerId, PlayerId.Empty, profile.PlayerId, 0, id,
                                 MatchActionType.AddPuzzleSegment, null, null, roundId,
                                 message.AdditionalInfo1, message.AdditionalInfo2) as MatchActionNetworkMessage;
 

@@ -87,7 +87,7 @@ namespace Bellalin.Common.Models.Sessions
 												
 												historyStarted = true;
 												remappedAddPuzzleSegment = action.HistoryType == HistoryType.BonusCheckpoint;
-												remappedNewRow = Settings.MatchModeSettings.NewRowAdditionStyle == NewRowAdditionStyle.TugOfWar;
+												remappedNewRow = Settings.MatchModeSettings.NewRowAdditionStyle == Models.Settings.NewRowAdditionStyle.TugOfWar;
 												
 												//get the stats for the customized Score.  It should hit last in the message for the playerHistory in consideration here
 												if (message.Scores != null) {
@@ -232,10 +232,10 @@ namespace Bellalin.Common.Models.Sessions
 										int rowsToAdd = (int)(request.RowsToAdd - localNetworkProfile.HistoryAckManager.RowsTick);
 										localNetworkProfile.HistoryAckManager.RowsTick = request.RowsToAdd;
 										
-										if (nc != null && rowsToAdd > 0) {
+										if (MatchAction != null && rowsToAdd > 0) {
 											MatchActionType matchType = MatchActionType.AddRow;
 											MatchAction matchAction = new MatchAction(matchType, 0, null, null, null, player, rowsToAdd, 0);
-											nc(this, new MatchActionEventArgs(matchAction, this.roundId));
+											MatchAction(this, new MatchActionEventArgs(matchAction, this.roundId));
 										}
 										
 										break;
@@ -426,10 +426,10 @@ namespace Bellalin.Common.Models.Sessions
                         UpdatePlayersFromProfiles(false);
 
                         //If we're still in the in game state we need to move to InPostGame, for heroes to continue the victory dance.
-                        if (nd != null)
+                        if (RoundChange != null)
                         {
 							IPlayer lastPlayer = GetPlayer(message.LastWinner);
-                            nd(this, new RoundChangeEventArgs(RoundChangeType.GameOver, lastPlayer, message.Taunt, message.RoundId));
+                            RoundChange(this, new RoundChangeEventArgs(RoundChangeType.GameOver, lastPlayer, message.Taunt, message.RoundId));
                         }
                         else
                         {
@@ -457,7 +457,7 @@ namespace Bellalin.Common.Models.Sessions
 					NetworkMessage gameOverMessage = networkMessageFactory.CreateEventGameStop(message.LastWinner);
 					this.networkTransport.SendServiceMessage(gameOverMessage);					
 				}
-				else if (this.SessionState == SessionState.NoGame)
+				else if (this.SessionState == SessionState.None)
 				{
 					//Server started the session so we move to lobby.
 					this.desiredGameSessionState = SessionState.InLobby;
@@ -497,7 +497,7 @@ namespace Bellalin.Common.Models.Sessions
 						break;
 				}
 
-				if (message.MatchActionType == MatchActionType.AddedSegment && message.AdditionalInfo1 != 0 && this.SessionState == SessionState.InGame) {
+				if (message.MatchActionType == MatchActionType.AddPuzzleSegment && message.AdditionalInfo1 != 0 && this.SessionState == SessionState.InGame) {
 					//Puzzle MatchMode Hack-Ish
 					if (message.AdditionalInfo1 == (this.Settings.PuzzleSettings.PuzzleFloor + this.Settings.PuzzleSettings.AllPuzzleIds.Count)) {
 						//In sync - so we add the Segment in
@@ -509,12 +509,12 @@ namespace Bellalin.Common.Models.Sessions
 					UpdatePuzzleFloor();
 				}
 
-				if (nc != null) {
+				if (MatchAction != null) {
 					IPlayer sourcePlayer = (message.SourcePlayer != PlayerId.Empty) ? GetPlayer(message.SourcePlayer) : null;
 
 					if (sourcePlayer != null || targetPlayer != null) {
 						MatchAction matchAction = new MatchAction(message.MatchActionType, message.Tick, message.GameState, message.Scores, sourcePlayer, targetPlayer, message.AdditionalInfo1, message.AdditionalInfo2);
-						nc(this, new MatchActionEventArgs(matchAction, this.roundId));
+						MatchAction(this, new MatchActionEventArgs(matchAction, this.roundId));
 					}
 				}
 			} else if (profile != null && IsLocalPlayerHost) {
@@ -535,9 +535,9 @@ namespace Bellalin.Common.Models.Sessions
 						BroadcastMessage(matchActionSwapMessage);
 						
 						IPlayer swappedPlayer = SwapPlayers(message.SourcePlayer, slotPos);
-						if (nc != null) {
+						if (MatchAction != null) {
 							MatchAction matchAction = new MatchAction(MatchActionType.SwapSimulations, 0, null, null, GetPlayer(message.SourcePlayer), swappedPlayer, 0, 0);
-							nc(this, new MatchActionEventArgs(matchAction, this.roundId));
+							MatchAction(this, new MatchActionEventArgs(matchAction, this.roundId));
 						}
 					}
 					//we denied the user swap request - send back the action and they should be able to reset swapping requests

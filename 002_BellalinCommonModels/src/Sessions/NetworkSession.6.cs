@@ -1,22 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Bellalin.Common.Models.Characters;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Matches.Targeters;
 using Bellalin.Common.Models.Network;
 using Bellalin.Common.Models.Network.Messages;
-using Bellalin.Common.Models.Network.Messages.Factories;
 using Bellalin.Common.Models.Network.Voice;
 using Bellalin.Common.Models.Notifications;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Players.Profiles;
 using Bellalin.Common.Models.Resources;
-using Bellalin.Common.Models.Resources.Instances;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Utilities;
-using Bellalin.Common.Services;
-using Bellalin.Common.Services.Platforms;
 
 namespace Bellalin.Common.Models.Sessions
 {
@@ -164,7 +159,7 @@ namespace Bellalin.Common.Models.Sessions
 			ActiveAvatar = message.ActiveAvatar;
 			lastWinner = message.LastWinner;
 			lastTaunt = message.Taunt;
-			EventHandler<RoundChangeEventArgs> roundChangeEvent = this.nd;
+			EventHandler<RoundChangeEventArgs> roundChangeEvent = this.RoundChange;
 			if (roundChangeEvent != null)
 			{
 				IPlayer winner = GetPlayer(message.LastWinner);
@@ -546,7 +541,7 @@ namespace Bellalin.Common.Models.Sessions
 				{
 					player = players[profile.Slot];
 				}
-				if (profile.HasNetworkProfile && profile.LastRank != Rank.None)
+				if (profile.HasNetworkProfile && profile.LastRank != 0)
 				{
 					ranksChanged = true;
 				}

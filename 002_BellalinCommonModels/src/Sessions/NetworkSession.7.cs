@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Bellalin.Common.Models.Boards;
-using Bellalin.Common.Models.Diagnostics;
 using Bellalin.Common.Models.Games;
-using Bellalin.Common.Models.Games.MatchModes;
 using Bellalin.Common.Models.Games.Modes;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Network;
@@ -13,13 +11,10 @@ using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Notifications;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.Puzzles;
-using Bellalin.Common.Models.Scores;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Utilities;
-using Bellalin.Common.Resources;
 
 namespace Bellalin.Common.Models.Sessions
 {
@@ -159,7 +154,7 @@ namespace Bellalin.Common.Models.Sessions
                             // A local profile reclaims the controller that was waiting for it;
                             // index tracks its position so it can be removed after the loop, since
                             // the list can't change while being enumerated.
-                            foreach (Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers)
+                            foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers)
                             {
                                 if (tuple.Two.PlayerId == foundProfile.PlayerId)
                                 {
@@ -322,7 +317,7 @@ namespace Bellalin.Common.Models.Sessions
                             if (controllerToUse == null && profile.IsLocal)
                             {
                                 int index = 0;
-                                foreach (Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers)
+                                foreach (Utilities.Tuple<IController, IPlayerProfile, INetworkProfile> tuple in pendingLocalPlayers)
                                 {
                                     if (tuple.Two.PlayerId == profile.PlayerId)
                                     {

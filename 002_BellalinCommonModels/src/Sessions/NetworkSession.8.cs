@@ -1,20 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using Bellalin.Common.Models.Analytics;
-using Bellalin.Common.Models.AutoTesting;
-using Bellalin.Common.Models.Datasets;
-using Bellalin.Common.Models.Events;
 using Bellalin.Common.Models.Games.Modes.Puzzle;
 using Bellalin.Common.Models.Network.Messages;
-using Bellalin.Common.Models.Patterns;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Utilities;
 using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.IO;
 using System;
-using Bellalin.Common.Models.External;
-using Bellalin.Common.Models.DebugMessages;
-using Bellalin.Common.Models.Extensions;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Players.History;
@@ -139,7 +130,7 @@ namespace Bellalin.Common.Models.Sessions
                 // built.
                 if (gameTimeEnded)
                 {
-                    var lobbyState = CreateLobbyStateMessage(gameTimeEnded: true);
+                    var lobbyState = CreateLobbyStateMessage(includeStatsInLobbyState: true);
 
                     OnLobbyState(lobbyState);
                 }

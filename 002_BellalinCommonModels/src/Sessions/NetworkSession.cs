@@ -20,7 +20,6 @@ using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Network.Graphics;
 using Bellalin.Common.Models.Network.Voice;
 using Bellalin.Common.Models.Entitlements;
-using Bellalin.Common.Models.Entitlements.Entitlements;
 using Bellalin.Common.Models;
 
 namespace Bellalin.Common.Models.Sessions
@@ -50,9 +49,9 @@ namespace Bellalin.Common.Models.Sessions
 			this.notificationFactory = notificationFactory;
 			this.notificationManager = notificationManager;
 			supportsLocalPlayers = settings.GameServiceSettings.LocalMultiplayerAvailable;
-			pendingLocalPlayers = new List<Tuple<IController, IPlayerProfile, INetworkProfile>> ();
+			pendingLocalPlayers = new List<Utilities.Tuple<IController, IPlayerProfile, INetworkProfile>> ();
 			pendingSignInPlayers = new List<IController> ();
-			pendingSwappingPlayers = new List<Tuple<PlayerId, bool>> ();
+			pendingSwappingPlayers = new List<Utilities.Tuple<PlayerId, bool>> ();
 			this.pictureFactory = pictureFactory;
 			this.platformOverlay = platformOverlay;
 			players = new List<Players.IPlayer> ();
@@ -442,7 +441,7 @@ namespace Bellalin.Common.Models.Sessions
 			if (IsLocalPlayerHost && SessionState == SessionState.InGame) {
 				int additionalInfo1 = matchAction.AdditionalInfo1;
 				int additionalInfo2 = matchAction.AdditionalInfo2;
-				if (matchAction.MatchActionType == MatchActionType.NewRow) {
+				if (matchAction.MatchActionType == MatchActionType.AddPuzzleSegment) {
 					// The row number is RowsInRound + 2. With PuzzleFloor 10 and 5 puzzle ids,
 					// RowsInRound 13 gives row 15, which equals 10 + 5, so a new segment is
 					// appended and its id is used. RowsInRound 11 gives row 13, which reads
@@ -568,8 +567,8 @@ namespace Bellalin.Common.Models.Sessions
 				}
 			} else {
 				// Clients only request the move and remember it until the host answers.
-				pendingSwappingPlayers.Add (new Tuple<PlayerId, bool> (player.Profile.PlayerId, moveRight));
-				NetworkMessage request = networkMessageFactory.CreateMatchAction (LocalProfile.PlayerId, player.Profile.PlayerId, PlayerId.Empty, 0, 0u, moveRight ? MatchActionType.MoveRight : MatchActionType.MoveLeft, null, null, roundId, 0, 0);
+				pendingSwappingPlayers.Add (new Utilities.Tuple<PlayerId, bool> (player.Profile.PlayerId, moveRight));
+				NetworkMessage request = networkMessageFactory.CreateMatchAction (LocalProfile.PlayerId, player.Profile.PlayerId, PlayerId.Empty, 0, 0u, moveRight ? MatchActionType.SwapSimulations : MatchActionType.SwapSimulationsLeft, null, null, roundId, 0, 0);
 				SendMessageReliable (request, HostProfile);
 			}
 		}
@@ -614,9 +613,9 @@ namespace Bellalin.Common.Models.Sessions
 		private bool roundActuallyStarted;
 		private bool connectSessionInProgress;
 		private PlayerId connectPlayerInProgress;
-		private readonly List<Tuple<IController, IPlayerProfile, INetworkProfile>> pendingLocalPlayers;
+		private readonly List<Utilities.Tuple<IController, IPlayerProfile, INetworkProfile>> pendingLocalPlayers;
 		private readonly List<IController> pendingSignInPlayers;
-		private readonly List<Tuple<PlayerId, bool>> pendingSwappingPlayers;
+		private readonly List<Utilities.Tuple<PlayerId, bool>> pendingSwappingPlayers;
 		private readonly IInputManager inputManager;
 		private readonly IMicrophone microphone;
 		private readonly IPlatformOverlay platformOverlay;

@@ -1,22 +1,15 @@
 namespace Bellalin.Common.Models.Sessions {
 #if CLIENT || TOOLS || UNITY_EDITOR || UNITY_STANDALONE
 	using System;
-	using Bellalin.Common.Models.Attract;
-	using Bellalin.Common.Models.Blocks;
 	using Bellalin.Common.Models.Boards;
 	using Bellalin.Common.Models.Challenges;
-	using Bellalin.Common.Models.Game;
 	using Bellalin.Common.Models.Input;
-	using Bellalin.Common.Models.Loops;
 	using Bellalin.Common.Models.Network.Messages;
 	using Bellalin.Common.Models.Players;
 	using Bellalin.Common.Models.Players.History;
 	using Bellalin.Common.Models.Players.Profiles;
 	using Bellalin.Common.Models.Settings;
-	using Bellalin.Common.Models.Sks;
 	using Bellalin.Common.Models.Stats;
-	using Bellalin.Common.Models.Utils;
-	using Pools;
 
 	/// <summary>
 	/// Represents the entire local state of a player, used for all situations.
@@ -272,7 +265,7 @@ namespace Bellalin.Common.Models.Sessions {
 							 thisPlayerHistory.HistoryData[historyAck.HistoryPosition] != historyAck.HistoryEntry) {
 
 							hasData = true;
-							initialData = initialData || (historyAck.HistoryPosition == thisPlayerHistory.LastResetPosition && historyAck.HistoryEntry == HistoryType.Empty);
+							initialData = initialData || (historyAck.HistoryPosition == thisPlayerHistory.LastResetPosition && historyAck.HistoryEntry == (byte)HistoryType.None);
 							currentHistoryPosition = historyAck.HistoryPosition;
 							if (currentHistoryPosition < thisPlayerHistory.HistoryDataUsed && thisPlayerHistory.HistoryData[currentHistoryPosition] == historyAck.HistoryEntry) {
 								++currentHistoryPosition;

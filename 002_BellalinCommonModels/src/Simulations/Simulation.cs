@@ -17,7 +17,6 @@ using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.States;
-using Bellalin.Common.Models.Simulations.Animations;
 using Bellalin.Common.Models.Pooling;
 using Bellalin.Common.Models.Simulations.States;
 

@@ -64,6 +64,7 @@ namespace Bellalin.Common.Models.Tracing
         Replays,
         IAP,
         Android,
-		AssetBundles
+		AssetBundles,
+		Unity
     }
 }

@@ -107,7 +107,7 @@ namespace Bellalin.Common.Models.Games.States
             if (this.profileManager.PrimaryProfile != null && !this.loading)
             {
                 // Set just before the push so the title state sees it on entry.
-                this.Title.IsFirstRun = true;
+                Title.IsFirstRun = true;
                 this.NavigateTo(this.title, GameStateChangeType.Push);
             }
             else

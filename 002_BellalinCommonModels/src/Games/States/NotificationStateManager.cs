@@ -1,7 +1,6 @@
 using Bellalin.Common.Models.DancingAvatars;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.Scenes;
 using Bellalin.Common.Models.Settings;
 
 namespace Bellalin.Common.Models.Games.States

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using Bellalin.Common.Models.BoardPieces;
 using Bellalin.Common.Models.Boards;
 using Bellalin.Common.Models.Entitlements;
-using Bellalin.Common.Models.Games.Menus;
-using Bellalin.Common.Models.Games.Modes.Campaign;
 using Bellalin.Common.Models.Games.Modes.Puzzle;
-using Bellalin.Common.Models.Games.Screens;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Persistence;
 using Bellalin.Common.Models.PlatformServices;
@@ -478,7 +475,7 @@ namespace Bellalin.Common.Models.Games.States
             if (versus.AutomaticallyLaunchDifficultySelectionMenu)
             {
                 versus.AutomaticallyLaunchDifficultySelectionMenu = false;
-                NavigateTo(versus.CreateGameState(GameStateType.PracticePuzzleDifficultySelectionMenu, hostController), GameStateChangeType.Push);
+                NavigateTo(versus.CreateGameState(GameStateType.PracticePuzzlesDifficultySelectionMenu, hostController), GameStateChangeType.Push);
                 return;
             }
 
@@ -841,7 +838,7 @@ namespace Bellalin.Common.Models.Games.States
                 if (CurrentLevel == 99)
                 {
                     this.settings.MatchModeSettings.MatchLimitSetting.ConfigurationModifierSettings = this.SelectedWorld.PracticePuzzleInfo.ConfigurationModifierSettings;
-                    this.NavigateTo(this.versus.CreateGameState((SelectedWorld.PracticePuzzleInfo.ShowModifierSelectionBeforStarting) ? GameStateType.PracticeMatchModifierSelection : GameStateType.HintPracticePuzzle, this.hostController), GameStateChangeType.Push);
+                    this.NavigateTo(this.versus.CreateGameState((SelectedWorld.PracticePuzzleInfo.ShowModifierSelectionBeforStarting) ? GameStateType.SelectModifierFlow : GameStateType.PracticePuzzlesDifficultySelectionMenu, this.hostController), GameStateChangeType.Push);
                     return;
                 }
 

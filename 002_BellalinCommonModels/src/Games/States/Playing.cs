@@ -17,7 +17,6 @@ using Bellalin.Common.Models.Replays;
 using Bellalin.Common.Models.Resources;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Sessions;
-using Bellalin.Common.Models.Sessions.Online;
 using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Simulations;
@@ -85,11 +84,11 @@ namespace Bellalin.Common.Models.Games.States
             {
                 if (settings.MatchModeSettings.ModeType == ModeType.InfinitePuzzleStory)
                 {
-                    return Music.Infinipuzzle;
+                    return Sounds.Music.Infinipuzzle;
                 }
                 else if (settings.MatchModeSettings.ModeType == ModeType.PuzzleBossBattle || settings.MatchModeSettings.ModeType == ModeType.SpecialPortraitModeBossBattle)
                 {
-                    return Music.BossBattle;
+                    return Sounds.Music.BossBattle;
                 }
 
                 return base.Music;

@@ -26,7 +26,7 @@ namespace Bellalin.Common.Models.Games.States
         private static int difficultyIndex;
 
         public PracticePuzzleDifficultySelectionMenu(IController hostController, ISoundPlayer soundPlayer, IVersus versus, ISettings settings, IPlayerProfile profile, PuzzleSettings puzzleSettings, IRandomHelper random)
-            : base(GameStateType.PracticePuzzleDifficultySelectionMenu, hostController, settings, soundPlayer, versus, StringId.PracticePuzzles)
+            : base(GameStateType.PracticePuzzlesDifficultySelectionMenu, hostController, settings, soundPlayer, versus, StringId.PracticePuzzles)
         {
             this.versus = versus;
             this.profile = profile;
@@ -109,7 +109,7 @@ namespace Bellalin.Common.Models.Games.States
             this.versus.SessionManager.CurrentSession.StartGame();
 
             // Navigate to the Playing state
-            this.NavigateTo(this.versus.CreateGameState(GameStateType.Playing), GameStateChangeType.Replace);
+            this.NavigateTo(this.versus.CreateGameState(GameStateType.Playing, this.HostController), GameStateChangeType.Replace);
         }
     }
 }

@@ -72,10 +72,10 @@ namespace Bellalin.Common.Models.Games.States {
                 versus.XOffset = 0;
                 versus.ClearMatch();
             }
-            // This uses the Versus property rather than the versus field, which is null-checked
-            // above.
-            this.Versus.HideAvatars();
-            this.Versus.CanShowFireworks = false;
+            // The avatars and fireworks are the shared statics of Versus, so they are reset even
+            // without a versus.
+            Versus.HideAvatars();
+            Versus.CanShowFireworks = false;
 
             // Leaving story mode switches the match mode to entry 1 of MatchModesAvailable and
             // resets the puzzle settings, so story settings do not carry into other modes.

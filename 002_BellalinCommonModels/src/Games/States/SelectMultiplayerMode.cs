@@ -779,7 +779,7 @@ namespace Bellalin.Common.Models.Games.States
 		#region Constructors
 
 		public GenerateKeyMenu(ISoundPlayer soundPlayer, IPlayerProfile profile, IController hostController, ForegroundType? foregroundType, bool isOverlay)
-			: base(GameStateType.GiveSteamKeyTitleMenu)
+			: base(GameStateType.GiveSteamKeysTitleMenu)
 		{
 			this.profile = profile;
 			this.hostController = hostController;

@@ -121,40 +121,40 @@ namespace Bellalin.Common.Models.Games.States
                 switch (this.ActiveProfile.SelectedWorld)
                 {
                     case 0:
-                        return BackgroundType.QueenOfTheNilePuzzle;
+                        return Games.BackgroundType.QueenOfTheNilePuzzle;
     
                     case 1:
-                        return BackgroundType.GoblinKingPuzzle;
+                        return Games.BackgroundType.GoblinKingPuzzle;
                         
                     case 2:
-                        return BackgroundType.SeaQueenPuzzle;
+                        return Games.BackgroundType.SeaQueenPuzzle;
                         
                     case 3:
-                        return BackgroundType.SausageKingPuzzle;
+                        return Games.BackgroundType.SausageKingPuzzle;
                         
                     case 4:
-                        return BackgroundType.QueenBeePuzzle;
+                        return Games.BackgroundType.QueenBeePuzzle;
                         
                     case 5:
-                        return BackgroundType.JungleKingPuzzle;
+                        return Games.BackgroundType.JungleKingPuzzle;
 
                     case 6:
-                        return BackgroundType.SnowQueenPuzzle;
+                        return Games.BackgroundType.SnowQueenPuzzle;
                         
                     case 7:
-                        return BackgroundType.LichKingPuzzle;
+                        return Games.BackgroundType.LichKingPuzzle;
 
                     case 8:
-                        return BackgroundType.QueenOfHeartsPuzzle;
+                        return Games.BackgroundType.QueenOfHeartsPuzzle;
 
                     case 9:
-                        return BackgroundType.HomecomingKingPuzzle;
+                        return Games.BackgroundType.HomecomingKingPuzzle;
 
                     case 10:
-                        return BackgroundType.DancingQueenPuzzle;
+                        return Games.BackgroundType.DancingQueenPuzzle;
 
                     case 11:
-                        return BackgroundType.TheKingPuzzle;
+                        return Games.BackgroundType.TheKingPuzzle;
 
                     default:
                         throw new ArgumentException("SelectedWorld is not a valid index: " + ActiveProfile.SelectedWorld);
@@ -169,7 +169,7 @@ namespace Bellalin.Common.Models.Games.States
             try
             {
                 // If initial profile exists, save it every time we get back to the title.  If not, create a new one
-                if (this.ActiveProfile != null && !Title.IsFirstRun)
+                if (this.ActiveProfile != null && !States.Title.IsFirstRun)
                 {
                     this.ActiveProfile.AttemptToSaveGame(null, false);
                 }
@@ -189,7 +189,7 @@ namespace Bellalin.Common.Models.Games.States
                     }
                 }
 
-                Title.IsFirstRun = false;
+                States.Title.IsFirstRun = false;
 
                 /////////////////////
                 // multiplayer Setup
@@ -199,10 +199,10 @@ namespace Bellalin.Common.Models.Games.States
                 }
 
                 // Hide Avatar's whenever we hit the title menu
-                this.Versus.HideAvatars();
+                Versus.HideAvatars();
 
                 // Reset fireworks every time the title menu is displayed.
-                this.Versus.CanShowFireworks = false;
+                Versus.CanShowFireworks = false;
                 if (LivesManager.Instance != null)
                 {
                     LivesManager.Instance.HideFromScreenIndefinitely();
@@ -307,13 +307,13 @@ namespace Bellalin.Common.Models.Games.States
                         this.NavigateTo(nextState, GameStateChangeType.Push);
                     }
                 }
-                else if (!Title.hasShownRatePopup && this.ActiveProfile != null && this.ActiveProfile.Entitlement != null && this.ActiveProfile.Stats != null && this.platformServices != null && this.platformServices.GameServiceSettings != null && this.profileManager != null && this.ActiveProfile.Entitlement.ShouldAskToRateGame && this.ActiveProfile.Stats.Get(StatType.TotalPlayTimeInSeconds) > (this.platformServices.GameServiceSettings.MinutesPlayedBeforeAskingUserToRateGame * 60))
+                else if (!States.Title.hasShownRatePopup && this.ActiveProfile != null && this.ActiveProfile.Entitlement != null && this.ActiveProfile.Stats != null && this.platformServices != null && this.platformServices.GameServiceSettings != null && this.profileManager != null && this.ActiveProfile.Entitlement.ShouldAskToRateGame && this.ActiveProfile.Stats.Get(StatType.TotalPlayTimeInSeconds) > (this.platformServices.GameServiceSettings.MinutesPlayedBeforeAskingUserToRateGame * 60))
                 {
                     // This static flag limits the rate prompt to once per process across all Title
                     // instances, even if the prompt is never actually shown. The per-profile
                     // HasShownRateGamePopup flag further limits the in-game popup to once per
                     // profile.
-                    Title.hasShownRatePopup = true;
+                    States.Title.hasShownRatePopup = true;
 
                     if (!this.settings.GameServiceSettings.IsFreeToPlay)
                     {

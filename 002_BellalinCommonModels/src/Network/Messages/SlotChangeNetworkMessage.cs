@@ -1,5 +1,4 @@
 using System.IO;
-using Bellalin.Common.Models.Board;
 using Bellalin.Common.Models.Notifications;
 using Bellalin.Common.Models.Players;
 

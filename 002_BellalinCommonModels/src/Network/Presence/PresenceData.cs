@@ -25,7 +25,7 @@ namespace Bellalin.Common.Models.Network.Presence
         /// The game mode the player is currently playing. Ignored if <see cref="PresenceType"/> is not
         /// <see cref="PresenceType.PlayingArcade"/>.
         /// </summary>
-        public Modes.ModeType ModeType;
+        public Games.Modes.ModeType ModeType;
 
         /// <summary>
         /// The score for the presence type.
@@ -71,7 +71,7 @@ namespace Bellalin.Common.Models.Network.Presence
 
         public PresenceData(PlayerId playerId,
                             PresenceType presenceType,
-                            Modes.ModeType modeType,
+                            Games.Modes.ModeType modeType,
                             int currentScore,
                             SessionState sessionState,
                             GameStateType gameStateType,
@@ -137,7 +137,7 @@ namespace Bellalin.Common.Models.Network.Presence
         /// network traffic.
         /// </summary>
         public bool IsEqual(PresenceDetailLevel presenceDetailLevel,
-                            Modes.ModeType modeType,
+                            Games.Modes.ModeType modeType,
                             int currentScore,
                             SessionState sessionState,
                             GameStateType gameStateType,

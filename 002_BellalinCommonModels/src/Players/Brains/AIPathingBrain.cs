@@ -6,7 +6,6 @@ using Bellalin.Common.Models.Pooling;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Stats;
-using Bellalin.Common.Models.Undo;
 using Bellalin.Common.Models.Utilities;
 
 namespace Bellalin.Common.Models.Players.Brains

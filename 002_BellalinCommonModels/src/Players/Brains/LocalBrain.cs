@@ -1,7 +1,6 @@
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
-using Bellalin.Common.Models.Undo;
 
 namespace Bellalin.Common.Models.Players.Brains
 {

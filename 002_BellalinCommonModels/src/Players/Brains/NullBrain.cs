@@ -1,6 +1,5 @@
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Simulations;
-using Bellalin.Common.Models.Undo;
 
 namespace Bellalin.Common.Models.Players.Brains
 {

@@ -1,4 +1,3 @@
-using Bellalin.Common.Models.Patterns;
 using Bellalin.Common.Models.Simulations;
 
 namespace Bellalin.Common.Models.Players.History

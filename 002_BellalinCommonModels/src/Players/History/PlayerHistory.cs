@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Bellalin.Common.Models.Extensions;
-using Bellalin.Common.Models.External;
 using Bellalin.Common.Models.Input;
-using Bellalin.Common.Models.IO;
 using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;

@@ -15,8 +15,6 @@ using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Utilities;
 using Bellalin.Common.Models.Network.Graphics;
 
-using UnityEngine;
-
 namespace Bellalin.Common.Models.Players.Profiles
 {
 	/// <summary>
@@ -620,7 +618,7 @@ namespace Bellalin.Common.Models.Players.Profiles
 			LevelStatus status = GetCurrentLevelStatus();
 			// Story or campaign covers PuzzleMode plus custom mode values in [100, 1000000). For
 			// example, 100 and 999999 qualify, while 1000000 does not.
-			var storyModeOrCampaignMode = status.Type == ModeType.PuzzleMode || ((int)status.Type >= FirstCustomModeType && (int)status.Type < FirstPatchModeType);
+			var storyModeOrCampaignMode = status.Type == (int)ModeType.PuzzleMode || ((int)status.Type >= FirstCustomModeType && (int)status.Type < FirstPatchModeType);
 			
 			PlayerSettings.MarkLevelAsCompleted(levelId, elapsedTime);
 

@@ -2,11 +2,10 @@
 
 using System;
 using System.Collections.Generic;
-using Bellalin.Common.Models.Levels;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Settings;
+using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Utilities;
-using Bellalin.Common.Utilities;
 
 #endregion
 
@@ -15,7 +14,37 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds {
     ///     Match mode settings for a boss battle.
     /// </summary>
     internal class BossBattleSettings : MatchModeSettings {
+        #region Constructors
+
+        public BossBattleSettings(ConfigurationModifierSettings configurationModifierSettings, AvatarType?[] avatars, PlayerType?[] playerTypes, int slotOffset, BossOrientation bossOrientation, int numberOfLives, StatType? timeStat, StatType? resetsStat) {
+            ModeType = Games.Modes.ModeType.PuzzleBossBattle;
+            PuzzleFormat = PuzzleFormat.Story;
+            LoadBoardFromPuzzleFactory = true;
+            MatchLimitSetting = new MatchModeLimitSettings(new[] { 0 }, 0, configurationModifierSettings);
+            Avatars = avatars;
+            PlayerTypes = playerTypes;
+            SlotOffset = slotOffset;
+            BossOrientation = bossOrientation;
+            NumberOfLives = numberOfLives;
+            TimeForRespawn = CalculateFlashTime;
+            TimeStat = timeStat;
+            ResetsStat = resetsStat;
+            Bosses = new List<AvatarType>();
+            for (int i = 0; i < avatars.Length; i++) {
+                if (avatars[i].HasValue && playerTypes[i] != PlayerType.Local) {
+                    Bosses.Add(avatars[i].Value);
+                }
+            }
+        }
+
+        #endregion
+
         #region Public Properties
+
+        public AvatarType?[] Avatars { get; private set; }
+        public PlayerType?[] PlayerTypes { get; private set; }
+        public StatType? TimeStat { get; private set; }
+        public StatType? ResetsStat { get; private set; }
 
         public List<AvatarType> Bosses { get; private set; }
         public int SlotOffset { get; private set; }

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Bellalin.Common.Models.Localization;
-using Bellalin.Common.Models.Missions;
-using Bellalin.Common.Models.Packs;
 using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.ProductsAndPurchases;
 using Bellalin.Common.Models.PuzzleMode.Cutscenes;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Stats;
@@ -13,6 +9,53 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
 {
     public class World12 : World
     {
+        public World12(GameServiceSettings gameServiceSettings)
+            : base(11, AvatarType.TheKing, Bellalin.Common.Models.Sounds.Music.TheKingMap, Bellalin.Common.Models.Games.BackgroundType.TheKing, StatType.DateWorld12Cleared,
+                  Bellalin.Common.Models.Games.TransitionType.SlideRight, Bellalin.Common.Models.Games.TransitionType.SlideLeft, GetLevels(gameServiceSettings),
+                  GetLevelSpecificMatchModeSettings(gameServiceSettings), StoryWorldLayout.CreatePracticePuzzle(12, 10, 2), new[] { new WorldTransitionArrow(10, 5, WorldTransitionArrow.Direction.Right, false) })
+        {
+        }
+
+        /// <summary>
+        /// Map cells of levels 1200 to 1227, each next to the one before; the path ends beside
+        /// 1228 at (2, 2), which leads on to 1229 at (2, 1).
+        /// </summary>
+        private static readonly int[,] LevelCells =
+        {
+            { 9, 5 }, { 8, 5 }, { 7, 5 }, { 6, 5 }, { 5, 5 }, { 4, 5 }, { 3, 5 }, { 2, 5 }, { 1, 5 }, { 1, 4 },
+            { 2, 4 }, { 3, 4 }, { 4, 4 }, { 5, 4 }, { 6, 4 }, { 7, 4 }, { 8, 4 }, { 9, 4 }, { 10, 4 }, { 10, 3 },
+            { 9, 3 }, { 8, 3 }, { 7, 3 }, { 6, 3 }, { 5, 3 }, { 4, 3 }, { 3, 3 }, { 2, 3 },
+        };
+
+        /// <summary>
+        /// Builds the thirty levels of this world: bosses at 1209 and 1219, and the last two levels
+        /// from GetLevel29 and GetLevel30.
+        /// </summary>
+        private static Level[] GetLevels(GameServiceSettings gameServiceSettings)
+        {
+            Level[] levels = new Level[30];
+            for (int i = 0; i < 28; i++)
+            {
+                Cutscene[] cutscenes = new Cutscene[0];
+                if (i == 0)
+                    cutscenes = new[] { CutsceneLibrary.Create(CutsceneId.World12_PreLevel01, true), CutsceneLibrary.Create(CutsceneId.World12_ArchitectIntroduction, false) };
+                else if (i == 1)
+                    cutscenes = new[] { CutsceneLibrary.Create(CutsceneId.World12_FirstPower, false) };
+                else if (i == 9)
+                    cutscenes = new[] { CutsceneLibrary.Create(CutsceneId.World12_PostLevel10, false), CutsceneLibrary.Create(CutsceneId.World12_ArchitectFirstBossRating, false) };
+                else if (i == 19)
+                    cutscenes = new[] { CutsceneLibrary.Create(CutsceneId.World12_ArchitectSecondBossRating, false) };
+                else if (i == 27)
+                    cutscenes = new[] { CutsceneLibrary.Create(CutsceneId.World12_YummiesKill, false) };
+
+                levels[i] = new Level(1200 + i, LevelCells[i, 0], LevelCells[i, 1], StoryWorldLayout.TypeOf(i), 1 + (i * 5) / 30, cutscenes);
+            }
+
+            levels[28] = GetLevel29(gameServiceSettings);
+            levels[29] = GetLevel30(gameServiceSettings);
+            return levels;
+        }
+
         /// <summary>
         /// Builds level 1228, the second-to-last level of this world. Its type depends on
         /// Level30IsPuzzleRace. When the flag is true it is the endless puzzle, and otherwise it is

@@ -154,9 +154,9 @@ namespace Dramelix.PlatformSpecific.Network
 
             // Character is always 0 here; rank and value come straight from the Play Games entry,
             // and the value is cast to int.
-            var networkScoreNetworkMessage = new NetworkScoreNetworkMessage(new PlayerId(PlayerType.Google, entry.userID),
+            var networkScoreNetworkMessage = new NetworkScoreNetworkMessage(new PlayerId(PlayerType.ANDROID_USER, entry.userID),
                0,
-               PlatformServicesType.Google,
+               PlatformServicesType.GooglePlayGames,
                scoreboardId,
                entry.rank,
                (int)entry.value);

@@ -55,7 +55,7 @@ namespace Dramelix.PlatformSpecific.Persistence
          IStatTracker stats;
          ChallengeData challenges;
          // Local files are keyed by the fixed FakePlayerId, not by the real profile.
-         var playerId = new PlayerId(PlayerType.Google, FakePlayerId);
+         var playerId = new PlayerId(PlayerType.ANDROID_USER, FakePlayerId, 0);
 
          bool loaded = PlayerRepositorySharedUtilities.LoadFromFile(loadGame.Profile, playerId, this.directoryPath, out settings, out stats, out challenges);
          // Success is reported even when LoadFromFile returns false, but StorageReady fires only
@@ -82,7 +82,7 @@ namespace Dramelix.PlatformSpecific.Persistence
 
          if (useDefaults)
          {
-            var settings = new PlayerSettings(isNetworkData: true);
+            var settings = new PlayerSettings(isFreeToPlay: true);
             var stats = new Bellalin.Common.Models.Stats.StatTracker(loadGame.Profile);
             var challenges = new ChallengeData();
 
@@ -108,9 +108,9 @@ namespace Dramelix.PlatformSpecific.Persistence
       /// </summary>
       protected override void SaveDataToMachine(SaveGame saveGame)
       {
-         var playerId = new PlayerId(PlayerType.Google, FakePlayerId);
+         var playerId = new PlayerId(PlayerType.ANDROID_USER, FakePlayerId, 0);
          PlayerRepositorySharedUtilities.SaveToFile(playerId, saveGame.Profile.PlayerSettings, saveGame.Profile.Stats, saveGame.Profile.Challenges, this.directoryPath);
-         saveGame.OnLocalSaveSucceeded(synced: false);
+         saveGame.OnLocalSaveSucceeded(isFinished: false);
 
          if (GooglePlayGames.PlayGamesPlatform.Instance != null && GooglePlayGames.PlayGamesPlatform.Instance.SavedGame != null)
          {
@@ -157,7 +157,7 @@ namespace Dramelix.PlatformSpecific.Persistence
 
          if (status == SavedGameRequestStatus.Success)
          {
-            saveGame.OnLocalSaveSucceeded(synced: false);
+            saveGame.OnLocalSaveSucceeded(isFinished: false);
          }
          else
          {

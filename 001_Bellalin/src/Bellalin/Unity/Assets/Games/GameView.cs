@@ -643,7 +643,7 @@ namespace Bellalin.Unity.Assets.Games
         {
             for (int w = 0; w < 12; w++)
             {
-                World world = Overworld.GetWorld(PlatformServicesView.Instance.GameServiceSettings, w, host.Entitlement.CanPlayStory == FeatureAvailability.FullyAvailable);
+                World world = Overworld.GetWorld(PlatformServicesView.Instance.GameServiceSettings, w, host.Entitlement.CanPlayStory == FeatureAvailability.Unlocked);
                 for (int l = 0; l < world.Levels.Length; l++)
                 {
                     Level level = world.Levels[l];

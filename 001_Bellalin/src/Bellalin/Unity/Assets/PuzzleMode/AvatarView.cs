@@ -239,8 +239,8 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                 this.rightFootSprite.sprite = characterAnimationManager.RightFootSprite;
                 this.rightFootSprite.color = this.AvatarColor;
 
-                // The feet are hidden only for LichAvatar; every other type shows them.
-                this.rightFootPlane.SetActive(model.AvatarType != AvatarType.LichAvatar || null == model.AvatarType);
+                // The feet are hidden only for LichKing; every other type shows them.
+                this.rightFootPlane.SetActive(model.AvatarType != AvatarType.LichKing || null == model.AvatarType);
                 
                 this.leftFootPlane = new GameObject("LeftFootPlane");
                 this.leftFootPlane.transform.SetParent(this.transform, false);
@@ -251,7 +251,7 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                 this.leftFootSprite.sprite = characterAnimationManager.LeftFootSprite;
                 this.leftFootSprite.color = this.AvatarColor;
 
-                this.leftFootPlane.SetActive(model.AvatarType != AvatarType.LichAvatar || null == model.AvatarType);
+                this.leftFootPlane.SetActive(model.AvatarType != AvatarType.LichKing || null == model.AvatarType);
 
                 this.shadowPlane = new GameObject("ShadowPlane");
                 this.shadowPlane.transform.SetParent(this.transform, false);

@@ -123,7 +123,7 @@ namespace Bellalin.Unity.Assets.Simulations
                 if (DataContext.IsStoryMode)
                 {
                     // Without story entitlement the header shows only the plain story title.
-                    if (DataContext.Profile.Entitlement.CanPlayStory == FeatureAvailability.Unavailable)
+                    if (DataContext.Profile.Entitlement.CanPlayStory == FeatureAvailability.NotAvailable)
                     {
                         HeaderText.text = Strings.Localize(StringId.Story);
                     }
@@ -719,7 +719,7 @@ namespace Bellalin.Unity.Assets.Simulations
                     // only local players can withdraw their ready state here.
                     if (playerState == PlayerState.Ready)
                     {
-                        if (DataContext.Player.PlayerType == PlayerType.Remote)
+                        if (DataContext.Player.PlayerType == PlayerType.Network)
                         {
                             ReadyText.text = "<sprite=\"PlatformButtons\" name=\"Cross\" />";
                         }

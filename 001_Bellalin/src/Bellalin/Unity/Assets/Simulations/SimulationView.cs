@@ -427,7 +427,7 @@ namespace Bellalin.Unity.Assets.Simulations
 
         private void ClickOnColumn(int column)
         {
-            if (DataContext.Player.PlayerType == PlayerType.Human)
+            if (DataContext.Player.PlayerType == PlayerType.Local)
             {
                 // Sets the Touch flag plus one column flag, TouchColumn1 shifted left by the
                 // column; column 2 gives TouchColumn1 << 2. Only human players send input.

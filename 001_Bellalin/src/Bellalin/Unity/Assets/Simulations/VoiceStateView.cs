@@ -54,7 +54,7 @@ namespace Bellalin.Unity.Assets.Simulations
 
             var newVoiceState = DataContext.Player.Profile.VoiceState;
             // voiceState starts null, so a first state of null counts as no change. Only Muted and
-            // On have icons; any other state removes the current one.
+            // Talking have icons; any other state removes the current one.
             if (voiceState != newVoiceState)
             {
                 voiceState = newVoiceState;
@@ -66,7 +66,7 @@ namespace Bellalin.Unity.Assets.Simulations
                         case VoiceState.Muted:
                             newSpeechPrefab = MutedPrefab;
                             break;
-                        case VoiceState.On:
+                        case VoiceState.Talking:
                             newSpeechPrefab = TalkingPrefab;
                             break;
                     }

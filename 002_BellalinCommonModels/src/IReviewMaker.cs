@@ -1,0 +1,10 @@
+namespace Bellalin.Common.Models
+{
+	/// <summary>
+	/// Asks the player to rate the game in the store.
+	/// </summary>
+	public interface IReviewMaker
+	{
+		void PromptUserForReview();
+	}
+}

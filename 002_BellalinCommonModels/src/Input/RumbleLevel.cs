@@ -1,0 +1,10 @@
+namespace Bellalin.Common.Models.Input
+{
+    /// <summary>
+    /// How hard a controller shakes.
+    /// </summary>
+    public enum RumbleLevel
+    {
+        WhoaNelly
+    }
+}

@@ -1,0 +1,16 @@
+namespace Bellalin.Common.Models.PuzzleMode.Cutscenes
+{
+    /// <summary>
+    /// The cutscenes of world 12
+    /// </summary>
+    public static class World12CutscenesHelper
+    {
+        /// <summary>
+        /// Gets the scene played after a world 12 level is cleared
+        /// </summary>
+        public static Cutscene SceneForLevel(CutsceneId cutsceneId)
+        {
+            return CutsceneLibrary.Create(cutsceneId, false);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using Bellalin.Common.Models.Games;
+using Bellalin.Common.Models.Settings;
+using Bellalin.Common.Models.Stats;
+
+namespace Bellalin.Common.Models.PuzzleMode.Worlds
+{
+    /// <summary>
+    /// World 2 of the story, GoblinKing's world, laid out in the plain pattern of <see cref="StoryWorldLayout"/>
+    /// </summary>
+    public class World2 : World
+    {
+        private const int WorldNumber = 2;
+
+        public World2()
+            : this(StoryWorldLayout.CreateLevels(WorldNumber, StoryWorldLayout.NumberOfLevels))
+        {
+        }
+
+        private World2(Level[] levels)
+            : base(
+                WorldNumber - 1,
+                StoryWorldLayout.WorldAvatars[WorldNumber - 1],
+                StoryWorldLayout.WorldMusic[WorldNumber - 1],
+                BackgroundType.GoblinKing,
+                StatType.DateWorld2Cleared,
+                TransitionType.SlideRight,
+                TransitionType.SlideLeft,
+                levels,
+                GetLevelSpecificMatchModeSettings(levels),
+                StoryWorldLayout.CreatePracticePuzzle(WorldNumber),
+                StoryWorldLayout.CreateArrows(WorldNumber, levels))
+        {
+        }
+
+        /// <summary>
+        /// Returns the settings for this world's levels in play order
+        /// </summary>
+        private static List<MatchModeSettings> GetLevelSpecificMatchModeSettings(Level[] levels)
+        {
+            return StoryWorldLayout.CreateLevelSettings(WorldNumber, levels);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+using Bellalin.Common.Models.Players;
+
+namespace Bellalin.Common.Models.Stats
+{
+	/// <summary>
+	/// A leaderboard page being fetched; Scores fill in once ScoreboardResultState leaves Pending.
+	/// </summary>
+	public interface IScoreboardGetResult : IDisposable
+	{
+		int Offset { get; }
+		ScoreboardResultState ScoreboardResultState { get; }
+		ScoreboardId ScoreboardId { get; }
+		ScoreboardType ScoreboardType { get; }
+		PlayerId PlayerId { get; }
+		List<IScore> Scores { get; }
+
+		void TryCancel();
+	}
+}
