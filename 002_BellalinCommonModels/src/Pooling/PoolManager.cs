@@ -15,10 +15,25 @@ using Bellalin.Common.Models.States;
 namespace Bellalin.Common.Models.Pooling
 {
     /// <summary>
-    /// Hands out blocks, particles and states, set up and ready to use
+    /// Hands out blocks, particles and states, set up and ready to use.  On platforms that turn
+    /// noncritical particles off, those particles are not handed out (null), and the particle
+    /// container drops them.
     /// </summary>
     public static class PoolManager
     {
+        /// <summary>
+        /// True when the platform turns noncritical particles off
+        /// </summary>
+        private static bool disableNoncriticalParticles;
+
+        /// <summary>
+        /// Sets the pools up for the platform
+        /// </summary>
+        public static void Initialize(GameServiceSettings gameServiceSettings)
+        {
+            disableNoncriticalParticles = gameServiceSettings.DisableNoncriticalParticles;
+        }
+
         #region Board pieces
 
         /// <summary>
@@ -37,6 +52,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewAfterImageParticle(uint id, int characterIndex, float x, float y, float z, float rotationZ, float startingTransparency)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new AfterImageParticle();
             particle.Reset(id, characterIndex, x, y, z, rotationZ, startingTransparency);
             return particle;
@@ -51,6 +69,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewBoardParticle(uint id, float x, float y, float z, float vx, float vy, float vz, float rotation, float rotationalVelocity, byte colorMask, float scale, float opacityMultiplier)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new BoardParticle();
             particle.Reset(id, x, y, z, vx, vy, vz, rotation, rotationalVelocity, colorMask, scale, opacityMultiplier);
             return particle;
@@ -65,6 +86,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewMatch3Particle(uint id, byte colorMask, float x, float y, StringId text, int value)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new Match3Particle();
             particle.Reset(id, colorMask, x, y, text, value);
             return particle;
@@ -79,6 +103,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewSequenceCountParticle(uint id, byte colorMask, float x, float y, StringId text)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new SequenceCountParticle();
             particle.Reset(id, colorMask, x, y, text);
             return particle;
@@ -86,6 +113,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewShockWaveDust(uint id, ShockWaveSettings shockWaveSettings, float x, float y, float z, float vx, float vy, float vz, float rotation, float rotationalVelocity, bool isFront)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new ShockWaveDust();
             particle.Reset(id, shockWaveSettings, x, y, z, vx, vy, vz, rotation, rotationalVelocity, isFront);
             return particle;
@@ -100,6 +130,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewPatternCompleteParticle(uint id, float x, float y)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new PatternCompleteParticle();
             particle.Reset(id, x, y);
             return particle;
@@ -107,6 +140,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewPatternBrokenParticle(uint id, float x, float y)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new PatternBrokenParticle();
             particle.Reset(id, x, y);
             return particle;
@@ -114,6 +150,9 @@ namespace Bellalin.Common.Models.Pooling
 
         public static IBoardParticle GetNewSparkleParticle(uint id, float x, float y, float theta)
         {
+            if (disableNoncriticalParticles)
+                return null;
+
             var particle = new SparkleParticle();
             particle.Reset(id, x, y, theta);
             return particle;

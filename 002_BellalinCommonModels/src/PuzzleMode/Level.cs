@@ -1,3 +1,4 @@
+using System;
 using Bellalin.Common.Models.PuzzleMode.Cutscenes;
 using Bellalin.Common.Models.Utilities;
 
@@ -16,7 +17,7 @@ namespace Bellalin.Common.Models.PuzzleMode
         /// <param name="row">Map row of the level</param>
         /// <param name="levelType">Kind of level</param>
         /// <param name="difficulty">Difficulty shown for the level, 1 to 5</param>
-        /// <param name="cutscenes">Scenes played before or after the level</param>
+        /// <param name="cutscenes">Scenes played before or after the level; null entries, scenes with nothing to show yet, are left out</param>
         public Level(int id, int column, int row, LevelType levelType, int difficulty, params Cutscene[] cutscenes)
         {
             Id = id;
@@ -24,7 +25,7 @@ namespace Bellalin.Common.Models.PuzzleMode
             Row = row;
             LevelType = levelType;
             Difficulty = difficulty;
-            Cutscenes = cutscenes ?? new Cutscene[0];
+            Cutscenes = cutscenes == null ? new Cutscene[0] : Array.FindAll(cutscenes, cutscene => cutscene != null);
             LevelIdOverride = -1;
             PuzzleIdOverride = -1;
         }

@@ -509,8 +509,8 @@ namespace Bellalin.Common.Models.Sessions
 
                         if (IsLocalPlayerHost)
                         {
-                            // The slot layout goes only to peers that still need their initial
-                            // state. Empty slots send PlayerId.Empty and round 0.
+                            // The slot layout goes only to peers that hold a slot and have not
+                            // acked the latest layout. Empty slots send PlayerId.Empty and round 0.
                             if (currentProfile.HistoryAckManager.StateAckTick < localSlotTick &&
                                 ((currentProfile.MultiplayerProfileState & MultiplayerProfileState.Slot) ==
                                         MultiplayerProfileState.Slot))
@@ -563,8 +563,8 @@ namespace Bellalin.Common.Models.Sessions
                         }
                     }
                     
-                    // Input history is sent only when no state messages are pending, the peer has
-                    // its initial state, and a game is running. State is settled before input.
+                    // Input history is sent only when no state messages are pending, the peer holds
+                    // a slot, and a game is running. State is settled before input.
                     if (stateMessageList.Count == 0 &&
                             ((currentProfile.MultiplayerProfileState & MultiplayerProfileState.Slot) ==
                                     MultiplayerProfileState.Slot) &&

@@ -6,7 +6,7 @@ namespace Bellalin.Common.Models.PuzzleMode.Cutscenes
     public static class World12CutscenesHelper
     {
         /// <summary>
-        /// Gets the scene played after a world 12 level is cleared
+        /// Gets the scene played after a world 12 level is cleared, or null while it has nothing to show
         /// </summary>
         public static Cutscene SceneForLevel(CutsceneId cutsceneId)
         {

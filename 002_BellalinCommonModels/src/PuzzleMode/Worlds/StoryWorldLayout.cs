@@ -12,7 +12,8 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
     /// level one map cell from the next (the map moves between neighbouring cells), level
     /// ids are world number * 100 + index, the tenth and twentieth levels are boss battles, the
     /// practice puzzle (id ending in 99) hangs off level index 19, and each world has its opening
-    /// scene before level 1, a scene after level 10 and the passage scenes around level 20.
+    /// scene before level 1 (world 10's is World10Cutscene1), a scene after level 10 and the
+    /// passage scenes around level 20; scenes with nothing to show yet are left out by Level.
     /// </summary>
     internal static class StoryWorldLayout
     {
@@ -84,14 +85,14 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
             switch (index)
             {
                 case 0:
+                    if (worldNumber == 10)
+                        return new[] { CutsceneLibrary.Create(CutsceneId.World10Cutscene1, true) };
                     return new[] { Scene(prefix + "PreLevel01", true) };
                 case 9:
                     return new[] { Scene(prefix + "PostLevel10", false) };
                 case PracticeConnectingLevelIndex:
                     return new[] { Scene(prefix + "TransAmazonStart", true), Scene(prefix + "TransAmazonPass", false) };
                 default:
-                    if (worldNumber == 10 && index == 10)
-                        return new[] { CutsceneLibrary.Create(CutsceneId.World10Cutscene1, true) };
                     return new Cutscene[0];
             }
         }

@@ -215,11 +215,16 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
             return data;
         }
 
-        /// <inheritdoc />
+        /// <summary>
+        /// Starts reading the file of the puzzle the settings name; a puzzle the index maps do
+        /// not list has no file to read ahead, and GetPuzzle reports it when it is played
+        /// </summary>
         public void PreloadPuzzle(PuzzleSettings puzzleSettings, ConfigurationModifierSettings configurationModifierSettings)
         {
-            if (preLoader != null)
-                preLoader.PreLoad(GetEntry(puzzleSettings).FileIndex, true);
+            Dictionary<int, PuzzleIndexEntry> byId;
+            PuzzleIndexEntry entry;
+            if (preLoader != null && entriesById.TryGetValue(puzzleSettings.PuzzleFormat, out byId) && byId.TryGetValue(puzzleSettings.PuzzleId, out entry))
+                preLoader.PreLoad(entry.FileIndex, true);
         }
 
         /// <inheritdoc />
