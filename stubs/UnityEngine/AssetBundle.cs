@@ -3,6 +3,7 @@
 // Resources with no file.
 using System;
 using System.IO;
+
 namespace UnityEngine
 {
 	/// <summary>A bundle file of assets; loads give blank assets.</summary>
@@ -14,37 +15,24 @@ namespace UnityEngine
 			return File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
 		}
 
-		public Object LoadAsset(string name, Type type)
+		/// <summary>A blank asset of that type and name; the request is already done.</summary>
+		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{
-			Object asset;
+			Object asset = null;
 			if (type == typeof(GameObject))
 			{
 				GameObject prefab = Engine.NewPrefab(name);
 				prefab.IsPlaceholder = true;
 				asset = prefab;
 			}
-			else
+			else if (!type.IsAbstract)
 			{
-				asset = type.IsAbstract ? null : (Object)Activator.CreateInstance(type, true);
-				if (asset != null)
-				{
-					asset.name = name;
-				}
+				asset = (Object)Activator.CreateInstance(type, true);
+				asset.name = name;
 			}
-			return asset;
-		}
-
-		/// <summary>Loads at once; the request is already done.</summary>
-		public AssetBundleRequest LoadAssetAsync(string name, Type type)
-		{
 			AssetBundleRequest request = new AssetBundleRequest();
-			request.loaded = this.LoadAsset(name, type);
+			request.loaded = asset;
 			return request;
-		}
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			this.destroyed = true;
 		}
 	}
 }

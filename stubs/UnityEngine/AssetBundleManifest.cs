@@ -1,17 +1,8 @@
-// Stand-in for UnityEngine (Unity is not on this machine): the list of asset bundles; a blank manifest lists none.
+// Stand-in for UnityEngine (Unity is not on this machine): the list of asset bundles; a blank manifest.
 namespace UnityEngine
 {
-	/// <summary>The list of bundles and their dependencies: a blank manifest lists none.</summary>
+	/// <summary>The list of bundles and their dependencies (blank here).</summary>
 	public class AssetBundleManifest : Object
 	{
-		public string[] GetAllAssetBundles()
-		{
-			return new string[0];
-		}
-
-		public string[] GetAllDependencies(string assetBundleName)
-		{
-			return new string[0];
-		}
 	}
 }

@@ -5,7 +5,20 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32,
 		C = 99,
-		Q = 113
+		Q = 113,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276,
+		PageUp = 280,
+		PageDown = 281,
+		RightShift = 303,
+		LeftShift = 304
 	}
 }

@@ -14,6 +14,13 @@ namespace Bellalin.Common.Models.Players {
 
         public delegate void OnPurchase(int livesToRefill);
 
+        /// <summary>
+        /// The lives each way of getting lives refills, as handed to an OnPurchase
+        /// </summary>
+        public static class PurchaseType {
+            public const int AdWatching = DefaultWatchAdLifeRefillCount;
+        }
+
         private const float ResetLagTime = 0.3f;
 
         /// <summary>

@@ -17,6 +17,14 @@ namespace Bellalin.Common.Models.Utilities
 
         public float Y { get; set; }
 
+        /// <summary>
+        /// Gets the length of the vector
+        /// </summary>
+        public float Length
+        {
+            get { return (float)System.Math.Sqrt(this.X * this.X + this.Y * this.Y); }
+        }
+
         public static Vector2 operator +(Vector2 a, Vector2 b)
         {
             return new Vector2(a.X + b.X, a.Y + b.Y);

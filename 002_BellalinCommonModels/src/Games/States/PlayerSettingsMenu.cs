@@ -12,8 +12,8 @@ namespace Bellalin.Common.Models.Games.States
     /// </summary>
     public sealed class PlayerSettingsMenu : VersusMenuGameStateBase
     {
-        /// <summary>The handicaps offered, from none to the largest.</summary>
-        private static readonly int[] Handicaps = { 0, 1, 2, 3, 4, 5 };
+        /// <summary>The handicaps offered, from none to 3, the range the lobby cycles through.</summary>
+        private static readonly int[] Handicaps = { 0, 1, 2, 3 };
 
         private readonly IPlayerProfile profile;
 

@@ -1,4 +1,4 @@
-using Bellalin.Unity.Assets.AssetBundles;
+using AssetBundles;
 using UnityEngine;
 
 namespace Bellalin.Unity.Assets

@@ -1,4 +1,3 @@
-using Bellalin.Common.Models.Configs;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.PuzzleMode;
 using Bellalin.Common.Models.Games.States;

@@ -1,14 +1,13 @@
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.Modes.Puzzle;
 using Bellalin.Common.Models.PuzzleMode.Cutscenes;
-using Bellalin.Unity.Assets.AssetBundles;
+using AssetBundles;
 using Bellalin.Unity.Assets.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 namespace Bellalin.Unity.Assets

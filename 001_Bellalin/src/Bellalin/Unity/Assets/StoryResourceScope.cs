@@ -1,5 +1,4 @@
 using System;
-using Bellalin.Common.Models.Configs;
 using Bellalin.Common.Models.Games;
 
 namespace Bellalin.Unity.Assets {

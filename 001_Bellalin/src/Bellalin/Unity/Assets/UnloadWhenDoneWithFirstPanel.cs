@@ -1,4 +1,3 @@
-using Bellalin.Common.Models.Configs;
 using Bellalin.Common.Models.Games;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Bellalin.Common.Models;
 using Bellalin.Common.Models.Achievements;
 using Bellalin.Common.Models.Games.Modes;
-using Bellalin.Common.Models.Games.States.TrialExpired;
+using static Bellalin.Common.Models.Games.States.TrialExpired;
 using Bellalin.Common.Models.Players;
 
 namespace Dramelix.PlatformSpecific.Achievements

@@ -4,7 +4,6 @@ using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.PlatformServices;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Stats;
-using Dramelix.Common;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
@@ -150,7 +149,7 @@ namespace Dramelix.PlatformSpecific.Network
          for (int i = 0; i < data.Scores.Length; ++i)
          {
 
-            IScore entry = data.Scores[i];
+            UnityEngine.SocialPlatforms.IScore entry = data.Scores[i];
 
             // Character is always 0 here; rank and value come straight from the Play Games entry,
             // and the value is cast to int.

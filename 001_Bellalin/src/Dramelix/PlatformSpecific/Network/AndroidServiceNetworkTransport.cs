@@ -3,7 +3,6 @@ using Bellalin.Common.Models.Network;
 using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Sessions;
-using Dramelix.Common;
 
 namespace Dramelix.PlatformSpecific.Network
 {
@@ -25,7 +24,7 @@ namespace Dramelix.PlatformSpecific.Network
       private INetworkTransport actualTransport;
 
       private SessionId currentSessionId;
-      private NetworkSessionSettings networkSessionSettings;
+      private Bellalin.Common.Models.Settings.NetworkSessionSettings networkSessionSettings;
 
       private bool inCallback;
       private bool detachCallbacksOnUpdate;
@@ -82,7 +81,7 @@ namespace Dramelix.PlatformSpecific.Network
                this.QueryScores(message as QueryScoresNetworkMessage);
                break;
 
-            case NetworkMessageType.ScoreList:
+            case NetworkMessageType.NetworkScoreList:
                break;
 
             case NetworkMessageType.SubmitFeedback:
@@ -136,7 +135,7 @@ namespace Dramelix.PlatformSpecific.Network
             case NetworkMessageType.PlayerInit:
             case NetworkMessageType.QueryScoreboards:
             case NetworkMessageType.QuerySessions:
-            case NetworkMessageType.ScoreList:
+            case NetworkMessageType.NetworkScoreList:
                throw new NotSupportedException(message.MessageType.ToString());
 
             default:
@@ -223,7 +222,7 @@ namespace Dramelix.PlatformSpecific.Network
       {
          switch (args.Message.MessageType)
          {
-            case NetworkMessageType.ScoreList:
+            case NetworkMessageType.NetworkScoreList:
                break;
 
             default:

@@ -3,7 +3,6 @@ using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Players.Profiles;
 using Bellalin.Common.Models.PlatformServices;
 using Bellalin.Common.Models.Sessions;
-using Dramelix.Common;
 using UnityEngine;
 
 namespace Dramelix.PlatformSpecific.PlatformInterop

@@ -3,7 +3,7 @@ using UnityEngine.Analytics;
 using Bellalin.Common.Models.Achievements;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Games.Modes;
-using Bellalin.Common.Models.Games.States.TrialExpired;
+using static Bellalin.Common.Models.Games.States.TrialExpired;
 using System.Collections.Generic;
 using Dramelix.PlatformSpecific.Achievements;
 

@@ -9,7 +9,9 @@
 // A story level without a puzzle override plays Story puzzle id world index * 30 + level index
 // (the Overworld's rule: the fifth level of the second world plays puzzle 34); boss and endless
 // levels, practice and arcade modes draw ids at random within the difficulty band. Empty lines
-// and lines starting with '#' are skipped.
+// and lines starting with '#' are skipped. Two formats have no map of their own: Multiplayer
+// puzzles come from the Matchup map (MultiplayerData) and DifficultPracticePuzzles from the
+// Practice map (DifficultPracticePuzzlesData), the files GameView loads under those formats.
 //
 // Puzzle files - PuzzleData/AllPuzzlesN. A puzzle starts at its offset and runs to the next empty
 // line (or the end of the file):
@@ -18,8 +20,10 @@
 //                   . empty
 //     E 0 0 1 0 0 0 0   optional: 1 for each column that starts with an even floating blocker
 //     O 0 0 0 0 1 0 0   optional: the same for odd floating blockers
-//     T 3 1 4 1 5   optional: the columns of the solution's shots, in order (the board takes
-//                   the first of them for the player when it rubber-bands the puzzle)
+//     T 3 1 4 1 5   optional: the columns of the first shots of a solution, in order (the board
+//                   takes them for the player when it rubber-bands the puzzle: all of them on a
+//                   free-to-play story board, as many as the rubber banding asks in the portrait
+//                   boss battle, so list at least six)
 // Lines starting with '#' are skipped.
 
 using System;
@@ -179,12 +183,13 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
         /// <inheritdoc />
         public int GetNextPuzzleID(IRandomHelper random, PuzzleSettings puzzleSettings, ConfigurationModifierSettings configurationModifierSettings)
         {
+            var format = IndexMapFormat(puzzleSettings.PuzzleFormat);
             Dictionary<int, PuzzleIndexEntry> byId;
-            if (!entriesById.TryGetValue(puzzleSettings.PuzzleFormat, out byId) || byId.Count == 0)
+            if (!entriesById.TryGetValue(format, out byId) || byId.Count == 0)
                 throw new InvalidOperationException("No puzzles are indexed for " + puzzleSettings.PuzzleFormat);
 
             var candidates = new List<PuzzleIndexEntry>();
-            foreach (var entry in indexMaps[puzzleSettings.PuzzleFormat])
+            foreach (var entry in indexMaps[format])
             {
                 if (entry.Difficulty >= puzzleSettings.MinimumPuzzleDifficulty && entry.Difficulty <= puzzleSettings.MaximumPuzzleDifficulty &&
                     !puzzleSettings.AllPuzzleIds.Contains(entry.PuzzleId))
@@ -194,7 +199,7 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
             }
 
             if (candidates.Count == 0)
-                candidates.AddRange(indexMaps[puzzleSettings.PuzzleFormat]);
+                candidates.AddRange(indexMaps[format]);
 
             return candidates[random.Next(candidates.Count)].PuzzleId;
         }
@@ -203,7 +208,7 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
         public PuzzleData GetPuzzle(PuzzleSettings puzzleSettings, ConfigurationModifierSettings configurationModifierSettings)
         {
             var entry = GetEntry(puzzleSettings);
-            var key = ((long)puzzleSettings.PuzzleFormat << 32) | (uint)entry.PuzzleId;
+            var key = ((long)IndexMapFormat(puzzleSettings.PuzzleFormat) << 32) | (uint)entry.PuzzleId;
             PuzzleData data;
             if (!loadedPuzzles.TryGetValue(key, out data))
             {
@@ -223,7 +228,7 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
         {
             Dictionary<int, PuzzleIndexEntry> byId;
             PuzzleIndexEntry entry;
-            if (preLoader != null && entriesById.TryGetValue(puzzleSettings.PuzzleFormat, out byId) && byId.TryGetValue(puzzleSettings.PuzzleId, out entry))
+            if (preLoader != null && entriesById.TryGetValue(IndexMapFormat(puzzleSettings.PuzzleFormat), out byId) && byId.TryGetValue(puzzleSettings.PuzzleId, out entry))
                 preLoader.PreLoad(entry.FileIndex, true);
         }
 
@@ -239,10 +244,27 @@ namespace Bellalin.Common.Models.Games.Modes.Puzzle
         {
             Dictionary<int, PuzzleIndexEntry> byId;
             PuzzleIndexEntry entry;
-            if (!entriesById.TryGetValue(puzzleSettings.PuzzleFormat, out byId) || !byId.TryGetValue(puzzleSettings.PuzzleId, out entry))
+            if (!entriesById.TryGetValue(IndexMapFormat(puzzleSettings.PuzzleFormat), out byId) || !byId.TryGetValue(puzzleSettings.PuzzleId, out entry))
                 throw new InvalidOperationException(string.Format("Puzzle {0} of {1} is not indexed", puzzleSettings.PuzzleId, puzzleSettings.PuzzleFormat));
 
             return entry;
+        }
+
+        /// <summary>
+        /// Gets the format whose index map serves a format: Multiplayer shares the Matchup map and
+        /// DifficultPracticePuzzles the Practice map
+        /// </summary>
+        private static PuzzleFormat IndexMapFormat(PuzzleFormat puzzleFormat)
+        {
+            switch (puzzleFormat)
+            {
+                case PuzzleFormat.Multiplayer:
+                    return PuzzleFormat.Matchup;
+                case PuzzleFormat.DifficultPracticePuzzles:
+                    return PuzzleFormat.Practice;
+                default:
+                    return puzzleFormat;
+            }
         }
 
         private static int[] ParseNumbers(string text)

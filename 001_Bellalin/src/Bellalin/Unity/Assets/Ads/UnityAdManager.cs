@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.IAPButton;
+using static UnityEngine.Purchasing.IAPButton;
 
 namespace Bellalin.Unity.Assets.Ads
 {

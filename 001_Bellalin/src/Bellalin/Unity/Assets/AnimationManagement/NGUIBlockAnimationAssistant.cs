@@ -64,7 +64,7 @@ namespace Bellalin.Unity.Assets.AnimationManagement
 
             // The Image is resized to 50 by 50 on every Reset, overriding any size set elsewhere.
             RectTransform rt = spriteRenderer.GetComponent<RectTransform>();
-            rt.sizeDelta = new Vector2(50, 50);
+            rt.sizeDelta = new UnityEngine.Vector2(50, 50);
         }
 
         public void UpdateAnimation(

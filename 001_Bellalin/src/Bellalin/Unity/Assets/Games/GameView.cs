@@ -50,18 +50,12 @@ using Bellalin.Unity.Assets.UI.ModernUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Bellalin.Unity.Assets.Layout;
-using Bellalin.Common.Models.Presence;
-using Bellalin.Common.Models.PlatformServices.Amazon;
 using Bellalin.Unity.Assets.Backgrounds;
 using Bellalin.Unity.Assets.Graphics;
-using Bellalin.Unity.Assets.Network;
-using Bellalin.Unity.Assets.Network.Graphics;
-using Bellalin.Unity.Assets.Network.Presence;
 using Bellalin.Unity.Assets.Presence;
 using Bellalin.Unity.Assets.Bragging;
 using Bellalin.Unity.Assets.Network.Voice;
 using Assets.Replays;
-using Bellalin.Common.Models.Sessions.Multiplayer;
 using Assets.Reviews;
 using Trace = Bellalin.Common.Models.Tracing.Trace;
 
@@ -435,7 +429,7 @@ namespace Bellalin.Unity.Assets.Games
             }
             else
             {
-                this.SetCulture(Constants.DefaultCulture ?? CultureInfo.CurrentCulture);
+                this.SetCulture(Bellalin.Common.Models.Players.Constants.DefaultCulture ?? CultureInfo.CurrentCulture);
             }
             var presenceManager = new PresenceManager(serviceSettings.PresenceDetailLevel,
                                                       serviceSettings.MinSecondsBetweenPresenceChangedCalls,
@@ -1000,7 +994,7 @@ namespace Bellalin.Unity.Assets.Games
                     {
                         currentStateView.transform.SetAsFirstSibling();
                     }
-                    currentStateView.transform.localScale = Vector3.one;
+                    currentStateView.transform.localScale = UnityEngine.Vector3.one;
                     // DontRequireReceiver lets prefabs without an Initialize method load quietly.
                     // Initialize runs after parenting and the scale reset.
                     currentStateView.BroadcastMessage("Initialize", currentState, SendMessageOptions.DontRequireReceiver);
@@ -1161,7 +1155,7 @@ namespace Bellalin.Unity.Assets.Games
                 defaultCulture = platformLanguage.Name;
             }
 
-            Constants.SetDefaultCulture(defaultCulture);
+            Bellalin.Common.Models.Players.Constants.SetDefaultCulture(defaultCulture);
         }
 
         private void SetCulture(CultureInfo desiredCulture)

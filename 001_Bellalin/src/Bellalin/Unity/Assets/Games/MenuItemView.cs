@@ -6,10 +6,8 @@ namespace Bellalin.Unity.Assets.Games
     using Bellalin.Unity.Assets.Layout;
     using Bellalin.Unity.Assets.Resources;
     using UnityEngine;
-    using UnityEngine.SceneManagement;
     using UnityEngine.UI;
     using Common.Models.Games;
-    using Common.Models.Games.Saving;
     using Common.Models.Games.States;
 
     /// <summary>
@@ -153,7 +151,7 @@ namespace Bellalin.Unity.Assets.Games
         /// </summary>
         private static void BindActionToMenu(GameObject menuGameObject, bool showMenu, Action clickAction)
         {
-            var menuCommand = new SimpleCommand(ResourceIds.Exit, clickAction, () => { return showMenu ? CommandState.Visible : CommandState.NotAllowed; });
+            var menuCommand = new SimpleCommand(Common.Models.Resources.StringId.ButtonInteraction_Exit, clickAction, () => { return showMenu ? CommandState.Visible : CommandState.NotAllowed; });
             Button menuButton = menuGameObject.GetComponent<Button>();
             menuButton.onClick.AddListener(menuCommand.Execute);
         }

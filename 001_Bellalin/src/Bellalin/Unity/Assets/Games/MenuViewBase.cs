@@ -5,7 +5,6 @@ namespace Bellalin.Unity.Assets.Games
     using Common.Models.Commands;
     using Bellalin.Unity.Assets.Resources;
     using Bellalin.Common.Models.Games;
-    using Bellalin.Common.Models.Games.Saving;
 
     /// <summary>
     /// Clones the "Menu/MenuItem" template once per option, stacks the clones downward and then

@@ -1,6 +1,5 @@
 using Bellalin.Common.Models.PlatformServices;
-using Bellalin.Unity.Assets.AssetBundles;
-using Bellalin.Unity.Assets.Cameras;
+using AssetBundles;
 using Bellalin.Unity.Assets.Resources.Lobby;
 using Bellalin.Unity.Assets.Sounds;
 using DG.Tweening;

@@ -17,7 +17,7 @@ namespace Bellalin.Unity.Assets.Lobby
 	/// The medal list shows earned medals first, then unearned ones. Each group keeps the order of
 	/// DataContext.Medals.
 	/// </summary>
-	public class EarnedMedalsSlotView : ScrollableSlotView<EarnedMedalsSlot>
+	public class EarnedMedalsSlotView : ScrollableSlotView<Bellalin.Common.Models.Lobby.EarnedMedalsSlot>
 	{
         public GameObject MedalPrefab;
         public GameObject MedalPortraitPrefab;

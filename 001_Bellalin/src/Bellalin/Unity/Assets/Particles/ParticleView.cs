@@ -5,6 +5,7 @@ using Bellalin.Common.Models.Utilities;
 using Bellalin.Unity.Assets.Games;
 using Bellalin.Unity.Assets.UI.ModernUI;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Bellalin.Unity.Assets.Particles
 {

@@ -1,7 +1,5 @@
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.Modes;
-using Bellalin.Common.Models.Games.Profiles;
-using Bellalin.Common.Models.Network.Lobby;
 using Bellalin.Common.Models.Network.Presence;
 using Bellalin.Common.Models.Sessions;
 using Bellalin.Unity.Assets.Lobby;

@@ -80,7 +80,7 @@ namespace Bellalin.Unity.Assets.Presence
                 || gameStateType == GameStateType.Sending
                 || gameStateType == GameStateType.RankUp
                 || gameStateType == GameStateType.WorldRewardScreen
-                || (isInMatchMakingLobby && sessionState == SessionState.NoSessionState))
+                || (isInMatchMakingLobby && sessionState == SessionState.None))
             {
                 this.SetIfValueless(ref presenceType, PresenceType.Base);
             }

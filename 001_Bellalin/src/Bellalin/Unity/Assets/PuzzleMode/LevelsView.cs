@@ -10,6 +10,7 @@ using Bellalin.Unity.Assets.Layout;
 using UnityEngine;
 using System.Linq;
 using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Bellalin.Unity.Assets.PuzzleMode
 {

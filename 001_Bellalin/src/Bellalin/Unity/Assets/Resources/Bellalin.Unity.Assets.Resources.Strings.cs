@@ -13,7 +13,6 @@ using Bellalin.Common.Models.PlatformServices;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Resources;
 using Bellalin.Common.Models.Settings;
-using Bellalin.LevelSolver.Systems.Valuations.Models;
 using Bellalin.Unity.Assets.UI.ModernUI;
 using Ionic.Zlib;
 using UnityEngine;

@@ -47,8 +47,8 @@ namespace Bellalin.Unity.Assets.Simulations {
             }
             MedalPicture.sprite = Atlases.Instance.MedalSprites[spriteIndex];
             MedalText.text = string.Format(MEDAL_TEXT_FORMAT,
-                Strings.Localize(medal.Name, medal.GetArgsFor(player, multiplier)),
-                Strings.Localize(StringId.MEDAL_XP, medal.GetXpFor(player, multiplier)));
+                Resources.Strings.Localize(medal.Name, medal.GetArgsFor(player, multiplier)),
+                Resources.Strings.Localize(StringId.MEDAL_XP, medal.GetXpFor(player, multiplier)));
         }
     }
 }

@@ -11,7 +11,6 @@ using Bellalin.Common.Models.Stats;
 using Bellalin.Common.Models.Utilities;
 using Bellalin.Unity.Assets.Resources;
 
-using Dramelix.Common.Models.Puzzling;
 
 using Tuple = Bellalin.Common.Models.Utilities.Tuple<System.Func<bool, Bellalin.Common.Models.Resources.StringId>, Bellalin.Common.Models.Resources.StringId, System.Func<int, float>, System.Func<Bellalin.Common.Models.Stats.IStatTracker, bool>>;
 
@@ -156,7 +155,7 @@ namespace Bellalin.Unity.Assets.Simulations
 			subject.text = valueToString(value);
 
 			var originalPosition = subject.transform.localPosition;
-			var delta = new Vector3(0.125f, 0, 0);
+			var delta = new UnityEngine.Vector3(0.125f, 0, 0);
 			var originalColor = subject.color;
 			var color = originalColor;
 			color.a = 0;
@@ -240,7 +239,7 @@ namespace Bellalin.Unity.Assets.Simulations
 				{
 					var theObj = Instantiate<GameObject>(OptionsPrefab);
 					theObj.transform.SetParent(transform);
-					theObj.transform.localPosition = new Vector3(-1.8f, -1.05f, -4.0f);
+					theObj.transform.localPosition = new UnityEngine.Vector3(-1.8f, -1.05f, -4.0f);
 					options = theObj.GetComponent<TMPro.TextMeshPro>();
 				}
 

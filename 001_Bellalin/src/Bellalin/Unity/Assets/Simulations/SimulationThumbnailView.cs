@@ -12,22 +12,9 @@ using Bellalin.Unity.Assets.Input;
 using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Resources;
 using Bellalin.Common.Models.Input;
-using Bellalin.Unity.Assets.Fonts;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Unity;
 using Bellalin.Common.Models.Players;
-using Bellalin.Unity.Assets.Players;
-using Bellalin.Unity.Assets.Progression;
-using Bellalin.Unity.Assets.Avatars;
-using Bellalin.Common.Models.Pets;
-using Tumble.PlatformSpecific;
-using Bellalin.Unity.Assets.Boards.Blocks;
-using Bellalin.Unity.Assets.Boards.Pets;
-using Bellalin.PlatformSpecific.Analytics;
-using Bellalin.Unity.Assets.Audio;
-using Bellalin.Unity.Assets.PlatformSpecific;
-using Bellalin.Unity.Assets.PlatformSpecific.Analytics;
-using Bellalin.Common.Models.Analytics;
 
 namespace Bellalin.Unity.Assets.Simulations
 {

@@ -13,22 +13,9 @@ using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Resources;
 using Bellalin.Common.Models.Input;
 using System.Linq;
-using Bellalin.Unity.Assets.Fonts;
 using Bellalin.Common.Models.Stats;
 using Bellalin.Unity;
 using Bellalin.Common.Models.Players;
-using Bellalin.Unity.Assets.Players;
-using Bellalin.Unity.Assets.Progression;
-using Bellalin.Unity.Assets.Avatars;
-using Bellalin.Common.Models.Pets;
-using Tumble.PlatformSpecific;
-using Bellalin.Unity.Assets.Boards.Blocks;
-using Bellalin.Unity.Assets.Boards.Pets;
-using Bellalin.PlatformSpecific.Analytics;
-using Bellalin.Unity.Assets.Audio;
-using Bellalin.Unity.Assets.PlatformSpecific;
-using Bellalin.Unity.Assets.PlatformSpecific.Analytics;
-using Bellalin.Common.Models.Analytics;
 
 namespace Bellalin.Unity.Assets.Simulations
 {
@@ -383,7 +370,7 @@ namespace Bellalin.Unity.Assets.Simulations
             var guideColorMask = DataContext.Ship != null && DataContext.Ship.ShipGuide != null ? DataContext.Ship.ShipGuide.GuideColorMask : (byte)0xff;
             // Refreshes when the mask or the shot count changes. It also refreshes every frame
             // while the mask is neither 0xff nor a single colour.
-            if (guideColorMask != previousGuideColorMask || (guideColorMask != 0xff && !BlockTypeCollisionMaskHelper.CollidesWithExactlyOneColor(guideColorMask) || DataContext.CurrentBlocksShotInSequence != previousBlocksShotInSequence))
+            if (guideColorMask != previousGuideColorMask || (guideColorMask != 0xff && !Bellalin.Common.Models.BoardPieces.BlockTypeCollisionMaskHelper.CollidesWithExactlyOneColor(guideColorMask) || DataContext.CurrentBlocksShotInSequence != previousBlocksShotInSequence))
             {
                 // With no ship guide, mask 0xff and opacity 0 are used.
                 var opacity = DataContext.Ship != null && DataContext.Ship.ShipGuide != null ? DataContext.Ship.ShipGuide.Opacity : 0f;

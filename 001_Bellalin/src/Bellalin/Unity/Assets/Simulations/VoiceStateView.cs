@@ -3,7 +3,6 @@ using System.Collections;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Simulations;
 using System.Collections.Generic;
-using Bellalin.Unity.Assets.Assistance;
 
 namespace Bellalin.Unity.Assets.Simulations
 {

@@ -1,5 +1,4 @@
 using TMPro;
-using Bellalin.Common.Applications.Views;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.Resources;

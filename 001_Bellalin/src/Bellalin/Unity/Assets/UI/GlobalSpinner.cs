@@ -1,4 +1,3 @@
-using Bellalin.Common.Models.Animation.Timers;
 using Bellalin.Unity.Assets.Resources;
 using Bellalin.Unity.Assets.UI.ModernUI;
 using TMPro;

@@ -1,4 +1,3 @@
-using Bellalin.Unity.Assets.Cursors;
 using Bellalin.Unity.Assets.Matches;
 using UnityEngine;
 

@@ -81,7 +81,7 @@ namespace Bellalin.Unity.Assets.Games.States
         {
             this.Title.text = Strings.Localize(StringId.MaxModifiersUnlockedMessage, new object[0]);
             this.ModifierIcon.sprite = Atlases.Instance.ModifierMaxModifiers;
-            this.Description.text = Strings.Localize(base.DataContext.Description, new object[0]);
+            this.Description.text = Strings.Localize(base.DataContext.Description.StringId, base.DataContext.Description.Arguments);
             // The profile comes from a pool and is parented beside ProfileContainer. The container
             // only marks the position and is hidden afterwards.
             PlayerProfileView component = ViewFactory.CreateFromPool<ILobbySlot, PlayerProfileView>(new ProfileHolder(((StoryUnlockedMenu)base.DataContext).Profile, Bellalin.Common.Models.Games.Game.Settings), this.ProfilePrefab, ViewType.PlayerProfileView, this.ProfileContainer.parent).GetComponent<PlayerProfileView>();

@@ -82,7 +82,7 @@ namespace Bellalin.Unity.Assets.Games.States
                 if (base.DataContext.SelectedLevel.Cutscenes.Length > 0 && base.DataContext.SupportsCutscenes)
                 {
                     Cutscene item = base.DataContext.SelectedLevel.Cutscenes[0];
-                    PanelId panelId = item.Panels[0].PanelId;
+                    PanelId panelId = item.Panels[0].Id;
                     string str = PanelViewHelper.PanelIdToName(panelId);
                     string str1 = PanelViewHelper.ToPath(item.Id, panelId);
                     ResourceLoader.LoadResource<Sprite>(str, str1, new SelectedLevelResourceScope(base.DataContext, str), true);

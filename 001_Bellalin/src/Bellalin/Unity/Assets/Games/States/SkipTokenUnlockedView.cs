@@ -5,8 +5,6 @@ using Bellalin.Common.Models.Resources;
 using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Tweens.Easings;
 using Bellalin.Common.Models.Utilities;
-using Bellalin.Common.StateMachine;
-using Bellalin.Unity.Assets.Helpers;
 using Bellalin.Unity.Assets.Input;
 using Bellalin.Unity.Assets.Resources;
 using DG.Tweening;
@@ -19,7 +17,7 @@ namespace Bellalin.Unity.Assets.Games.States
     /// Reward celebration. The box drops and spins in, the key scales in, the group shakes, the key
     /// turns and the token rises. Any touch leaves the view.
     /// </summary>
-    public class SkipTokenUnlockedView : ViewBase<SkipTokenUnlockedMenu>
+    public class SkipTokenUnlockedView : ViewBase<Bellalin.Common.Models.Games.States.SkipTokenUnlockedMenu>
     {
         public override void SoftDestroy()
         {
@@ -51,7 +49,7 @@ namespace Bellalin.Unity.Assets.Games.States
             var tickerContainer = this.transform.FindChild("TickerContainer");
             var tickerText = tickerContainer.FindChild("TickerText")
                 .GetComponent<TextMeshPro>();
-            tickerText.text = BuildTickerText(DataContext.Description.Localize());
+            tickerText.text = BuildTickerText(DataContext.Description.StringId.Localize(DataContext.Description.Arguments));
 
             GameView.SoundPlayer.Play(SoundEffect.SkipTokenReward);
         }
@@ -82,17 +80,17 @@ namespace Bellalin.Unity.Assets.Games.States
             var boxTargetPosition = box.transform.localPosition;
             // The box starts 8 units above and 180 degrees round from its authored pose, then
             // eases into it over 2 s.
-            var boxStartPosition = boxTargetPosition + new Vector3(0f, 8f);
+            var boxStartPosition = boxTargetPosition + new UnityEngine.Vector3(0f, 8f);
             var boxDeltaPosition = boxTargetPosition - boxStartPosition;
 
             var boxTargetRotation = box.transform.localEulerAngles;
-            var boxStartRotation = boxTargetRotation + new Vector3(0f, 0f, 180);
+            var boxStartRotation = boxTargetRotation + new UnityEngine.Vector3(0f, 0f, 180);
             var boxDeltaRotation = boxTargetRotation - boxStartRotation;
 
             var keyTargetScale = key.transform.localScale;
             // The key starts 4 units larger on x and y, for example 1 to 5, and shrinks back over
             // 0.5 s.
-            var keyStartScale = keyTargetScale + new Vector3(4, 4);
+            var keyStartScale = keyTargetScale + new UnityEngine.Vector3(4, 4);
             var keyDeltaScale = keyTargetScale - keyStartScale;
 
             box.transform.localPosition = boxStartRotation;
@@ -122,7 +120,7 @@ namespace Bellalin.Unity.Assets.Games.States
 
             for (var t = 0f; t < 1; t += (Time.deltaTime*2f))
             {
-                key.transform.localScale = Vector3.Lerp(keyStartScale, keyTargetScale, t);
+                key.transform.localScale = UnityEngine.Vector3.Lerp(keyStartScale, keyTargetScale, t);
                 yield return null;
             }
             key.transform.localScale = keyTargetScale;
@@ -148,11 +146,11 @@ namespace Bellalin.Unity.Assets.Games.States
             #region Key Turn
 
             var keyStartRotation = key.transform.localEulerAngles;
-            var keyTargetRotation = keyStartRotation + new Vector3(0f, 0f, -90);
+            var keyTargetRotation = keyStartRotation + new UnityEngine.Vector3(0f, 0f, -90);
             // A quarter turn clockwise over 0.2 s, snapped to exactly -90 afterwards.
             for (var t = 0f; t < 1; t += (Time.deltaTime*5f))
             {
-                key.transform.localEulerAngles = Vector3.Lerp(keyStartRotation, keyTargetRotation, t);
+                key.transform.localEulerAngles = UnityEngine.Vector3.Lerp(keyStartRotation, keyTargetRotation, t);
                 yield return null;
             }
             key.transform.localEulerAngles = keyTargetRotation;
@@ -165,7 +163,7 @@ namespace Bellalin.Unity.Assets.Games.States
 
             var tokenTargetPosition = token.transform.localPosition;
             // The token rises from the container origin to its authored position.
-            var tokenStartPosition = Vector3.zero;
+            var tokenStartPosition = UnityEngine.Vector3.zero;
             var tokenDeltaPosition = tokenTargetPosition - tokenStartPosition;
             runtime = 2f;
             for (var t = 0f; t < runtime; t += Time.deltaTime)
@@ -187,13 +185,13 @@ namespace Bellalin.Unity.Assets.Games.States
             yield return new WaitForSeconds(4);
 
             var targetPosition = tickerText.transform.localPosition;
-            var startPosition = targetPosition + new Vector3(0f, -2f);
+            var startPosition = targetPosition + new UnityEngine.Vector3(0f, -2f);
 
             tickerText.gameObject.SetActive(true);
             tickerText.transform.localPosition = startPosition;
             for (var t = 0f; t < 1f; t += Time.deltaTime * 2f)
             {
-                var position = Vector3.Lerp(startPosition, targetPosition, t);
+                var position = UnityEngine.Vector3.Lerp(startPosition, targetPosition, t);
                 tickerText.transform.localPosition = position;
                 yield return null;
             }

@@ -101,7 +101,7 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
             icon.name = "Icon";
             icon.sprite =  command.SelectedIndex == 0 ? Atlases.Instance.Checkbox : Atlases.Instance.CheckboxChecked;
             icon.transform.SetParent(transform, false);
-            icon.transform.localScale = Vector3.one * Constants.PortraitMenuScale;
+            icon.transform.localScale = Vector3.one * Layout.Constants.PortraitMenuScale;
 
             var iconRect = iconGameObject.GetComponent<RectTransform>();
             iconRect.pivot = new Vector2(0.5f, 0.5f);

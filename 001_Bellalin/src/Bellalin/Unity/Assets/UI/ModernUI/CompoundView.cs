@@ -1,4 +1,3 @@
-using Bellalin.Common.Applications.Views;
 using Bellalin.Common.Models.Commands;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Input;
@@ -45,7 +44,7 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
             // Both controls get the same position and width.
             control1.Setup(menu, x, y, width);
             control2.Setup(menu, x, y, width);
-            Dimensions = new Vector3(width, Constants.FontSize);
+            Dimensions = new Vector3(width, Layout.Constants.FontSize);
         }
         public void Update()
         {

@@ -3,7 +3,6 @@ using Bellalin.Common.Models.Resources;
 using Bellalin.Unity.Assets.Resources;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Bellalin.Unity.Assets.UI.ModernUI

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Globalization;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.SceneManagement;
 
 namespace Bellalin.Unity.Assets.UI.ModernUI
 {

@@ -50,7 +50,7 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
                 var labelObject = gameObject.AddComponent<TMPro.TextMeshProUGUI>();
                 labelObject.name = "Footer";
                 labelObject.font = Fonts.Instance.MainTMPFont;
-                labelObject.fontSize = Constants.OptionFontSize;
+                labelObject.fontSize = Layout.Constants.OptionFontSize;
                 labelObject.color = normalFontColor;
                 labelObject.alignment = TMPro.TextAlignmentOptions.BottomRight;
                 // PlatformInputType and PlatformSystemType must be set before Setup, because the

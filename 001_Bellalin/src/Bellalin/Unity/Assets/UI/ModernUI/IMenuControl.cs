@@ -1,5 +1,4 @@
 using Bellalin.Common.Models;
-using Bellalin.Common.Models.Games.Profiles;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.PlatformServices;

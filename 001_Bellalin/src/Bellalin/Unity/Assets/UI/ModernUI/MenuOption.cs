@@ -2,8 +2,6 @@ using Bellalin.Common.Models.Commands;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Persistence;
 using Bellalin.Common.Models.Resources;
-using Bellalin.Unity.Assets.GameObjects.Visual;
-using Bellalin.Unity.Assets.CustomMaterials;
 using Bellalin.Unity.Assets.Input;
 using Bellalin.Unity.Assets.Resources;
 using System;

@@ -1,5 +1,4 @@
 using Bellalin.Unity.Assets;
-using Bellalin.Unity.Assets.CustomMaterials;
 using UnityEngine;
 using UnityEngine.UI;
 

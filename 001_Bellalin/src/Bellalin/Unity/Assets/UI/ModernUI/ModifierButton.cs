@@ -4,7 +4,6 @@ using Bellalin.Common.Models.Resources;
 using Bellalin.Common.Models.Settings;
 using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Resources;
-using Bellalin.Unity.Assets.CustomMaterials;
 using System;
 using System.Collections;
 using System.Collections.Generic;

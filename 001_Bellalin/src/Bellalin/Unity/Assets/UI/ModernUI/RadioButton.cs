@@ -6,7 +6,6 @@ using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Resources;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = Bellalin.Common.Models.Debug;
 using System;
 using System.Linq;
 using Bellalin.Common.Models.Commands;

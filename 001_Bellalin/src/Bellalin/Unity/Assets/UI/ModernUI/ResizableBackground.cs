@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using Dramelix.Unity.Audio;
 
 namespace Bellalin.Unity.Assets.UI.ModernUI
 {

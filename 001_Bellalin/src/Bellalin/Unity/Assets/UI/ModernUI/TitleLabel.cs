@@ -4,12 +4,9 @@ using Bellalin.Unity.Assets.UI;
 using Bellalin.Common.Models.Resources;
 using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Resources;
-using Dramelix.Generated;
-using Debug = Dramelix.Common.Services.VerboseDebug;
 using Games = Bellalin.Common.Models.Games;
 using GameStates = Bellalin.Common.Models.Games.States;
 using TMPro;
-using ModernUI.Value;
 
 namespace Bellalin.Unity.Assets.UI.ModernUI
 {
