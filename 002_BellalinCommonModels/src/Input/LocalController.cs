@@ -4,8 +4,8 @@ namespace Bellalin.Common.Models.Input
 
     /// <summary>
     /// A controller on this machine. Each Update it reads its raw axes and buttons (from the
-    /// engine, through the abstract readers) and raises one InputDetected per newly pressed input,
-    /// carrying the gameplay and menu actions that input stands for.
+    /// engine, through the abstract readers) and raises one InputDetected per input newly pressed
+    /// (or, for held buttons, let go), carrying the gameplay and menu actions it stands for.
     /// </summary>
     public abstract class LocalController : IController
     {
@@ -14,7 +14,7 @@ namespace Bellalin.Common.Models.Input
 
         private static readonly InputType[] Buttons =
         {
-            InputType.Fire, InputType.StartGame, InputType.BackGame, InputType.Cancel, InputType.Change, InputType.Settings
+            InputType.Fire, InputType.StartGame, InputType.BackGame, InputType.Cancel, InputType.Change, InputType.Settings, InputType.CheatCode
         };
 
         private readonly bool[] buttonsDown = new bool[Buttons.Length];
@@ -99,9 +99,13 @@ namespace Bellalin.Common.Models.Input
             for (int i = 0; i < Buttons.Length; i++)
             {
                 bool down = this.GetButtonDown(Buttons[i]);
-                if (down && !this.buttonsDown[i])
+                if (down != this.buttonsDown[i])
                 {
-                    this.Raise(ActionsFor(Buttons[i]));
+                    ActionType actions = down ? PressActionsFor(Buttons[i]) : ReleaseActionsFor(Buttons[i]);
+                    if (actions != ActionType.None)
+                    {
+                        this.Raise(actions);
+                    }
                 }
 
                 this.buttonsDown[i] = down;
@@ -114,21 +118,45 @@ namespace Bellalin.Common.Models.Input
 
         protected abstract bool GetButtonDown(InputType inputType);
 
-        private static ActionType ActionsFor(InputType button)
+        /// <summary>
+        /// The actions a button sends when pressed: fire or select; start readies; the settings
+        /// button pauses; back leaves a menu or starts dropping out of a match; change changes
+        /// or resets the puzzle; the cheat code jumps to the title.
+        /// </summary>
+        private static ActionType PressActionsFor(InputType button)
         {
             switch (button)
             {
                 case InputType.Fire:
                     return ActionType.Fire | ActionType.SelectOption;
                 case InputType.StartGame:
-                    return ActionType.SetReady | ActionType.Pause;
+                    return ActionType.SetReady;
+                case InputType.Settings:
+                    return ActionType.Pause;
                 case InputType.BackGame:
+                    return ActionType.CloseMenu | ActionType.StartDropout;
                 case InputType.Cancel:
                     return ActionType.CloseMenu;
                 case InputType.Change:
                     return ActionType.Change | ActionType.ResetPuzzle;
+                case InputType.CheatCode:
+                    return ActionType.JumpToTitle;
+                default:
+                    return ActionType.None;
+            }
+        }
+
+        /// <summary>
+        /// The actions a button sends when let go: the end of a held pause or drop-out.
+        /// </summary>
+        private static ActionType ReleaseActionsFor(InputType button)
+        {
+            switch (button)
+            {
                 case InputType.Settings:
-                    return ActionType.OpenProfile;
+                    return ActionType.StopLongPause;
+                case InputType.BackGame:
+                    return ActionType.StopDropout;
                 default:
                     return ActionType.None;
             }

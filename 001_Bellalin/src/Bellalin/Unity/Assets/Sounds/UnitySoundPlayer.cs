@@ -614,7 +614,7 @@ namespace Bellalin.Unity.Assets.Sounds
         {
             // For example, CheerMid loads "Sounds/CrowdCheers/CheerMid0". Only variation 0 is ever
             // requested.
-            var soundEffect = Resources.LoadAsync<AudioClip>($"Sounds/CrowdCheers/{sound}0"); // 0 is the variation number
+            var soundEffect = UnityEngine.Resources.LoadAsync<AudioClip>($"Sounds/CrowdCheers/{sound}0"); // 0 is the variation number
 
             yield return soundEffect;
 

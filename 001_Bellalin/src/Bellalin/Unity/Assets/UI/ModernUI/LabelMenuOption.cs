@@ -7,6 +7,7 @@ using Bellalin.Common.Models.Resources;
 using Bellalin.Common.Models.Tweens.Easings;
 using Bellalin.Unity.Assets.Layout;
 using Bellalin.Unity.Assets.Trials;
+using Bellalin.Unity.Assets.UI.Title;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
