@@ -1,15 +1,50 @@
 using System;
+using System.Collections.Generic;
+using Bellalin.Common.Models.Games;
+using UnityEngine;
 
 namespace Bellalin.Host
 {
     /// <summary>
-    /// The start: does Unity's part (the scene objects and the frame loop) and runs the game.
+    /// The start: runs the game from StartView. Commands come from standard input, one a line;
+    /// with none, it runs until a new player is on the Overworld map, prints the screen and exits.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("Bellalin host: the game's start is not joined yet.");
+            var commands = new List<string>();
+            if (Console.IsInputRedirected)
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                {
+                    commands.Add(line);
+                }
+            }
+
+            var host = new GameHost();
+            host.Start();
+            if (commands.Count == 0)
+            {
+                bool reached = host.RunUntil(() => host.MainState != null && host.MainState.GameStateType == GameStateType.Overworld, 60 * 60);
+                host.RunFrames(30);
+                Console.Write(host.Screen());
+                return reached ? 0 : 1;
+            }
+
+            foreach (string command in commands)
+            {
+                Console.WriteLine("> " + command);
+                if (!host.Execute(command, Console.Out))
+                {
+                    break;
+                }
+            }
+            if (!Engine.QuitRequested)
+            {
+                Engine.SendApplicationQuit();
+            }
             return 0;
         }
     }

@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using Bellalin.Common.Models.Games.States;
+using Bellalin.Unity.Assets.Backgrounds;
+using Bellalin.Unity.Assets.Games;
+using Bellalin.Unity.Assets.Games.States;
+using Bellalin.Unity.Assets.Leaderboards;
+using Bellalin.Unity.Assets.Network.Voice;
+using Bellalin.Unity.Assets.Particles;
+using Bellalin.Unity.Assets.Sounds;
+using Bellalin.Unity.Assets.Trials;
+using Bellalin.Unity.Assets.UI.ModernUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandardAssets.ImageEffects;
+
+namespace Bellalin.Host
+{
+    /// <summary>
+    /// Does Unity's part: builds the objects that the scenes would hold, starts the game with
+    /// StartView, runs the frame loop and shows what a player would see.
+    /// </summary>
+    public sealed class GameHost
+    {
+        private const float FrameTime = 1f / 60f;
+
+        /// <summary>
+        /// Sets the stand-in's folders: resources from 001_Bellalin/Resources, saves in dataFolder
+        /// (under the system temp folder when null).
+        /// </summary>
+        public GameHost(string dataFolder = null)
+        {
+            Engine.Reset();
+            Engine.ResourceRoot = FindResourceRoot();
+            Engine.Verbose = Environment.GetEnvironmentVariable("BELLALIN_VERBOSE") != null;
+            if (dataFolder != null)
+            {
+                Engine.PersistentDataPath = Path.Combine(dataFolder, "persistent");
+                Engine.TemporaryCachePath = Path.Combine(dataFolder, "cache");
+            }
+        }
+
+        /// <summary>The game's current states, as GameView shows them.</summary>
+        public IGameState MainState { get { return GameView.Game == null ? null : GameView.Game.CurrentMainState; } }
+        public IGameState OverlayState { get { return GameView.Game == null ? null : GameView.Game.CurrentOverlayState; } }
+        public IGameState AlertState { get { return GameView.Game == null ? null : GameView.Game.CurrentAlertState; } }
+
+        /// <summary>The first scene: the splash with StartView. It loads the "Menu" level.</summary>
+        public void Start()
+        {
+            Engine.LevelLoader = level => this.BuildMenuLevel();
+            Engine.LoadScene(() =>
+            {
+                new GameObject("Start", typeof(StartView));
+            });
+        }
+
+        public void RunFrames(int count)
+        {
+            for (int i = 0; i < count && !Engine.QuitRequested; i++)
+            {
+                Engine.RunFrame(FrameTime);
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds; false when it did not within maxFrames.</summary>
+        public bool RunUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !Engine.QuitRequested; i++)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                Engine.RunFrame(FrameTime);
+            }
+            return condition();
+        }
+
+        /// <summary>Carries out one command line; false when the game should end.</summary>
+        public bool Execute(string line, TextWriter output)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            switch (parts[0])
+            {
+                case "frames":
+                    this.RunFrames(int.Parse(parts[1], CultureInfo.InvariantCulture));
+                    break;
+                case "button":
+                    Engine.Input.SetButton(parts[1]);
+                    this.RunFrames(1);
+                    break;
+                case "axis":
+                    Engine.Input.SetAxis(parts[1], float.Parse(parts[2], CultureInfo.InvariantCulture));
+                    this.RunFrames(1);
+                    break;
+                case "key":
+                    Engine.Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true));
+                    this.RunFrames(1);
+                    break;
+                case "click":
+                    if (!this.Click(line.Trim().Substring(6).Trim()))
+                    {
+                        output.WriteLine("no active object at that path");
+                    }
+                    this.RunFrames(1);
+                    break;
+                case "screen":
+                    output.Write(this.Screen());
+                    break;
+                case "quit":
+                    Engine.SendApplicationQuit();
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + parts[0]);
+                    break;
+            }
+            return !Engine.QuitRequested;
+        }
+
+        /// <summary>Presses and releases the active object at a scene path.</summary>
+        public bool Click(string path)
+        {
+            GameObject target = FindByPath(path);
+            if (target == null)
+            {
+                return false;
+            }
+            foreach (Component handler in target.GetComponents(typeof(IPointerDownHandler)))
+            {
+                ((IPointerDownHandler)handler).OnPointerDown(new PointerEventData());
+            }
+            target.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+            target.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            var button = target.GetComponent<Button>();
+            if (button != null)
+            {
+                button.onClick.Invoke();
+            }
+            return true;
+        }
+
+        /// <summary>The current states and the text of every active text component, by scene path.</summary>
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("main: " + Describe(this.MainState));
+            text.AppendLine("overlay: " + Describe(this.OverlayState));
+            text.AppendLine("alert: " + Describe(this.AlertState));
+            foreach (GameObject root in Engine.RootObjects)
+            {
+                AppendTexts(root, root.name, text);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>The "Menu" level: the objects that the game finds by name.</summary>
+        private void BuildMenuLevel()
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera), typeof(UnitySoundPlayer), typeof(UnityVoiceChannelFactory), typeof(ScreenOverlay));
+            var globalCanvas = new GameObject("GlobalCanvas", typeof(Canvas));
+            var popupCanvas = new GameObject("PopupCanvas", typeof(Canvas));
+            var popup = new GameObject("Popup", typeof(PopupManagerView));
+            popup.transform.SetParent(popupCanvas.transform, false);
+            var buttons = new GameObject("GlobalButtons", typeof(RectTransform));
+            buttons.transform.SetParent(globalCanvas.transform, false);
+            var buttonsVert = new GameObject("GlobalButtonsVert", typeof(RectTransform));
+            buttonsVert.transform.SetParent(globalCanvas.transform, false);
+            foreach (string name in new[] { "Avatar", "Back", "Close", "Down", "Home", "Leaderboard", "Menu", "Modifier", "Play", "Reset", "Right", "Up" })
+            {
+                new GameObject("Global" + name, typeof(Button)).transform.SetParent(buttons.transform, false);
+                if (name != "Close")
+                {
+                    new GameObject("Global" + name + "Vert", typeof(Button)).transform.SetParent(buttonsVert.transform, false);
+                }
+            }
+            new GameObject("BackgroundImage", typeof(BackgroundView));
+            new GameObject("ViewPoolRoot", typeof(Bellalin.Unity.Assets.ViewPoolRootManager));
+            new GameObject("Atlases", typeof(Atlases));
+            new GameObject("Fonts", typeof(Fonts));
+            new GameObject("GlobalParticles", typeof(ParticleContainerView));
+            new GameObject("CharacterAnimationManager", typeof(Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView));
+            new GameObject("ParticleContainerPrefab", typeof(Bellalin.Unity.Assets.Boards.BoardParticleContainerView));
+
+            var game = new GameObject("Game");
+            var versus = new GameObject("Versus", typeof(VersusView), typeof(AvatarsView));
+            versus.transform.SetParent(game.transform, false);
+            game.AddComponent<BackgroundManager>();
+            var gameView = game.AddComponent<GameView>();
+            foreach (var field in typeof(GameView).GetFields())
+            {
+                if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal))
+                {
+                    Type view;
+                    ViewOfPrefab.TryGetValue(field.Name.Replace("Portrait", string.Empty), out view);
+                    field.SetValue(gameView, view == null ? Engine.NewPrefab(field.Name) : Engine.NewPrefab(field.Name, view));
+                }
+            }
+        }
+
+        /// <summary>The view component that each GameView prefab carries.</summary>
+        private static readonly Dictionary<string, Type> ViewOfPrefab = new Dictionary<string, Type>
+        {
+            { "AttractingPrefab", typeof(AttractingView) },
+            { "PausingPrefab", typeof(PausingView) },
+            { "PlayingPrefab", typeof(PlayingView) },
+            { "SelectModePrefab", typeof(SelectModeView) },
+            { "SelectMultiplayerModePrefab", typeof(SelectMultiplayerModeView) },
+            { "TitlePrefab", typeof(TitleView) },
+            { "ChallengesPrefab", typeof(ChallengesView) },
+            { "ChallengePrefab", typeof(ChallengesView) },
+            { "WaitingOnSessionPrefab", typeof(WaitingOnSessionView) },
+            { "LobbySettingsPrefab", typeof(LobbySettingsView) },
+            { "OverworldPrefab", typeof(OverworldView) },
+            { "LobbyMenuPrefab", typeof(LobbyMenuView) },
+            { "PlayerListMenuPrefab", typeof(PlayerListMenuView) },
+            { "PlayerSettingsMenuPrefab", typeof(PlayerSettingsMenuView) },
+            { "OnlineSettingsMenuPrefab", typeof(OnlineSettingsMenuView) },
+            { "PopupMenuPrefab", typeof(PopupMenu) },
+            { "ChallengeUnlockedMenuPrefab", typeof(ChallengeUnlockedMenuView) },
+            { "SkipTokenUnlockedPrefab", typeof(SkipTokenUnlockedView) },
+            { "ModifierUnlockedPrefab", typeof(ModifierUnlockedView) },
+            { "MaxModifierUnlockedPrefab", typeof(MaxModifierUnlockedView) },
+            { "PracticePuzzlesDifficultySelectionPrefab", typeof(PracticePuzzlesDifficultySelectionMenuView) },
+            { "AvatarUnlockedMenuPrefab", typeof(AvatarUnlockedMenuView) },
+            { "OptionsMenuPrefab", typeof(OptionsMenuView) },
+            { "CutscenePlayerPrefab", typeof(CutscenePlayerView) },
+            { "EngagementPrefab", typeof(EngagementView) },
+            { "AlertPrefab", typeof(AlertMenuView) },
+            { "SigningInPrefab", typeof(SigningInView) },
+            { "ArcadeLeaderboardPrefab", typeof(ArcadeLeaderboardView) },
+            { "RateGameMenuPrefab", typeof(RateGameMenuView) },
+            { "PlayerOutOfLivesPrefab", typeof(PlayerOutOfLivesView) },
+        };
+
+        private static string Describe(IGameState state)
+        {
+            return state == null ? "-" : state.GameStateType.ToString();
+        }
+
+        private static void AppendTexts(GameObject gameObject, string path, StringBuilder text)
+        {
+            if (!gameObject.activeSelf)
+            {
+                return;
+            }
+            foreach (TMPro.TMP_Text label in gameObject.GetComponents(typeof(TMPro.TMP_Text)))
+            {
+                if (label.enabled && !string.IsNullOrEmpty(label.text))
+                {
+                    text.AppendLine(path + ": " + label.text.Replace("\n", " / "));
+                }
+            }
+            for (int i = 0; i < gameObject.transform.childCount; i++)
+            {
+                GameObject child = gameObject.transform.GetChild(i).gameObject;
+                AppendTexts(child, path + "/" + child.name, text);
+            }
+        }
+
+        private static GameObject FindByPath(string path)
+        {
+            string[] names = path.Split('/');
+            foreach (GameObject root in Engine.RootObjects)
+            {
+                if (root.name == names[0] && root.activeSelf)
+                {
+                    Transform found = names.Length == 1 ? root.transform : root.transform.Find(string.Join("/", names, 1, names.Length - 1));
+                    if (found != null)
+                    {
+                        return found.gameObject;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static string FindResourceRoot()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (var folder = new DirectoryInfo(start); folder != null; folder = folder.Parent)
+                {
+                    string candidate = Path.Combine(folder.FullName, "001_Bellalin", "Resources");
+                    if (Directory.Exists(candidate))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+            throw new DirectoryNotFoundException("001_Bellalin/Resources not found above " + Directory.GetCurrentDirectory());
+        }
+    }
+}
