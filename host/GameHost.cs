@@ -166,6 +166,18 @@ namespace Bellalin.Host
         private void BuildMenuLevel()
         {
             var camera = new GameObject("Main Camera", typeof(Camera), typeof(UnitySoundPlayer), typeof(UnityVoiceChannelFactory), typeof(ScreenOverlay));
+            // The scene gives the sound player one slot per music track (loaded on request) and a
+            // silent clip for each sound effect.
+            var soundPlayer = camera.GetComponent<UnitySoundPlayer>();
+            foreach (var field in typeof(UnitySoundPlayer).GetFields())
+            {
+                if (field.FieldType == typeof(AudioClip[]))
+                {
+                    field.SetValue(soundPlayer, field.Name == "MusicClips"
+                        ? new AudioClip[Enum.GetValues(typeof(Bellalin.Common.Models.Sounds.Music)).Length]
+                        : new[] { AudioClip.Create(field.Name, 0, 1, 44100, false) });
+                }
+            }
             var globalCanvas = new GameObject("GlobalCanvas", typeof(Canvas));
             var popupCanvas = new GameObject("PopupCanvas", typeof(Canvas));
             var popup = new GameObject("Popup", typeof(PopupManagerView));
@@ -182,6 +194,8 @@ namespace Bellalin.Host
                     new GameObject("Global" + name + "Vert", typeof(Button)).transform.SetParent(buttonsVert.transform, false);
                 }
             }
+            new GameObject("LayoutManager", typeof(Bellalin.Unity.Assets.Layout.LayoutManager));
+            new GameObject("AnalyticsReporter", typeof(Bellalin.Unity.Assets.AnalyticsReporter));
             new GameObject("BackgroundImage", typeof(BackgroundView));
             new GameObject("ViewPoolRoot", typeof(Bellalin.Unity.Assets.ViewPoolRootManager));
             new GameObject("Atlases", typeof(Atlases));
@@ -201,8 +215,25 @@ namespace Bellalin.Host
                 {
                     Type view;
                     ViewOfPrefab.TryGetValue(field.Name.Replace("Portrait", string.Empty), out view);
-                    field.SetValue(gameView, view == null ? Engine.NewPrefab(field.Name) : Engine.NewPrefab(field.Name, view));
+                    GameObject prefab = view == null ? Engine.NewPrefab(field.Name) : Engine.NewPrefab(field.Name, view);
+                    prefab.IsPlaceholder = true;
+                    field.SetValue(gameView, prefab);
                 }
+            }
+
+            // What the scene's objects hold below them is blank content, made when it is asked for.
+            foreach (GameObject root in Engine.RootObjects)
+            {
+                MarkPlaceholder(root);
+            }
+        }
+
+        private static void MarkPlaceholder(GameObject gameObject)
+        {
+            gameObject.IsPlaceholder = true;
+            for (int i = 0; i < gameObject.transform.childCount; i++)
+            {
+                MarkPlaceholder(gameObject.transform.GetChild(i).gameObject);
             }
         }
 

@@ -12,7 +12,8 @@
 //   Engine.Input.SetButton/SetAxis/PressKey/SetMouse(...) for the next frame, then Engine.RunFrame(1f / 60f);
 //   Engine.LevelLoader = index => ... builds a level that Application.LoadLevelAdditiveAsync asked for;
 //   Engine.SendApplicationPause(bool) / Engine.SendApplicationQuit(); read Engine.QuitRequested,
-//   Engine.LoadedLevels; Engine.RootObjects lists the scene's top objects; Engine.Reset() clears the scene and clock before the next game in one process.
+//   Engine.LoadedLevels; Engine.RootObjects lists the scene's top objects;
+//   Engine.Reset() clears the scene and clock before the next game in one process.
 // Engine.Verbose writes Debug.Log* to stderr; Engine.RethrowExceptions makes script exceptions escape
 // RunFrame (Unity itself logs them and goes on).
 using System;

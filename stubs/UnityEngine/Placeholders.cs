@@ -5,8 +5,8 @@
 // ask for). This is done only for scripts that stand for scene or prefab content: those the host adds
 // (outside any script call), those on placeholders and copies made by Instantiate; a script that game
 // code adds with AddComponent starts with empty fields, as in Unity. Placeholders two levels deep get
-// no placeholders of their own. Null serialized arrays, lists and strings become empty, as Unity's serializer leaves them,
-// and engine assets (Sprite, AudioClip, ...) become blank ones named after the field.
+// no placeholders of their own. Null serialized arrays, lists and strings become empty, as Unity's
+// serializer leaves them, and engine assets (Sprite, AudioClip, ...) become blank ones named after the field.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -23,7 +23,7 @@ namespace Bellalin.Common.Models.Games.States {
         private ISoundPlayer soundPlayer;
 
         public SelectExtra(IVersus versus, IPlatformOverlay platformOverlay, IScoreboardService scoreboardServices, IController hostController, IPlayerProfileManager profileManager, ISettings settings, Bellalin.Common.Models.Sounds.ISoundPlayer soundPlayer, IPlatformServices platformServices)
-            : base(GameStateType.SelectExtra, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.Null) {
+            : base(GameStateType.SelectExtra, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.GameState_MenuView_Title_Blank) {
             this.settings = settings;
             this.versus = versus;
             this.SuppressBackOnTouch = true;

@@ -29,7 +29,7 @@ namespace Bellalin.Common.Models.Games.States
         public static bool HasDisabledAds { get; set; }
         
         public SelectMode(ModeType[] modeTypes, IVersus versus, IController hostController, ISettings settings, ISoundPlayer soundPlayer, IPlatformServices platformServices, IPlayerProfileManager profileManager)
-            : base(GameStateType.SelectMode, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.Null)
+            : base(GameStateType.SelectMode, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.GameState_MenuView_Title_Blank)
         {
             this.modeTypes = modeTypes;
             this.settings = settings;

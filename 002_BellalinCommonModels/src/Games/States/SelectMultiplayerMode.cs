@@ -47,7 +47,7 @@ namespace Bellalin.Common.Models.Games.States
 		}
 
 		protected SelectMultiplayerMode(GameStateType gameStateType, IVersus versus, IController hostController, ISettings settings, ISoundPlayer soundPlayer, IPlatformServices platformServices, IPlayerProfileManager profileManager)
-			: base(gameStateType, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.Null)
+			: base(gameStateType, hostController, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.GameState_MenuView_Title_Blank)
 		{
 			this.settings = settings;
 			this.versus = versus;

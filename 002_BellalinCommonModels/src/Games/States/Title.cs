@@ -57,7 +57,7 @@ namespace Bellalin.Common.Models.Games.States
         /// <param name="platformOverlay">platformoverlay argument.</param>
         /// <param name="platformServices">platformservices argument.</param>
         public Title(IApplication app, IInputManager inputManager, IVersus versus, ISettings settings, ISoundPlayer soundPlayer, IPlayerProfileManager profileManager, IScoreboardService scoreboardServices, IPlatformOverlay platformOverlay, IPlatformServices platformServices)
-                : base(GameStateType.Title, NullController.Instance, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.Null)
+                : base(GameStateType.Title, NullController.Instance, soundPlayer, settings.GameServiceSettings.PlatformServicesType, StringId.GameState_MenuView_Title_Blank)
         {
             this.app = app;
             this.inputManager = inputManager;

@@ -343,7 +343,8 @@ namespace Bellalin.Unity.Assets.Resources {
                 case StringId.InGameInterfaceModeTimer:
                     return ConvertDecisecondsToString(args);
                 case StringId.ModifierName:
-                    return ModifierToString((ConfigurationModifier)args[0]);
+                    // The ConfigurationModifier pass above has already turned args[0] into its name.
+                    return (string)args[0];
                 case StringId.ChallengeDescription:
                     return ((Challenge)args[0]).Localize();
                 case StringId.TimeDeciseconds:
