@@ -23,7 +23,8 @@ namespace Bellalin.Host
                 }
             }
 
-            var host = new GameHost();
+            // BELLALIN_DATA chooses the folder the saves go to (the system temp folder by default).
+            var host = new GameHost(Environment.GetEnvironmentVariable("BELLALIN_DATA"));
             host.Start();
             if (commands.Count == 0)
             {
