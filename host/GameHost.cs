@@ -201,7 +201,14 @@ namespace Bellalin.Host
             new GameObject("Atlases", typeof(Atlases));
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
-            new GameObject("CharacterAnimationManager", typeof(Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView));
+            // The avatars' body frames: one blank frame per avatar type, as the scene holds them.
+            var animations = new GameObject("CharacterAnimationManager", typeof(Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView))
+                .GetComponent<Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView>();
+            animations.CharacterBaseFrames = new Sprite[Enum.GetValues(typeof(Bellalin.Common.Models.Players.AvatarType)).Length];
+            for (int i = 0; i < animations.CharacterBaseFrames.Length; i++)
+            {
+                animations.CharacterBaseFrames[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            }
             new GameObject("ParticleContainerPrefab", typeof(Bellalin.Unity.Assets.Boards.BoardParticleContainerView));
 
             var game = new GameObject("Game");
@@ -213,9 +220,9 @@ namespace Bellalin.Host
             {
                 if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Prefab", StringComparison.Ordinal))
                 {
-                    Type view;
-                    ViewOfPrefab.TryGetValue(field.Name.Replace("Portrait", string.Empty), out view);
-                    GameObject prefab = view == null ? Engine.NewPrefab(field.Name) : Engine.NewPrefab(field.Name, view);
+                    Type[] views;
+                    ViewOfPrefab.TryGetValue(field.Name.Replace("Portrait", string.Empty), out views);
+                    GameObject prefab = Engine.NewPrefab(field.Name, views ?? new Type[0]);
                     prefab.IsPlaceholder = true;
                     field.SetValue(gameView, prefab);
                 }
@@ -237,39 +244,39 @@ namespace Bellalin.Host
             }
         }
 
-        /// <summary>The view component that each GameView prefab carries.</summary>
-        private static readonly Dictionary<string, Type> ViewOfPrefab = new Dictionary<string, Type>
+        /// <summary>The view components that each GameView prefab carries.</summary>
+        private static readonly Dictionary<string, Type[]> ViewOfPrefab = new Dictionary<string, Type[]>
         {
-            { "AttractingPrefab", typeof(AttractingView) },
-            { "PausingPrefab", typeof(PausingView) },
-            { "PlayingPrefab", typeof(PlayingView) },
-            { "SelectModePrefab", typeof(SelectModeView) },
-            { "SelectMultiplayerModePrefab", typeof(SelectMultiplayerModeView) },
-            { "TitlePrefab", typeof(TitleView) },
-            { "ChallengesPrefab", typeof(ChallengesView) },
-            { "ChallengePrefab", typeof(ChallengesView) },
-            { "WaitingOnSessionPrefab", typeof(WaitingOnSessionView) },
-            { "LobbySettingsPrefab", typeof(LobbySettingsView) },
-            { "OverworldPrefab", typeof(OverworldView) },
-            { "LobbyMenuPrefab", typeof(LobbyMenuView) },
-            { "PlayerListMenuPrefab", typeof(PlayerListMenuView) },
-            { "PlayerSettingsMenuPrefab", typeof(PlayerSettingsMenuView) },
-            { "OnlineSettingsMenuPrefab", typeof(OnlineSettingsMenuView) },
-            { "PopupMenuPrefab", typeof(PopupMenu) },
-            { "ChallengeUnlockedMenuPrefab", typeof(ChallengeUnlockedMenuView) },
-            { "SkipTokenUnlockedPrefab", typeof(SkipTokenUnlockedView) },
-            { "ModifierUnlockedPrefab", typeof(ModifierUnlockedView) },
-            { "MaxModifierUnlockedPrefab", typeof(MaxModifierUnlockedView) },
-            { "PracticePuzzlesDifficultySelectionPrefab", typeof(PracticePuzzlesDifficultySelectionMenuView) },
-            { "AvatarUnlockedMenuPrefab", typeof(AvatarUnlockedMenuView) },
-            { "OptionsMenuPrefab", typeof(OptionsMenuView) },
-            { "CutscenePlayerPrefab", typeof(CutscenePlayerView) },
-            { "EngagementPrefab", typeof(EngagementView) },
-            { "AlertPrefab", typeof(AlertMenuView) },
-            { "SigningInPrefab", typeof(SigningInView) },
-            { "ArcadeLeaderboardPrefab", typeof(ArcadeLeaderboardView) },
-            { "RateGameMenuPrefab", typeof(RateGameMenuView) },
-            { "PlayerOutOfLivesPrefab", typeof(PlayerOutOfLivesView) },
+            { "AttractingPrefab", new[] { typeof(AttractingView) } },
+            { "PausingPrefab", new[] { typeof(PausingView) } },
+            { "PlayingPrefab", new[] { typeof(PlayingView) } },
+            { "SelectModePrefab", new[] { typeof(SelectModeView) } },
+            { "SelectMultiplayerModePrefab", new[] { typeof(SelectMultiplayerModeView) } },
+            { "TitlePrefab", new[] { typeof(TitleView) } },
+            { "ChallengesPrefab", new[] { typeof(ChallengesView) } },
+            { "ChallengePrefab", new[] { typeof(ChallengesView) } },
+            { "WaitingOnSessionPrefab", new[] { typeof(WaitingOnSessionView) } },
+            { "LobbySettingsPrefab", new[] { typeof(LobbySettingsView) } },
+            { "OverworldPrefab", new[] { typeof(OverworldView), typeof(Bellalin.Unity.Assets.PuzzleMode.LevelsView) } },
+            { "LobbyMenuPrefab", new[] { typeof(LobbyMenuView) } },
+            { "PlayerListMenuPrefab", new[] { typeof(PlayerListMenuView) } },
+            { "PlayerSettingsMenuPrefab", new[] { typeof(PlayerSettingsMenuView) } },
+            { "OnlineSettingsMenuPrefab", new[] { typeof(OnlineSettingsMenuView) } },
+            { "PopupMenuPrefab", new[] { typeof(PopupMenu) } },
+            { "ChallengeUnlockedMenuPrefab", new[] { typeof(ChallengeUnlockedMenuView) } },
+            { "SkipTokenUnlockedPrefab", new[] { typeof(SkipTokenUnlockedView) } },
+            { "ModifierUnlockedPrefab", new[] { typeof(ModifierUnlockedView) } },
+            { "MaxModifierUnlockedPrefab", new[] { typeof(MaxModifierUnlockedView) } },
+            { "PracticePuzzlesDifficultySelectionPrefab", new[] { typeof(PracticePuzzlesDifficultySelectionMenuView) } },
+            { "AvatarUnlockedMenuPrefab", new[] { typeof(AvatarUnlockedMenuView) } },
+            { "OptionsMenuPrefab", new[] { typeof(OptionsMenuView) } },
+            { "CutscenePlayerPrefab", new[] { typeof(CutscenePlayerView) } },
+            { "EngagementPrefab", new[] { typeof(EngagementView) } },
+            { "AlertPrefab", new[] { typeof(AlertMenuView) } },
+            { "SigningInPrefab", new[] { typeof(SigningInView) } },
+            { "ArcadeLeaderboardPrefab", new[] { typeof(ArcadeLeaderboardView) } },
+            { "RateGameMenuPrefab", new[] { typeof(RateGameMenuView) } },
+            { "PlayerOutOfLivesPrefab", new[] { typeof(PlayerOutOfLivesView) } },
         };
 
         private static string Describe(IGameState state)

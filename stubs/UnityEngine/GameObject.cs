@@ -152,11 +152,15 @@ namespace UnityEngine
 			return (T)(object)this.GetComponent(typeof(T));
 		}
 
-		/// <summary>The first component of that type; on a placeholder object a missing concrete one is added blank.</summary>
+		/// <summary>
+		/// The first component of that type; on a placeholder object a missing concrete one is added blank,
+		/// except a game script on an object that already holds one (its content is known, as a prefab's is).
+		/// </summary>
 		public Component GetComponent(Type type)
 		{
 			Component found = this.FindComponent(type);
-			if (found == null && this.IsPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+			bool known = type.Assembly != typeof(Object).Assembly && this.components.Any(c => c.GetType().Assembly != typeof(Object).Assembly);
+			if (found == null && this.IsPlaceholder && !known && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				found = this.AddComponent(type);
 			}
