@@ -179,7 +179,7 @@ namespace Bellalin.Host
                 }
             }
             var globalCanvas = new GameObject("GlobalCanvas", typeof(Canvas));
-            var popupCanvas = new GameObject("PopupCanvas", typeof(Canvas));
+            var popupCanvas = new GameObject("PopupCanvas", typeof(Canvas), typeof(Bellalin.Unity.Assets.Notifications.NotificationsView));
             var popup = new GameObject("Popup", typeof(PopupManagerView));
             popup.transform.SetParent(popupCanvas.transform, false);
             var buttons = new GameObject("GlobalButtons", typeof(RectTransform));

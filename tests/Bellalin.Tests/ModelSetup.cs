@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Bellalin.Common.Models.Entitlements;
+using Bellalin.Common.Models.Games;
+using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Input;
 using Bellalin.Common.Models.PlatformServices;
 using Bellalin.Common.Models.Resources;
@@ -30,11 +32,41 @@ namespace Bellalin.Tests
             return (EntitlementManager)Activator.CreateInstance(type, true);
         }
 
+        /// <summary>
+        /// Points the Unity stand-in's Resources at the game's data (001_Bellalin/Resources).
+        /// </summary>
+        public static void UseGameResources()
+        {
+            for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
+            {
+                string candidate = Path.Combine(folder.FullName, "001_Bellalin", "Resources");
+                if (Directory.Exists(candidate))
+                {
+                    UnityEngine.Engine.ResourceRoot = candidate;
+                    return;
+                }
+            }
+        }
+
         public static string NewFolder()
         {
             string path = Path.Combine(Path.GetTempPath(), "bellalin-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);
             return path;
         }
+    }
+
+    /// <summary>
+    /// Plays nothing: the models only hand it the sounds to play.
+    /// </summary>
+    internal sealed class SilentSoundPlayer : ISoundPlayer
+    {
+        public bool Play(SoundEffect sound) { return true; }
+        public bool Play(SoundEffect sound, SoundSource source) { return true; }
+        public void Play(Music music) { }
+        public void TogglePause(bool isPaused) { }
+        public void ChangeGameState(GameStateType newState, GameStateType oldState) { }
+        public void LoadSoundGroup(GameStateType state) { }
+        public void UnloadSoundGroup(GameStateType state) { }
     }
 }

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Bellalin.Tests
 {
+    [Collection("Unlocks")]
     public class PersistenceTests
     {
         /// <summary>

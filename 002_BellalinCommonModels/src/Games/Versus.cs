@@ -400,10 +400,12 @@ namespace Bellalin.Common.Models.Games
                 case GameStateType.ConfigureModifiersMenu:
                     return new States.ConfigureModifiersMenu(localController, soundPlayer, this, this.settings, this.profileManager.PrimaryProfile);
                 case GameStateType.SelectModifierFlow:
+                case GameStateType.PracticeMatchModifierSelection:
                     return new States.SelectModifierFlowMenu(localController, soundPlayer, this, this.settings, this.profileManager.PrimaryProfile);
                 case GameStateType.ChallengeUnlockedMenu:
                     return new States.ChallengeUnlockedMenu(localController, soundPlayer, this, settings, platformServices, recordingRepository);
                 case GameStateType.PracticePuzzlesDifficultySelectionMenu:
+                case GameStateType.HintPracticePuzzle:
                     return new States.PracticePuzzleDifficultySelectionMenu(localController, soundPlayer, this, this.settings, this.profileManager.PrimaryProfile, this.settings.PuzzleSettings, random);
                 case GameStateType.AvatarUnlockedMenu:
                     return new States.AvatarUnlockedMenu(GameServiceSettings, this.profileManager.PrimaryProfile);

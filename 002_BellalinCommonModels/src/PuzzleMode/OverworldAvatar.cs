@@ -15,6 +15,7 @@ namespace Bellalin.Common.Models.PuzzleMode
     {
         private readonly Overworld overworld;
         private readonly Queue<IOverworldState> queue;
+        private float shotTime;
 
         public OverworldAvatar(Overworld overworld, AvatarType? avatarType)
         {
@@ -115,6 +116,7 @@ namespace Bellalin.Common.Models.PuzzleMode
         /// </summary>
         public void Update(float elapsedTime)
         {
+            bool stepRan = CurrentState != null || queue.Count > 0;
             if (CurrentState != null && CurrentState.IsComplete)
                 CurrentState = null;
 
@@ -131,8 +133,20 @@ namespace Bellalin.Common.Models.PuzzleMode
                     CurrentState = null;
             }
 
+            // A level selected straight from input (not by a StartLevel step, which starts it
+            // itself) starts once the shot has played for the same ready time.
             if (AnimationState == CharacterAnimationState.JustShot && CurrentState == null)
+            {
+                if (!stepRan)
+                {
+                    shotTime += elapsedTime;
+                    if (shotTime < StartLevel.ReadyTime)
+                        return;
+                    overworld.TryStartGame();
+                }
+                shotTime = 0f;
                 AnimationState = CharacterAnimationState.Idle;
+            }
         }
     }
 }

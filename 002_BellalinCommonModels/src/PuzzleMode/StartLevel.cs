@@ -7,7 +7,7 @@ namespace Bellalin.Common.Models.PuzzleMode
     /// </summary>
     public class StartLevel : OverworldStateBase
     {
-        private const float ReadyTime = 0.5f;
+        internal const float ReadyTime = 0.5f;
 
         private readonly Overworld overworld;
         private bool hasTriedToStart;

@@ -171,10 +171,10 @@ namespace Bellalin.Common.Models.Games.States
             this.PopTo(target);
         }
 
-        /// <summary>Rebuilds the options and keeps the selection on a visible option.</summary>
+        /// <summary>Rebuilds the options, less the hidden ones, and keeps the selection on an option.</summary>
         protected void RefreshOptions()
         {
-            ICommand[] commands = this.GetOptions() ?? new ICommand[0];
+            ICommand[] commands = System.Array.FindAll(this.GetOptions() ?? new ICommand[0], c => c.GetCommandState() != CommandState.Hidden);
             this.Options = new AnimatedCommand[commands.Length];
             for (int i = 0; i < commands.Length; i++)
             {

@@ -838,7 +838,7 @@ namespace Bellalin.Common.Models.Games.States
                 if (CurrentLevel == 99)
                 {
                     this.settings.MatchModeSettings.MatchLimitSetting.ConfigurationModifierSettings = this.SelectedWorld.PracticePuzzleInfo.ConfigurationModifierSettings;
-                    this.NavigateTo(this.versus.CreateGameState((SelectedWorld.PracticePuzzleInfo.ShowModifierSelectionBeforStarting) ? GameStateType.SelectModifierFlow : GameStateType.PracticePuzzlesDifficultySelectionMenu, this.hostController), GameStateChangeType.Push);
+                    this.NavigateTo(this.versus.CreateGameState((SelectedWorld.PracticePuzzleInfo.ShowModifierSelectionBeforStarting) ? GameStateType.PracticeMatchModifierSelection : GameStateType.HintPracticePuzzle, this.hostController), GameStateChangeType.Push);
                     return;
                 }
 
