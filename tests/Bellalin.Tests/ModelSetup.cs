@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Bellalin.Common.Models.Entitlements;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Sounds;
@@ -35,9 +36,9 @@ namespace Bellalin.Tests
         /// <summary>
         /// Points the Unity stand-in's Resources at the game's data (001_Bellalin/Resources).
         /// </summary>
-        public static void UseGameResources()
+        public static void UseGameResources([CallerFilePath] string sourceFile = null)
         {
-            for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
+            for (var folder = new DirectoryInfo(Path.GetDirectoryName(sourceFile)); folder != null; folder = folder.Parent)
             {
                 string candidate = Path.Combine(folder.FullName, "001_Bellalin", "Resources");
                 if (Directory.Exists(candidate))

@@ -15,6 +15,7 @@ namespace Bellalin.Common.Models.PuzzleMode
     {
         private readonly Overworld overworld;
         private readonly Queue<IOverworldState> queue;
+        private bool shotPending;
         private float shotTime;
 
         public OverworldAvatar(Overworld overworld, AvatarType? avatarType)
@@ -135,17 +136,23 @@ namespace Bellalin.Common.Models.PuzzleMode
 
             // A level selected straight from input (not by a StartLevel step, which starts it
             // itself) starts once the shot has played for the same ready time.
-            if (AnimationState == CharacterAnimationState.JustShot && CurrentState == null)
+            if (AnimationState == CharacterAnimationState.JustShot && CurrentState == null && !shotPending)
             {
-                if (!stepRan)
+                if (stepRan)
+                    AnimationState = CharacterAnimationState.Idle;
+                else
+                    shotPending = true;
+            }
+
+            if (shotPending)
+            {
+                shotTime += elapsedTime;
+                if (shotTime >= StartLevel.ReadyTime)
                 {
-                    shotTime += elapsedTime;
-                    if (shotTime < StartLevel.ReadyTime)
-                        return;
+                    shotPending = false;
+                    shotTime = 0f;
                     overworld.TryStartGame();
                 }
-                shotTime = 0f;
-                AnimationState = CharacterAnimationState.Idle;
             }
         }
     }
