@@ -11,6 +11,7 @@ using Bellalin.Common.Models.Network.Messages;
 using Bellalin.Common.Models.Network.Presence;
 using Bellalin.Common.Models.Notifications;
 using Bellalin.Common.Models.Persistence;
+using Bellalin.Common.Models.PlatformServices;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Players.Brains;
 using Bellalin.Common.Models.Replays;

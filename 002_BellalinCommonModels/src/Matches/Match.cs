@@ -258,6 +258,12 @@ namespace Bellalin.Common.Models.Matches
         {
             foreach (ISimulation simulation in this.Simulations)
             {
+                // Each board's brain (controller, robot) acts before its board moves on.
+                if (simulation.Player.Brain != null)
+                {
+                    simulation.Player.Brain.Think(elapsedTime);
+                }
+
                 simulation.Update(elapsedTime, this.Players);
             }
         }
