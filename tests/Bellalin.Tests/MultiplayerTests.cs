@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.Modes.Puzzle;
 using Bellalin.Common.Models.Games.States;
@@ -19,7 +20,6 @@ using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Sounds;
 using Bellalin.Common.Models.Utilities;
-using Bellalin.Host;
 using Bellalin.Unity.Assets.Input;
 using Bellalin.Unity.Assets.PuzzleMode;
 using Dramelix.PlatformSpecific;
@@ -40,7 +40,10 @@ namespace Bellalin.Tests
         public void MatchAgainstAComputerPlayerEndsWithPlacements()
         {
             string folder = HostRun.NewDataFolder();
-            new GameHost(folder);
+            Engine.Reset();
+            Engine.ResourceRoot = Path.Combine(RepositoryFolder(), "001_Bellalin", "Resources");
+            Engine.PersistentDataPath = Path.Combine(folder, "persistent");
+            Engine.TemporaryCachePath = Path.Combine(folder, "cache");
             var services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(Path.Combine(folder, "persistent"), Path.Combine(folder, "cache"));
             var settings = new Settings(services.GameServiceSettings);
             var sound = new SilentSoundPlayer();
@@ -73,6 +76,28 @@ namespace Bellalin.Tests
             Press(game, services, "Joy1-Fire");
             Run(game, services, 60);
             Assert.Equal(GameStateType.Configuring, game.CurrentMainState.GameStateType);
+            var lobby = (Configuring)game.CurrentMainState;
+            System.Console.Error.WriteLine("MP lobby: " + Describe(lobby) + " notes " + notifications.Notifications.Count);
+            Press(game, services, "Joy1-Fire");
+            System.Console.Error.WriteLine("MP after ready alone: " + Describe(lobby) + " notes " + notifications.Notifications.Count + " main " + game.CurrentMainState.GameStateType);
+            Press(game, services, "Joy1-Horizontal1", 1);
+            System.Console.Error.WriteLine("MP after right: " + Describe(lobby));
+            Press(game, services, "Joy1-Vertical1", 1);
+            System.Console.Error.WriteLine("MP after up: " + Describe(lobby));
+            Press(game, services, "Joy1-Fire");
+            System.Console.Error.WriteLine("MP after ready: " + Describe(lobby) + " main " + game.CurrentMainState.GameStateType);
+            Run(game, services, 120);
+            System.Console.Error.WriteLine("MP later: main " + game.CurrentMainState.GameStateType);
+        }
+
+        private static string Describe(Configuring lobby)
+        {
+            return "sel " + lobby.SelectedIndex + " players " + string.Join(",", lobby.Players.Select(p => p.PlayerType + "/" + p.PlayerState)) + " slots " + lobby.Simulations.Count;
+        }
+
+        private static string RepositoryFolder([CallerFilePath] string path = null)
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", ".."));
         }
 
         private static void Run(Game game, IPlatformServices services, int frames)

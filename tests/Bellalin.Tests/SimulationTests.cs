@@ -109,17 +109,17 @@ namespace Bellalin.Tests
         public void Explore()
         {
             IPlayer player;
-            var shots = new[] { 0, 0, 0, 2, 3, 4, 1, 1, 1, 3, 3, 2, 2, 4, 4 };
+            var shots = new[] { 1, 1, 1, 3, 3, 2, 2, 4, 4 };
             ISimulation simulation = StartStoryPuzzle(0, p => new ScriptedBrain(p, shots), out player);
             bool emptied = false;
-            simulation.Emptied += (s, e) => { emptied = true; output.WriteLine("EMPTIED at\n" + Environment.StackTrace); };
+            simulation.Emptied += (s, e) => { emptied = true; output.WriteLine("EMPTIED " + string.Join(" | ", simulation.Board.Columns.Select(c => string.Join(",", c.Select(b => b.BlockType + "@" + b.Row + (b.IsActive ? "" : "!inactive") + (b.IsAlive ? "" : "!dead")))))); };
             var players = new List<IPlayer> { player };
             output.WriteLine(simulation.SimulationState + "\n" + Show(simulation));
             for (int frame = 0; frame < 60 * 60 && !emptied; frame++)
             {
                 player.Brain.Think(1 / 60f);
                 simulation.Update(1 / 60f, players);
-                if (frame % 60 == 0) output.WriteLine(frame + " " + simulation.SimulationState + " left " + ((ScriptedBrain)player.Brain).ShotsLeft + " pending " + simulation.Board.HasPendingRowToAddForInitialConfiguration + " adding " + simulation.Board.IsAddingRows + " pieces " + simulation.Board.Pieces.Count + " ship " + simulation.Ship.Column + "\n" + Show(simulation));
+                if (frame % 60 == 0 && frame > 1100) output.WriteLine(frame + " " + simulation.SimulationState + " left " + ((ScriptedBrain)player.Brain).ShotsLeft + " pending " + simulation.Board.HasPendingRowToAddForInitialConfiguration + " adding " + simulation.Board.IsAddingRows + " pieces " + simulation.Board.Pieces.Count + " ship " + simulation.Ship.Column + "\n" + Show(simulation));
             }
             output.WriteLine("emptied " + emptied + " " + simulation.SimulationState + "\n" + Show(simulation));
         }

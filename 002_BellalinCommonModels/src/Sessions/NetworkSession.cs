@@ -69,7 +69,7 @@ namespace Bellalin.Common.Models.Sessions
 			reusableRowRequests = new List<RowRequest> ();
 			reusableStateMessages = new List<NetworkMessage> ();
 			this.sessionPrivacy = sessionPrivacy;
-			sessionState = SessionState.Connecting;
+			sessionState = SessionState.None;
 			Settings = settings;
 			settingsWatcher = new SettingsWatcher (settings);
 			treatBotSlotsAsClosed = false;
