@@ -1,21 +1,8 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Bellalin.Common.Models.BoardPieces;
-using Bellalin.Common.Models.Games.Modes;
-using Bellalin.Common.Models.Games.Modes.Puzzle;
-using Bellalin.Common.Models.Games.States;
-using Bellalin.Common.Models.PuzzleMode;
-using Bellalin.Common.Models.Persistence;
 using Bellalin.Common.Models.Players;
 using Bellalin.Common.Models.Players.Brains;
-using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.Replays;
-using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
-using Bellalin.Unity.Assets.PuzzleMode;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Bellalin.Tests
 {
@@ -57,71 +44,43 @@ namespace Bellalin.Tests
         }
     }
 
+    /// <summary>
+    /// Whole story boards played by a brain, frame by frame as Match plays them.
+    /// </summary>
+    [Collection("Boards")]
     public class SimulationTests
     {
-        private readonly ITestOutputHelper output;
-
-        public SimulationTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
-
-        internal static ISimulation StartStoryPuzzle(int puzzleId, Func<IPlayer, IPlayerBrain> createBrain, out IPlayer player)
-        {
-            ModelSetup.UseGameResources();
-            GameServiceSettings serviceSettings = ModelSetup.AndroidServiceSettings();
-            var settings = new Settings(serviceSettings);
-            settings.MatchModeSettings = settings.MatchModesAvailable[(int)ModeType.StandardStoryPuzzle];
-            // What the Overworld sets when the first level of the first (trial) world starts.
-            World world = Overworld.GetWorld(serviceSettings, 0, true);
-            ((PuzzleAvatarSelector)settings.MatchModeSettings.AvatarSelector).CurrentWorld = world;
-            settings.PuzzleSettings.SelectedWorld = world;
-            settings.PuzzleSettings.SelectedLevelIndex = puzzleId;
-            settings.PuzzleSettings.PuzzleFormat = PuzzleFormat.Story;
-            settings.PuzzleSettings.PuzzleId = puzzleId;
-
-            var loader = new PuzzleLoader();
-            var puzzles = new PuzzleModeFactory(loader.Load, loader);
-            puzzles.AddPuzzleIndexMaps(PuzzleFormat.Story, UnityEngine.Resources.Load<UnityEngine.TextAsset>("PuzzleData/StoryMainData").bytes);
-            puzzles.InitializePlayedPuzzlesCache();
-
-            var profile = new NetworkProfile(new PlayerId(PlayerType.ANDROID_USER, 5ul, 0), "Player", new NullPlayerRepository(), settings, serviceSettings.PlatformServicesType, ModelSetup.AndroidEntitlements());
-            player = new Player(profile, PlayerType.Local, null, createBrain, type => null);
-            ISimulation simulation = new SimulationFactory(new SilentSoundPlayer(), settings, puzzles, new NullRecordingRepository()).Create(player, 0f, null, false, 0, false, 0);
-            simulation.Setup();
-            simulation.Start(new List<IPlayer> { player });
-            return simulation;
-        }
-
-        internal static string Show(ISimulation simulation)
-        {
-            var lines = new List<string>();
-            var columns = simulation.Board.Columns;
-            int rows = columns.Max(c => c.Count == 0 ? 0 : c.Max(b => b.Row) + 1);
-            for (int row = 0; row < rows; row++)
-            {
-                lines.Add(new string(columns.Select(c => { var b = c.FirstOrDefault(x => x.Row == row); return b == null ? '.' : b.BlockType.ToString()[0]; }).ToArray()));
-            }
-            return string.Join("\n", lines);
-        }
-
+        /// <summary>
+        /// Story puzzle 0 (AllPuzzles0: BBRBR / BBBBR / BBRRR, T 0 0 0 2 3 4). The free-to-play
+        /// board takes the six listed shots for the player; the brain shoots the rest.
+        /// </summary>
         [Fact]
-        public void Explore()
+        public void AScriptedPlayerClearsTheFirstStoryPuzzle()
         {
-            IPlayer player;
-            var shots = new[] { 1, 1, 1, 3, 3, 2, 2, 4, 4 };
-            ISimulation simulation = StartStoryPuzzle(0, p => new ScriptedBrain(p, shots), out player);
-            bool emptied = false;
-            simulation.Emptied += (s, e) => { emptied = true; output.WriteLine("EMPTIED " + string.Join(" | ", simulation.Board.Columns.Select(c => string.Join(",", c.Select(b => b.BlockType + "@" + b.Row + (b.IsActive ? "" : "!inactive") + (b.IsAlive ? "" : "!dead")))))); };
-            var players = new List<IPlayer> { player };
-            output.WriteLine(simulation.SimulationState + "\n" + Show(simulation));
-            for (int frame = 0; frame < 60 * 60 && !emptied; frame++)
-            {
-                player.Brain.Think(1 / 60f);
-                simulation.Update(1 / 60f, players);
-                if (frame % 60 == 0 && frame > 1100) output.WriteLine(frame + " " + simulation.SimulationState + " left " + ((ScriptedBrain)player.Brain).ShotsLeft + " pending " + simulation.Board.HasPendingRowToAddForInitialConfiguration + " adding " + simulation.Board.IsAddingRows + " pieces " + simulation.Board.Pieces.Count + " ship " + simulation.Ship.Column + "\n" + Show(simulation));
-            }
-            output.WriteLine("emptied " + emptied + " " + simulation.SimulationState + "\n" + Show(simulation));
+            var board = StoryBoard.FromStoryData(0, PlayerType.Local, (settings, player) => new ScriptedBrain(player, new[] { 1, 1, 1, 3, 3, 2, 2, 4, 4 }));
+            Assert.True(board.RunUntil(() => !board.Simulation.Board.HasPendingRowToAddForInitialConfiguration, 60));
+            Assert.Equal(new[] { "", "BBB", "RB", "BB", "RR" }, board.Columns());
+
+            Assert.True(board.RunUntil(() => board.WasEmptied, 30));
+            Assert.Equal(0, ((ScriptedBrain)board.Player.Brain).ShotsLeft);
+            Assert.Equal(3, board.Matches);
+            Assert.Equal(0, board.Mismatches);
+            Assert.True(board.Simulation.Board.IsEmpty);
+        }
+
+        /// <summary>
+        /// The bottom row offers one block of each colour; only column 0 holds three of a colour.
+        /// </summary>
+        [Fact]
+        public void TheRobotBrainFindsTheOnlyTripletOnTheBoard()
+        {
+            var board = StoryBoard.LaidOut(PlayerType.RobotMedium, (settings, player) => new PlayerBrainFactory(null, settings).Create(player), "RYBGP", "RGPYB", "RBYGP");
+            Assert.IsType<AIPathingBrain>(board.Player.Brain);
+
+            Assert.True(board.RunUntil(() => board.Matches + board.Mismatches > 0, 60));
+            Assert.Equal(1, board.Matches);
+            Assert.Equal(0, board.Mismatches);
+            Assert.Equal(new[] { "", "YGB", "BPY", "GYG", "PBP" }, board.Columns());
         }
     }
 }

@@ -10,12 +10,14 @@ namespace Bellalin.Common.Models.Entitlements
 	{
 		/// <summary>
 		/// The free mobile edition, given to every Android player. Nothing in it is purchased: the
-		/// story and arcade stay trial-only, hosting is not available.
+		/// story is free to play (the free-to-play build leads a new player into level 100 and
+		/// limits the story by lives), arcade stays trial-only, hosting is not available.
 		/// </summary>
 		public static readonly Entitlement MobileEntitlement = new Entitlement
 		{
 			Name = StringId.MobileSku,
 			Level = 10,
+			CanPlayStory = FeatureAvailability.Unlocked,
 			ShouldAskToRateGame = true
 		};
 

@@ -43,13 +43,10 @@ namespace Bellalin.Common.Models.Matches
             this.Simulations = new List<ISimulation>();
             this.MatchState = MatchState.WaitingToStart;
 
+            // Every seat gets a board, empty ones too (they wait for a player), so the boards
+            // line up with the session's players.
             foreach (IPlayer player in session.Players)
             {
-                if (!player.PlayerType.IsHumanOrRobot())
-                {
-                    continue;
-                }
-
                 ISimulation simulation = simulationFactory.Create(player, 0f, null, false, player.Slot, false, 0);
                 simulation.Setup();
                 this.Players.Add(player);
@@ -269,7 +266,7 @@ namespace Bellalin.Common.Models.Matches
         }
 
         /// <summary>
-        /// A board that has reached the score to win ends the game. With several boards the round
+        /// A board that has reached the score to win ends the game. With several seated boards the round
         /// ends when at most one is still playing, won by that one; a lone board that is defeated
         /// ends the game with no winner.
         /// </summary>
@@ -284,10 +281,17 @@ namespace Bellalin.Common.Models.Matches
                 }
             }
 
+            int seated = 0;
             int playing = 0;
             ISimulation survivor = null;
             foreach (ISimulation simulation in this.Simulations)
             {
+                if (!simulation.Player.PlayerType.IsHumanOrRobot())
+                {
+                    continue;
+                }
+
+                seated++;
                 if (simulation.SimulationState != SimulationState.Defeated)
                 {
                     playing++;
@@ -295,7 +299,7 @@ namespace Bellalin.Common.Models.Matches
                 }
             }
 
-            if (this.Simulations.Count > 1)
+            if (seated > 1)
             {
                 if (playing <= 1)
                 {
@@ -309,7 +313,7 @@ namespace Bellalin.Common.Models.Matches
                     this.EndRound(winner, survivor != null && survivor.HasWonGame);
                 }
             }
-            else if (this.Simulations.Count == 1 && playing == 0)
+            else if (seated == 1 && playing == 0)
             {
                 this.EndRound(null, true);
             }
@@ -378,7 +382,7 @@ namespace Bellalin.Common.Models.Matches
                 {
                     simulation.MarkAsVictor(gameOver, this.Simulations.Count > 1);
                 }
-                else
+                else if (simulation.Player.PlayerType.IsHumanOrRobot())
                 {
                     simulation.MarkAsLoser();
                 }

@@ -313,11 +313,16 @@ namespace Bellalin.Common.Models.Sessions
         }
 
         /// <summary>
-        /// The session keeps the clock of the round being played.
+        /// The session keeps the clock of the round being played. In the lobby the game starts
+        /// once every human at this machine is ready, as the host of a network session starts it.
         /// </summary>
         public void Update(float elapsedTime)
         {
             this.settings.RoundSettings.ElapsedTime += elapsedTime;
+            if (this.SessionState == SessionState.InLobby && this.AreAllHumansReady())
+            {
+                this.StartGame();
+            }
         }
 
         public void Dispose()
@@ -369,6 +374,27 @@ namespace Bellalin.Common.Models.Sessions
                     player.Unconfirm();
                 }
             }
+        }
+
+        /// <summary>
+        /// Robots wait on nobody; a lobby with no human (attract mode) never starts by itself.
+        /// </summary>
+        private bool AreAllHumansReady()
+        {
+            bool anyHuman = false;
+            foreach (IPlayer player in this.players)
+            {
+                if (player.IsHuman)
+                {
+                    anyHuman = true;
+                    if (player.PlayerState != PlayerState.Ready)
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            return anyHuman;
         }
 
         private int FindSlot(PlayerType playerType)

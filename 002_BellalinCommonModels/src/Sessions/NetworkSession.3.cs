@@ -333,7 +333,7 @@ namespace Bellalin.Common.Models.Sessions {
 
                 profile.MachineId = machineId;
                 profile.IsReady = false;
-                profile.MultiplayerProfileState |= MultiplayerProfileState.InPlayer;
+                profile.MultiplayerProfileState |= MultiplayerProfileState.InSession;
 
                 // Voice state;
                 if (playerId.HasParent) {

@@ -26,7 +26,9 @@ namespace Bellalin.Common.Models.Settings {
 			this.AttractSettings = new AttractSettings(60f, 60f, 5f);
 			this.AudioSettings = new AudioSettings(false, gameServiceSettings.AllowRemotePlayerVoice, 4096, 16000);
 			this.BlockSettings = new BlockSettings(BlockSettings.DefaultMovementTime, 0.3f, 0.5f, 0.5f);
-			this.BoardSettings = new BoardSettings(10f, 0.1f, 0f, 3f, 1f, 0.5f);
+			// Queued rows (a starting board, a puzzle segment) come in one per block fall time: each
+			// row is pushed in as the one before it has fallen into place.
+			this.BoardSettings = new BoardSettings(BlockSettings.DefaultMovementTime, 0.1f, 0f, 3f, 1f, 0.5f);
 			this.ConfiguringSettings = new ConfiguringSettings(60f, 180f);
 			this.LocalPlayerSettings = new LocalPlayerSettings(false, 30f, 20f);
 			this.MatchSettings = new MatchSettings(2);

@@ -176,10 +176,15 @@ namespace Bellalin.Common.Models.Stats
 		}
 
 		/// <summary>
-		/// Counts the stat up by amount; a saved stat's delta grows with it.
+		/// Counts the stat up by amount; a saved stat's delta grows with it. Invalid stands for a
+		/// stat that a mode does not keep, and counts nothing.
 		/// </summary>
 		public void Add(StatType stat, int amount)
 		{
+			if (stat == StatType.Invalid)
+			{
+				return;
+			}
 			values[stat] = Get(stat) + amount;
 			if (GetLifetime(stat) == StatLifetimeType.Lifetime)
 			{
