@@ -152,22 +152,27 @@ namespace Bellalin.Tests
         public readonly MemoryTransport Transport;
         public readonly SessionManager Sessions;
         public readonly PlayerId PlayerId;
+        public readonly InputManager Input;
+        public readonly PuzzleModeFactory Puzzles = LoadPuzzles();
 
-        public Machine(MemoryService service, ulong id, INetworkTransport transport = null)
+        /// <summary>
+        /// A machine on the in-memory service, or, with no service, one with no network (as on Android).
+        /// </summary>
+        public Machine(MemoryService service, ulong id)
         {
             PlayerId = new PlayerId(PlayerType.Network, id, 0);
-            var inputManager = new InputManager(new List<IController> { Keyboard });
+            var inputManager = Input = new InputManager(new List<IController> { Keyboard });
             EntitlementManager entitlements = ModelSetup.AndroidEntitlements();
             var profiles = new OnePlayerProfiles(Settings, entitlements, PlayerId, "Player " + id);
             var players = new PlayerFactory(new PlayerBrainFactory(inputManager, Settings), profiles);
             Transport = service == null ? null : service.Connect(id);
-            Sessions = new SessionManager(Settings, inputManager, new NotificationFactory(Settings), new NotificationManager(), null, players, profiles, new Bellalin.Common.Models.Network.Voice.NullMicrophone(), new NullNetworkConnectionManager(), new NetworkMessageFactory(), Transport, null, Puzzles(), null, entitlements);
+            Sessions = new SessionManager(Settings, inputManager, new NotificationFactory(Settings), new NotificationManager(), null, players, profiles, new Bellalin.Common.Models.Network.Voice.NullMicrophone(), new NullNetworkConnectionManager(), new NetworkMessageFactory(), Transport, null, Puzzles, null, entitlements);
         }
 
         /// <summary>
         /// The puzzle index maps GameView.LoadPuzzleModeFactory loads.
         /// </summary>
-        private static PuzzleModeFactory Puzzles()
+        private static PuzzleModeFactory LoadPuzzles()
         {
             ModelSetup.UseGameResources();
             var loader = new PuzzleLoader();

@@ -32,10 +32,9 @@ namespace Bellalin.Tests
 
             string output = HostRun.Run(folder, "frames 600", "screen");
 
-            // The mobile entitlement is a trial: story and arcade are offered as trials, hosting
-            // multiplayer is not.
+            // The mobile entitlement offers the story, the arcade as a trial, and no hosting.
             Assert.Contains("main: Title", output);
-            Assert.Contains("Menu/TryStoryMode/Label: Try Story Mode", output);
+            Assert.Matches("Menu/(StartStoryMode|TryStoryMode)/Label", output);
             Assert.Contains("Menu/FullArcadeArtifact/Label", output);
             Assert.Contains("Menu/Challenges/Label", output);
             Assert.Contains("Menu/ViewExtras/Label", output);

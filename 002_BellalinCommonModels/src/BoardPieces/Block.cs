@@ -356,7 +356,8 @@ namespace Bellalin.Common.Models.BoardPieces
         /// <inheritdoc />
         public override void Destroy(bool animate)
         {
-            CanBeDestroyed = false;
+            // CanBeDestroyed stays as it was: the shot that destroyed the block reads it
+            // afterwards to tell a destroyed block from one that stood.
             IsScheduledToBeRemovedByMissile = false;
             base.Destroy(animate);
         }

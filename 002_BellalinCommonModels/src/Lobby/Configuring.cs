@@ -1872,6 +1872,9 @@ namespace Bellalin.Common.Models.Lobby
                         bool alreadyCleared = this.HostSimulation.Profile.GetCurrentLevelStatus().Type >= 1000000;
 
                         localPlayer.Confirm();
+                        // The win is recorded now, after the check above; the round's time was
+                        // already counted with the attempt when the board shut down.
+                        this.HostSimulation.Profile.MarkCurrentLevelAsCompleted(this.HostSimulation.Profile.SelectedLevelId, 0);
                         this.versus.AutomaticallyStartNextMatch = true;
                         this.versus.AutomaticallyMoveToNextPuzzle = true;
                         this.versus.LevelJustCleared = this.isSinglePlayerWinner && !alreadyCleared;

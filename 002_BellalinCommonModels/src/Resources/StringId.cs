@@ -154,7 +154,6 @@ namespace Bellalin.Common.Models.Resources
         ExitGameKeyPromptFromTrial,
         ExitGameKeyPromptToMainMenu,
         ExitPartyMode,
-        FREE_TO_PLAY_NEXT_LIFE_CLEAN_MINUTES,
         Falling,
         FastPace,
         FeastHowtoTitle,

@@ -107,7 +107,7 @@ namespace Bellalin.Unity.Assets
 							// Rounded up, so the countdown never shows zero while time remains.
 							// Example: 61 seconds with the minutes string reads 2; 0.4 seconds
 							// reads 1.
-							double unit = currentLivesText == StringId.FREE_TO_PLAY_NEXT_LIFE_CLEAN_MINUTES ? timeSpan.TotalMinutes : timeSpan.TotalSeconds;
+							double unit = currentLivesText == StringId.TimeTillNextLifeMinutes ? timeSpan.TotalMinutes : timeSpan.TotalSeconds;
 							livesText.TextMeshPro.text = Strings.Localize(currentLivesText, (int) Math.Ceiling(unit));
 						}
 						else
@@ -209,7 +209,7 @@ namespace Bellalin.Unity.Assets
 		private static string GetCleanTimeString(TimeSpan timeSpan)
 		{
 			if (timeSpan.TotalMinutes >= 1 && timeSpan.TotalMinutes < 2)
-				return Strings.Localize(StringId.MINUTES_CLEAN_UI_STRING, Math.Floor(timeSpan.TotalMinutes)); // 1
+				return Strings.Localize(StringId.MINUTES_CLEAN_UI_STRING, (int)Math.Floor(timeSpan.TotalMinutes)); // 1
 
 			if (timeSpan.TotalMinutes >= 2)
 				return Strings.Localize(StringId.MINUTES_CLEAN_UI_STRING, (int)Math.Floor(timeSpan.TotalMinutes)); // >=2
