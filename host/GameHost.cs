@@ -106,6 +106,12 @@ namespace Bellalin.Host
                     Engine.Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true));
                     this.RunFrames(1);
                     break;
+                case "touch":
+                    // An action from the touch controller, as the views send one when the player
+                    // taps (e.g. touch Fire): a new Android player's host controller is touch.
+                    Bellalin.Unity.Assets.Input.TouchController.Instance.AddInput((Bellalin.Common.Models.Input.ActionType)Enum.Parse(typeof(Bellalin.Common.Models.Input.ActionType), parts[1], true));
+                    this.RunFrames(1);
+                    break;
                 case "click":
                     if (!this.Click(line.Trim().Substring(6).Trim()))
                     {

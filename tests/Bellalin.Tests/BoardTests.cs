@@ -39,7 +39,7 @@ namespace Bellalin.Tests
         }
 
         [Fact]
-        public void ABadShotIsTurnedAwayThreeTimesBeforeItCountsAsAMismatch()
+        public void ABadShotIsTurnedAwayThreeTimesThenMismatchesAndAddsARow()
         {
             var board = StoryBoard.LaidOut("YBBRY", "RBRYB", "RRYBB");
             board.ShootAt(0);
@@ -51,8 +51,16 @@ namespace Bellalin.Tests
                 Assert.Equal(0, board.Mismatches);
             }
 
+            // The fourth takes the block and breaks the pattern, which puts a row of new blocks
+            // on top of the board.
             board.ShootAt(2);
-            Assert.Equal(new[] { "YR", "BBR", "BR", "RYB", "YBB" }, board.Columns());
+            string[] expected = { "YR", "BBR", "BR", "RYB", "YBB" };
+            string[] columns = board.Columns();
+            for (int column = 0; column < expected.Length; column++)
+            {
+                Assert.Equal(expected[column].Length + 1, columns[column].Length);
+                Assert.EndsWith(expected[column], columns[column]);
+            }
             Assert.Equal(1, board.Mismatches);
             Assert.Equal(0, board.Matches);
         }

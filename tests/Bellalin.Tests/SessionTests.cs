@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Bellalin.Common.Models.Achievements;
 using Bellalin.Common.Models.Entitlements;
 using Bellalin.Common.Models.Games.Modes.Puzzle;
 using Bellalin.Common.Models.Input;
@@ -23,35 +22,32 @@ using Xunit;
 namespace Bellalin.Tests
 {
     /// <summary>
-    /// The session service and the wire between machines, in memory: a create request joins an
-    /// open public session when there is one (matchmaking), else opens a new one; direct messages
-    /// go to the machine that holds the player. Every message is written and read back as bytes.
+    /// The session service and the wire between machines, in memory, with one session: the first
+    /// create request opens it (its sender hosts), a later create (matchmaking) or join request
+    /// joins it; direct messages go to the machine that holds the player. Every message is
+    /// written and read back as bytes.
     /// </summary>
     internal sealed class MemoryService
     {
-        private readonly List<MemoryTransport> machines = new List<MemoryTransport>();
         private readonly List<Tuple<PlayerId, MemoryTransport>> members = new List<Tuple<PlayerId, MemoryTransport>>();
         private readonly NetworkMessageFactory factory = new NetworkMessageFactory();
+        private readonly SessionId sessionId = new SessionId(77ul);
         private NetworkSessionSettings sessionSettings;
         private int maxNetworkPlayers;
 
-        public readonly SessionId SessionId = new SessionId(77ul);
-
         public MemoryTransport Connect(ulong machineId)
         {
-            var transport = new MemoryTransport(this, machineId);
-            machines.Add(transport);
-            return transport;
+            return new MemoryTransport(this, machineId);
         }
 
         public void FromMachine(MemoryTransport machine, NetworkMessage message)
         {
-            var request = message as NetworkSessionNetworkMessage;
             if (message.MessageType != NetworkMessageType.NetworkCreateSession && message.MessageType != NetworkMessageType.NetworkJoinSession)
             {
                 return;
             }
 
+            var request = (NetworkSessionNetworkMessage)message;
             PlayerId joiner = request.Players[0];
             if (members.Count == 0)
             {
@@ -63,7 +59,7 @@ namespace Bellalin.Tests
                 Deliver(member.Item2, new NetworkPlayerNetworkMessage(NetworkMessageType.NetworkPlayerConnected, joiner, machine.MachineId, members[0].Item1, null, 0, 0, null));
             }
             members.Add(Tuple.Create(joiner, machine));
-            Deliver(machine, new NetworkSessionNetworkMessage(NetworkMessageType.NetworkSessionConnected, PlayerId.Empty, SessionId, members[0].Item1,
+            Deliver(machine, new NetworkSessionNetworkMessage(NetworkMessageType.NetworkSessionConnected, PlayerId.Empty, sessionId, members[0].Item1,
                 members.Select(m => m.Item1).ToArray(), members.Select(m => m.Item2.MachineId).ToArray(), members.Select(m => 1).ToArray(),
                 maxNetworkPlayers, sessionSettings, SessionState.None, 0));
         }
@@ -161,12 +157,12 @@ namespace Bellalin.Tests
         public Machine(MemoryService service, ulong id)
         {
             PlayerId = new PlayerId(PlayerType.Network, id, 0);
-            var inputManager = Input = new InputManager(new List<IController> { Keyboard });
+            Input = new InputManager(new List<IController> { Keyboard });
             EntitlementManager entitlements = ModelSetup.AndroidEntitlements();
             var profiles = new OnePlayerProfiles(Settings, entitlements, PlayerId, "Player " + id);
-            var players = new PlayerFactory(new PlayerBrainFactory(inputManager, Settings), profiles);
+            var players = new PlayerFactory(new PlayerBrainFactory(Input, Settings), profiles);
             Transport = service == null ? null : service.Connect(id);
-            Sessions = new SessionManager(Settings, inputManager, new NotificationFactory(Settings), new NotificationManager(), null, players, profiles, new Bellalin.Common.Models.Network.Voice.NullMicrophone(), new NullNetworkConnectionManager(), new NetworkMessageFactory(), Transport, null, Puzzles, null, entitlements);
+            Sessions = new SessionManager(Settings, Input, new NotificationFactory(Settings), new NotificationManager(), null, players, profiles, new Bellalin.Common.Models.Network.Voice.NullMicrophone(), new NullNetworkConnectionManager(), new NetworkMessageFactory(), Transport, null, Puzzles, null, entitlements);
         }
 
         /// <summary>
@@ -252,6 +248,30 @@ namespace Bellalin.Tests
             Assert.Equal(SessionState.InGame, host.Sessions.SessionState);
             Assert.Equal(SessionState.InGame, client.Sessions.SessionState);
             Assert.Contains(RoundChangeType.GameStart, clientRounds);
+        }
+
+        [Fact]
+        public void ALocalGuestTakesAnEmptySeatBeforeARobotsAndASeatLeftEmptyIsTakenAgain()
+        {
+            var machine = new Machine(null, 3003);
+            machine.Sessions.CreateLocalSession(machine.Keyboard);
+            ISession session = machine.Sessions.CurrentSession;
+            var pads = Enumerable.Range(0, 4).Select(i => (IController)new UnityController(ControllerId.Gamepad1 + i, "Joy" + (i + 1), PlatformType.Android)).ToArray();
+
+            // A new player's lobby seats computer players beside the host; the host empties seat 2.
+            Assert.All(session.Players.Skip(1), p => Assert.True(p.PlayerType.IsRobot()));
+            session.Players[2].AdvanceToPreviousType();
+            Assert.True(session.AddLocalPlayer(pads[1]));
+            Assert.False(session.AddLocalPlayer(pads[1]));
+            Assert.True(session.AddLocalPlayer(pads[2]));
+            Assert.Equal(new[] { machine.Keyboard, pads[2], pads[1], NullController.Instance }, session.Players.Select(p => p.LocalController));
+            Assert.Equal(new[] { PlayerType.Local, PlayerType.Local, PlayerType.Local, PlayerType.RobotBeginner }, session.Players.Select(p => p.PlayerType));
+
+            // The guest in seat 1 leaves; the next controller sits down there.
+            session.Players[1].RevertToNone(false);
+            Assert.True(session.AddLocalPlayer(pads[3]));
+            Assert.Same(pads[3], session.Players[1].LocalController);
+            Assert.Equal(1, session.Players[1].Slot);
         }
     }
 }

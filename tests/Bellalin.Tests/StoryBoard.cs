@@ -85,7 +85,7 @@ namespace Bellalin.Tests
             World world = Overworld.GetWorld(serviceSettings, 0, true);
             ((PuzzleAvatarSelector)settings.MatchModeSettings.AvatarSelector).CurrentWorld = world;
             settings.PuzzleSettings.SelectedWorld = world;
-            settings.PuzzleSettings.SelectedLevelIndex = puzzleId;
+            settings.PuzzleSettings.SelectedLevelIndex = puzzleId; // world 1: puzzle id = level index
             settings.PuzzleSettings.PuzzleFormat = PuzzleFormat.Story;
             settings.PuzzleSettings.PuzzleId = puzzleId;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Persistence;
 using Bellalin.Common.Models.Players;
@@ -24,22 +25,23 @@ namespace Bellalin.Tests
 
             for (int level = 100; level < 1230; level++)
             {
+                uint modifiersBefore = unlockables.UnlockedModifiersForPersistance;
+                int avatarsBefore = unlockables.UnlockedAvatars;
                 unlockables.UnlockSettingsForLevelCompletion(level);
-                for (int bit = 0; bit < 11; bit++)
+
+                uint newModifiers = unlockables.UnlockedModifiersForPersistance & ~modifiersBefore;
+                if (newModifiers != 0)
                 {
-                    var modifier = (ConfigurationModifier)(1u << bit);
-                    if (unlockables.IsModifierUnlocked(modifier) && !modifierLevels.Any(m => m.EndsWith(" " + modifier)))
-                    {
-                        modifierLevels.Add(level + " " + modifier);
-                        Assert.Equal(level / 100, UnlockableSettings.WorldIdToUnlockModifier(modifier));
-                    }
+                    modifierLevels.Add(level + " " + (ConfigurationModifier)newModifiers);
+                    Assert.True(unlockables.IsModifierUnlocked((ConfigurationModifier)newModifiers));
+                    Assert.Equal(level / 100, UnlockableSettings.WorldIdToUnlockModifier((ConfigurationModifier)newModifiers));
                 }
-                for (int avatar = 0; avatar < 12; avatar++)
+                int newAvatars = unlockables.UnlockedAvatars & ~avatarsBefore;
+                if (newAvatars != 0)
                 {
-                    if (unlockables.IsAvatarUnlocked((AvatarType)avatar) && !avatarLevels.Any(a => a.EndsWith(" " + (AvatarType)avatar)) && (PlayerRepositorySharedUtilities.DefaultUnlockedAvatars & (1 << avatar)) == 0)
-                    {
-                        avatarLevels.Add(level + " " + (AvatarType)avatar);
-                    }
+                    var avatar = (AvatarType)BitOperations.Log2((uint)newAvatars);
+                    avatarLevels.Add(level + " " + avatar);
+                    Assert.True(unlockables.IsAvatarUnlocked(avatar));
                 }
                 if (concurrentModifiersLevel == 0 && unlockables.MaxNumberOfConcurrentModifiers > 1)
                 {

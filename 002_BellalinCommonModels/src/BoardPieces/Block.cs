@@ -370,11 +370,11 @@ namespace Bellalin.Common.Models.BoardPieces
             if (leavingDirection != 0 || !IsAlive)
                 return;
 
-            // A leaving block is no longer part of the board: it cannot fill it or be shot, but it
-            // stays alive, and keeps being updated, until it has left.
+            // A leaving block is no longer part of the board (it is out of its column): it cannot
+            // fill it, but it stays alive, and keeps being updated, until it has left. It keeps
+            // CanBeDestroyed, which the shot that sent it off reads afterwards.
             leavingDirection = direction;
             leavingTimer = LeavingTime;
-            CanBeDestroyed = false;
             IsActive = false;
         }
     }

@@ -31,6 +31,7 @@ namespace Bellalin.Common.Models.Matches
         private readonly ISimulationTargeter targeter;
         private bool isShutdown;
         private float timeUntilNextRound;
+        private bool boardsRestarted;
 
         public Match(ISession session, ISettings settings, ISimulationFactory simulationFactory, ISoundPlayer soundPlayer, IEventTracker eventTracker)
         {
@@ -193,9 +194,21 @@ namespace Bellalin.Common.Models.Matches
                 case MatchState.RoundOver:
                     this.UpdateSimulations(gameTime);
                     this.timeUntilNextRound -= elapsedTime;
-                    if (this.timeUntilNextRound <= 0)
+                    if (this.timeUntilNextRound <= 0 && !this.boardsRestarted)
                     {
+                        // The boards clear themselves (an animation of their own) before they are
+                        // set up for the next round.
+                        this.boardsRestarted = true;
                         this.RestartBoards();
+                    }
+                    else if (this.boardsRestarted && this.Simulations.TrueForAll(s => s.SubState == null))
+                    {
+                        this.boardsRestarted = false;
+                        foreach (ISimulation simulation in this.Simulations)
+                        {
+                            simulation.Setup();
+                        }
+
                         if (this.settings.MatchModeSettings.ShowCountdown)
                         {
                             this.StartCountDown();
@@ -331,7 +344,7 @@ namespace Bellalin.Common.Models.Matches
         {
             foreach (ISimulation simulation in this.Simulations)
             {
-                simulation.Restart(false, false, this.Players);
+                simulation.Restart(true, false, this.Players);
             }
         }
 
@@ -416,7 +429,16 @@ namespace Bellalin.Common.Models.Matches
                 case MatchActionType.AddRow:
                     if (target != null && target.CanAddRows)
                     {
-                        target.AddPendingRow();
+                        // A board in play takes the row at once, as a respawning one does with
+                        // the rows it queued.
+                        if (target.SimulationState == SimulationState.Playing)
+                        {
+                            target.AddRow(null, 255);
+                        }
+                        else
+                        {
+                            target.AddPendingRow();
+                        }
                     }
 
                     break;

@@ -49,15 +49,8 @@ namespace Bellalin.Common.Models.Settings {
 				this.AvatarsAvailableInts[i] = i;
 			}
 
-			// The languages that have a string table.
-			string[] cultureNames = {
-				"en-US", "cs-CZ", "da-DK", "de-DE", "es-ES", "fi-FI", "fr-FR", "hu-HU", "it-IT", "ja-JP", "ko-KR",
-				"nl-NL", "nb-NO", "pl-PL", "pt-BR", "ru-RU", "sv-SE", "th-TH", "tr-TR", "zh-CN", "zh-HK"
-			};
-			this.SupportedCultures = new CultureInfo[cultureNames.Length];
-			for (int i = 0; i < cultureNames.Length; i++) {
-				this.SupportedCultures[i] = new CultureInfo(cultureNames[i]);
-			}
+			// The languages a player can pick: the ones a save can hold.
+			this.SupportedCultures = Constants.SupportedCultures;
 
 			this.PuzzleSettings = new PuzzleSettings();
 			this.CreateMatchModeSettings();

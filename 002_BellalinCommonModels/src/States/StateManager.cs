@@ -18,6 +18,12 @@ namespace Bellalin.Common.Models.States
         private bool hasEnteredCurrent;
 
         /// <summary>
+        /// The state whose Enter or Update is running, and whether the queue was cleared meanwhile
+        /// </summary>
+        private T updating;
+        private bool clearedWhileUpdating;
+
+        /// <summary>
         /// Gets the running state, or null when the queue is empty
         /// </summary>
         public T Current
@@ -57,6 +63,14 @@ namespace Bellalin.Common.Models.States
             while (queue.Count > 0)
             {
                 var state = queue.Dequeue();
+                // A state that clears its own queue (a robot's shot that clears a segment) is
+                // still running; it is flushed once its update returns.
+                if (state == updating)
+                {
+                    clearedWhileUpdating = true;
+                    continue;
+                }
+
                 if (!state.SkipFlush)
                     state.GCFlush();
             }
@@ -72,14 +86,24 @@ namespace Bellalin.Common.Models.States
             while (queue.Count > 0)
             {
                 var state = queue.Peek();
+                updating = state;
                 if (!hasEnteredCurrent)
                 {
                     hasEnteredCurrent = true;
                     state.Enter();
                 }
 
-                if (!state.IsComplete)
+                if (!state.IsComplete && !clearedWhileUpdating)
                     state.Update(ref elapsedTime);
+
+                updating = null;
+                if (clearedWhileUpdating)
+                {
+                    clearedWhileUpdating = false;
+                    if (!state.SkipFlush)
+                        state.GCFlush();
+                    break;
+                }
 
                 if (!state.IsComplete)
                     break;
