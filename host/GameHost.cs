@@ -204,7 +204,18 @@ namespace Bellalin.Host
             new GameObject("AnalyticsReporter", typeof(Bellalin.Unity.Assets.AnalyticsReporter));
             new GameObject("BackgroundImage", typeof(BackgroundView));
             new GameObject("ViewPoolRoot", typeof(Bellalin.Unity.Assets.ViewPoolRootManager));
-            new GameObject("Atlases", typeof(Atlases));
+            // The quests' thumbnails: as the scene holds them, three blank images in each challenge
+            // collection of the atlas (the images 0-2 that ChallengeBucketManager's quests name).
+            var atlases = new GameObject("Atlases", typeof(Atlases)).GetComponent<Atlases>();
+            atlases.ChallengeIconSprites = new Sprite[3];
+            atlases.ChallengeBackgroundSprites = new Sprite[3];
+            atlases.ChallengeBaseSprites = new Sprite[3];
+            for (int i = 0; i < 3; i++)
+            {
+                atlases.ChallengeIconSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                atlases.ChallengeBackgroundSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                atlases.ChallengeBaseSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            }
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
             // The avatars' body frames: one blank frame per avatar type, as the scene holds them.

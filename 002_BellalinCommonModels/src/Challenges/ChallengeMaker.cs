@@ -166,11 +166,11 @@ namespace Bellalin.Common.Models.Challenges
 
 		/// <summary>
 		/// The strongest aid of this kind that an active, unfinished challenge switches on for this
-		/// level (or for any level, with no level set); 0 when none does.
+		/// level (or for any level, with no level set); -1 when none does, which callers take as no aid.
 		/// </summary>
 		public int GetGameplayEnhancerValue(ChallengeGameplayEnhancerType enhancerType, ModeType modeType, int levelId, bool hasMadeMistake, bool isRubberBandingEnabled, ConfigurationModifierSettings configurationModifierSettings, IPlayer player, List<IPlayer> allPlayersInMatch)
 		{
-			int value = 0;
+			int value = -1;
 			foreach (Challenge challenge in ActiveChallenges)
 			{
 				if (challenge != null && !challenge.HasBeenCompleted && challenge.Enhancer != null && challenge.Enhancer.Type == enhancerType &&

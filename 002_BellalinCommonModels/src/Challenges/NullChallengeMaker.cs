@@ -77,7 +77,7 @@ namespace Bellalin.Common.Models.Challenges
 
 		public int GetGameplayEnhancerValue(ChallengeGameplayEnhancerType enhancerType, ModeType modeType, int levelId, bool hasMadeMistake, bool isRubberBandingEnabled, ConfigurationModifierSettings configurationModifierSettings, IPlayer player, List<IPlayer> allPlayersInMatch)
 		{
-			return 0;
+			return -1;
 		}
 	}
 }
