@@ -154,13 +154,19 @@ namespace Bellalin.Host
             return true;
         }
 
-        /// <summary>The current states and the text of every active text component, by scene path.</summary>
+        /// <summary>The current states, the native dialogs shown since the last screen and the text of every active text component, by scene path.</summary>
         public string Screen()
         {
             var text = new StringBuilder();
             text.AppendLine("main: " + Describe(this.MainState));
             text.AppendLine("overlay: " + Describe(this.OverlayState));
             text.AppendLine("alert: " + Describe(this.AlertState));
+            // Native dialogs (Android Java calls such as NativeAlert.ShowAlert) shown since the last screen.
+            foreach (string call in Engine.JavaCalls)
+            {
+                text.AppendLine("native: " + call);
+            }
+            Engine.JavaCalls.Clear();
             foreach (GameObject root in Engine.RootObjects)
             {
                 AppendTexts(root, root.name, text);
@@ -216,6 +222,8 @@ namespace Bellalin.Host
                 atlases.ChallengeBackgroundSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
                 atlases.ChallengeBaseSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             }
+            // The block faces, one of which the waiting screens (SigningIn, WaitingOnSession) show.
+            atlases.BlockFaces = new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) };
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
             // The avatars' body frames: one blank frame per avatar type, as the scene holds them.
@@ -245,11 +253,70 @@ namespace Bellalin.Host
                 }
             }
 
+            BuildChallengesSlots(gameView);
+            BuildOutOfLivesSubheader(gameView);
+
             // What the scene's objects hold below them is blank content, made when it is asked for.
             foreach (GameObject root in Engine.RootObjects)
             {
                 MarkPlaceholder(root);
             }
+        }
+
+        /// <summary>
+        /// The challenges screen's slot prefabs, each holding its slot view, and the rows those
+        /// slots copy for each quest, medal or leaderboard entry, holding the row's view.
+        /// </summary>
+        private static void BuildChallengesSlots(GameView gameView)
+        {
+            foreach (GameObject screen in new[] { gameView.ChallengesPrefab })
+            {
+                var view = screen.GetComponent<ChallengesView>();
+                view.ActiveChallengesPrefab = SlotPrefab("ActiveChallengesPrefab", typeof(Bellalin.Unity.Assets.Lobby.ChallengesSlotView), "QuestPrefab", typeof(Bellalin.Unity.Assets.Lobby.ChallengesSlotQuestView));
+                view.ActiveChallengesPortraitPrefab = SlotPrefab("ActiveChallengesPortraitPrefab", typeof(Bellalin.Unity.Assets.Lobby.ChallengesSlotView), "QuestPrefab", typeof(Bellalin.Unity.Assets.Lobby.ChallengesSlotQuestView));
+                view.EarnedMedalsPrefab = SlotPrefab("EarnedMedalsPrefab", typeof(Bellalin.Unity.Assets.Lobby.EarnedMedalsSlotView), "MedalPrefab", typeof(Bellalin.Unity.Assets.Lobby.MedalStatEntry));
+                view.EarnedMedalsPortraitPrefab = SlotPrefab("EarnedMedalsPortraitPrefab", typeof(Bellalin.Unity.Assets.Lobby.EarnedMedalsSlotView), "MedalPrefab", typeof(Bellalin.Unity.Assets.Lobby.MedalStatEntry));
+                view.StatsPrefab = SlotPrefab("StatsPrefab", typeof(Bellalin.Unity.Assets.Lobby.StatsSlotView), null, null);
+                view.StatsPortraitPrefab = SlotPrefab("StatsPortraitPrefab", typeof(Bellalin.Unity.Assets.Lobby.StatsSlotView), null, null);
+                view.LeaderboardPrefab = SlotPrefab("LeaderboardPrefab", typeof(Bellalin.Unity.Assets.Lobby.LeaderboardSlotView), "LeaderboardEntryPrefab", typeof(ArcadeLeaderboardEntry));
+                view.LeaderboardPortraitPrefab = SlotPrefab("LeaderboardPortraitPrefab", typeof(Bellalin.Unity.Assets.Lobby.LeaderboardSlotView), "LeaderboardEntryPrefab", typeof(ArcadeLeaderboardEntry));
+            }
+        }
+
+        /// <summary>
+        /// The out-of-lives screen's subheader text sits in a panel of its own, which the view hides
+        /// when there is no subheader (the screen itself stays).
+        /// </summary>
+        private static void BuildOutOfLivesSubheader(GameView gameView)
+        {
+            GameObject panel = Engine.NewPrefab("SubheaderPanel", typeof(RectTransform));
+            panel.IsPlaceholder = true;
+            panel.transform.SetParent(gameView.PlayerOutOfLivesPrefab.transform, false);
+            GameObject subheader = Engine.NewPrefab("Subheader", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI));
+            subheader.transform.SetParent(panel.transform, false);
+            gameView.PlayerOutOfLivesPrefab.GetComponent<PlayerOutOfLivesView>().Subheader = subheader.GetComponent<TMPro.TextMeshProUGUI>();
+        }
+
+        /// <summary>A slot prefab holding its view; the view's row prefab fields (name, and name with Portrait) hold the row's view.</summary>
+        private static GameObject SlotPrefab(string name, Type slotView, string rowField, Type rowView)
+        {
+            GameObject slot = Engine.NewPrefab(name, typeof(RectTransform), slotView);
+            slot.IsPlaceholder = true;
+            if (rowField != null)
+            {
+                Component view = slot.GetComponent(slotView);
+                foreach (string field in new[] { rowField, rowField.Replace("Prefab", "PortraitPrefab") })
+                {
+                    var info = slotView.GetField(field);
+                    if (info != null)
+                    {
+                        GameObject row = Engine.NewPrefab(field, typeof(RectTransform), rowView);
+                        row.IsPlaceholder = true;
+                        info.SetValue(view, row);
+                    }
+                }
+            }
+            return slot;
         }
 
         private static void MarkPlaceholder(GameObject gameObject)

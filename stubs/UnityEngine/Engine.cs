@@ -12,7 +12,7 @@
 //   Engine.Input.SetButton/SetAxis/PressKey/SetMouse(...) for the next frame, then Engine.RunFrame(1f / 60f);
 //   Engine.LevelLoader = index => ... builds a level that Application.LoadLevelAdditiveAsync asked for;
 //   Engine.SendApplicationPause(bool) / Engine.SendApplicationQuit(); read Engine.QuitRequested,
-//   Engine.LoadedLevels; Engine.RootObjects lists the scene's top objects;
+//   Engine.LoadedLevels, Engine.JavaCalls; Engine.RootObjects lists the scene's top objects;
 //   Engine.Reset() clears the scene and clock before the next game in one process.
 // Engine.Verbose writes Debug.Log* to stderr; Engine.RethrowExceptions makes script exceptions escape
 // RunFrame (Unity itself logs them and goes on).
@@ -68,6 +68,9 @@ namespace UnityEngine
 
 		/// <summary>Indexes of the levels the game asked Application to load, in order.</summary>
 		public static List<int> LoadedLevels { get; } = new List<int>();
+
+		/// <summary>Static Java calls the game made (AndroidJavaClass.CallStatic), as "Class.Method(arg | arg)".</summary>
+		public static List<string> JavaCalls { get; } = new List<string>();
 
 		/// <summary>
 		/// Builds the objects of a level the game asked to load (by index), called by RunFrame at the end
@@ -275,6 +278,7 @@ namespace UnityEngine
 			Resources.ClearCache();
 			QuitRequested = false;
 			LoadedLevels.Clear();
+			JavaCalls.Clear();
 			Application.ClearLogHandlers();
 		}
 

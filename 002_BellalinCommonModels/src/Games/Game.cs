@@ -335,11 +335,12 @@ namespace Bellalin.Common.Models.Games
         /// <summary>
         /// After the idle time set in the attract settings, a state with a Freeplay attract mode
         /// starts the attract matches and one with a Title attract mode goes back to the title.
+        /// An overlay (e.g. the options over a paused match) never does: the match under it stays.
         /// </summary>
         private void UpdateAttractMode(float elapsedTime)
         {
             IGameState top = this.Top;
-            if (top == null || this.alertState != null || top.AttractModeType == AttractModeType.None || Game.Settings.AttractSettings == null)
+            if (top == null || top.IsOverlay || this.alertState != null || top.AttractModeType == AttractModeType.None || Game.Settings.AttractSettings == null)
             {
                 this.idleTime = 0;
                 return;
@@ -446,7 +447,7 @@ namespace Bellalin.Common.Models.Games
                     this.Replace(state, next);
                     break;
                 case GameStateChangeType.ReplaceNonOverlay:
-                    this.Replace(this.CurrentMainState ?? state, next);
+                    this.ReplaceNonOverlay(state, next);
                     break;
                 case GameStateChangeType.NavigateTo:
                     this.ClearTo(next);
@@ -580,6 +581,26 @@ namespace Bellalin.Common.Models.Games
             this.stack[index] = next;
             next.Enter(state);
             this.OnMainChanged(oldMain);
+        }
+
+        /// <summary>
+        /// The overlays above the main state close, and the main state gives way to next (or is
+        /// gone back to, when next is the main state itself).
+        /// </summary>
+        private void ReplaceNonOverlay(IGameState state, IGameState next)
+        {
+            IGameState main = this.CurrentMainState;
+            int index = main != null ? this.stack.IndexOf(main) : -1;
+            if (index >= 0 && index < this.stack.Count - 1)
+            {
+                this.PopAbove(index, state);
+                if (next == main)
+                {
+                    return;
+                }
+            }
+
+            this.Replace(main ?? state, next);
         }
 
         private void ClearTo(IGameState next)

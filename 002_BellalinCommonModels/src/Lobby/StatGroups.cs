@@ -17,15 +17,15 @@ namespace Bellalin.Common.Models.Lobby
             new StatValuePair(StringId.StatBestClears, StatType.ClearedBlockCount, StringId.StatValue),
             new StatValuePair(StringId.StatGarbageBlasted, StatType.GarbageBlasted, StringId.StatValue),
             new StatValuePair(StringId.StatTimeInDanger, StatType.TimeInDanger, StringId.Seconds),
-            new StatValuePair(StringId.FriendlyTime, StatType.TotalPlayTimeInSeconds, StringId.FriendlyTime),
+            new StatValuePair(StringId.StatMatchTimeElapsed, StatType.TotalPlayTimeInSeconds, StringId.FriendlyTime),
         };
 
         /// <summary>Progress through the story.</summary>
         public static readonly StatValuePair[] StoryGeneralStats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
-            new StatValuePair(StringId.FriendlyTime, StatType.TotalPlayTimeInSeconds, StringId.FriendlyTime),
+            new StatValuePair(StringId.StatMatchTimeElapsed, StatType.TotalPlayTimeInSeconds, StringId.FriendlyTime),
         };
 
         /// <summary>Marathon: glass raised in all games and the best before a mismatch.</summary>
@@ -80,84 +80,84 @@ namespace Bellalin.Common.Models.Lobby
         /// <summary>Story world 1.</summary>
         public static readonly StatValuePair[] StoryWorld1Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 2.</summary>
         public static readonly StatValuePair[] StoryWorld2Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 3.</summary>
         public static readonly StatValuePair[] StoryWorld3Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 4.</summary>
         public static readonly StatValuePair[] StoryWorld4Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 5.</summary>
         public static readonly StatValuePair[] StoryWorld5Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 6.</summary>
         public static readonly StatValuePair[] StoryWorld6Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 7.</summary>
         public static readonly StatValuePair[] StoryWorld7Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 8.</summary>
         public static readonly StatValuePair[] StoryWorld8Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 9.</summary>
         public static readonly StatValuePair[] StoryWorld9Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 10.</summary>
         public static readonly StatValuePair[] StoryWorld10Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 11.</summary>
         public static readonly StatValuePair[] StoryWorld11Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.Story, StatType.TotalMatchVictoriesStoryLevel, StringId.StatValue),
         };
 
         /// <summary>Story world 12, the last, with its own records.</summary>
         public static readonly StatValuePair[] StoryWorld12Stats =
         {
-            new StatValuePair(StringId.OverworldLevel, StatType.FurthestStoryLevelCompleted, StringId.StatValue),
+            new StatValuePair(StringId.StoryModeName, StatType.FurthestStoryLevelCompleted, StringId.LevelId),
             new StatValuePair(StringId.World12Stats, StatType.SecondsElapsedSinceFirstBlockShotInStoryModePuzzleWorld12, StringId.TimeSeconds),
             new StatValuePair(StringId.ResetPuzzle, StatType.ResetsBeforeSolvingInStoryModePuzzleWorld12, StringId.StatValue),
         };

@@ -15,9 +15,9 @@ namespace Bellalin.Common.Models.Matches
     using Bellalin.Common.Models.Sounds;
 
     /// <summary>
-    /// Plays the session's game: one board per seated player, rounds started after an optional
-    /// countdown, and the results reported to the session, which decides whether the next round
-    /// or the end of the game follows.
+    /// Plays the session's game: one board per seat (an empty seat's waits for a player), rounds
+    /// started after an optional countdown, and the results reported to the session, which
+    /// decides whether the next round or the end of the game follows.
     /// </summary>
     public sealed class Match : IMatch
     {
@@ -279,9 +279,9 @@ namespace Bellalin.Common.Models.Matches
         }
 
         /// <summary>
-        /// A board that has reached the score to win ends the game. With several seated boards the round
-        /// ends when at most one is still playing, won by that one; a lone board that is defeated
-        /// ends the game with no winner.
+        /// A board that has reached the score to win ends the game. With several seated boards the
+        /// round ends when at most one is still playing, won by that one; a lone board that is
+        /// defeated ends the game with no winner.
         /// </summary>
         private void CheckForRoundEnd()
         {
@@ -514,7 +514,10 @@ namespace Bellalin.Common.Models.Matches
             }
         }
 
-        /// <summary>An emptied board wins a puzzle round for its player.</summary>
+        /// <summary>
+        /// An emptied board wins a puzzle round for its player: alone, that ends the game; against
+        /// others, the round counts as a win and the game ends once the wins reach the score to win.
+        /// </summary>
         private void OnEmptied(object sender, EventArgs e)
         {
             ISimulation source = (ISimulation)sender;
@@ -525,7 +528,24 @@ namespace Bellalin.Common.Models.Matches
 
             if (this.MatchState == MatchState.Playing && source.IsPuzzleMode)
             {
-                this.EndRound(source.Player, true);
+                int seated = 0;
+                foreach (ISimulation simulation in this.Simulations)
+                {
+                    if (simulation.Player.PlayerType.IsHumanOrRobot())
+                    {
+                        seated++;
+                    }
+                }
+
+                if (seated > 1)
+                {
+                    source.Player.Stats.Increment(this.settings.MatchModeSettings.VictoryStat);
+                    this.EndRound(source.Player, source.HasWonGame);
+                }
+                else
+                {
+                    this.EndRound(source.Player, true);
+                }
             }
         }
     }

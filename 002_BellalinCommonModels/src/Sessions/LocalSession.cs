@@ -305,6 +305,7 @@ namespace Bellalin.Common.Models.Sessions
             this.roundId++;
             this.SessionState = SessionState.InGame;
             this.FinishedEarly = false;
+            this.StampProfiles();
 
             if (this.RoundChange != null)
             {
@@ -372,6 +373,24 @@ namespace Bellalin.Common.Models.Sessions
                 if (player.IsHuman)
                 {
                     player.Unconfirm();
+                }
+            }
+
+            this.StampProfiles();
+        }
+
+        /// <summary>
+        /// As the network session stamps its profiles with its state tick, each change between
+        /// lobby and game stamps them with the round id: a profile saves once per tick, so what was
+        /// changed since (a level's clear, an attempt, stats) is saved again.
+        /// </summary>
+        private void StampProfiles()
+        {
+            foreach (IPlayer player in this.players)
+            {
+                if (player.Profile != null)
+                {
+                    player.Profile.LastTick = (uint)this.roundId;
                 }
             }
         }

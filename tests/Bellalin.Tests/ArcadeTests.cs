@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Bellalin.Common.Models.PlatformServices;
+using Bellalin.Common.Models.Players;
+using Bellalin.Common.Models.Players.Profiles;
+using Bellalin.Common.Models.Settings;
+using Bellalin.Common.Models.Stats;
+using Dramelix.PlatformSpecific;
+using Dramelix.PlatformSpecific.Persistence;
+using UnityEngine;
+using Xunit;
+
+namespace Bellalin.Tests
+{
+    /// <summary>
+    /// Solo arcade from the title, with the gamepad: a player who has won a story level picks
+    /// Arcade, then Marathon (the second entry of each menu).
+    /// </summary>
+    [Collection("Host")]
+    public class ArcadeTests
+    {
+        private static readonly string[] ToMarathon =
+        {
+            "frames 600", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 120", "screen",
+            "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 300", "screen",
+        };
+
+        private static string NewPlayerWithAStoryVictory()
+        {
+            string folder = HostRun.NewDataFolder();
+            typeof(StartTests).GetMethod("SaveProfileWithStoryVictory", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { Path.Combine(folder, "persistent") });
+            return folder;
+        }
+
+        private static IStatTracker SavedStats(string folder)
+        {
+            string saves = Path.Combine(folder, "persistent");
+            Engine.Reset();
+            IPlatformServices services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(saves, Path.Combine(folder, "cache"));
+            var repository = new AndroidPlayerRepository(services.GameServiceSettings, saves);
+            return new NetworkProfile(PlayerId.GetFakePlayerId(), string.Empty, repository, new Settings(services.GameServiceSettings), PlatformServicesType.GooglePlayGames, services.EntitlementManager).Stats;
+        }
+
+        [Fact]
+        public void MarathonPlayedUntilTheBoardFillsEndsInTheResultsAndBackLeadsToTheModes()
+        {
+            string folder = NewPlayerWithAStoryVictory();
+            var commands = new List<string>(ToMarathon);
+            // Shots up and down the board: mismatches add rows until the board is full.
+            for (int sweep = 0; sweep < 24; sweep++)
+            {
+                for (int shot = 0; shot < 4; shot++)
+                {
+                    commands.AddRange(new[] { "button Joy1-Fire", "frames 15", "axis Joy1-Horizontal1 " + (sweep % 2 == 0 ? "1" : "-1"), "frames 10" });
+                }
+            }
+            commands.AddRange(new[] { "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "quit" });
+
+            string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
+
+            Assert.Contains("main: SelectMode", screens[1]);
+            Assert.Contains("Menu/MarathonArcadeLocked/Label: Marathon (Locked)", screens[1]);
+            Assert.Contains("Menu/HeartbeatArcadeLocked/Label", screens[1]);
+            Assert.Contains("Menu/InfinipuzzleArcadeLocked/Label", screens[1]);
+            Assert.Contains("main: Playing", screens[2]);
+            Assert.Contains("main: Configuring", screens[3]);
+            Assert.Contains("main: SelectMode", screens[4]);
+            IStatTracker stats = SavedStats(folder);
+            // The profile keeps what outlasts the round: the shots and the time the board held out.
+            Assert.True(stats.Get(StatType.MissilesFired) > 0);
+            Assert.True(stats.Get(StatType.LongestTimeToBeDefeated) > 0);
+        }
+
+        [Fact]
+        public void PauseStopsTheMarathonClockUntilThePlayerResumes()
+        {
+            string folder = NewPlayerWithAStoryVictory();
+            var commands = new List<string>(ToMarathon);
+            // One shot starts the clock; then 30 s in the pause menu, "Keep Playing", 10 s of play,
+            // and "Leave" from the pause menu (fourth entry) back to the modes and the title.
+            commands.AddRange(new[] { "button Joy1-Fire", "frames 60", "button Joy1-Settings", "frames 1800", "screen", "button Joy1-Fire", "frames 600", "screen" });
+            commands.AddRange(new[] { "button Joy1-Settings", "frames 30", "axis Joy1-Vertical1 -1", "frames 5", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 120", "screen" });
+            commands.AddRange(new[] { "button Joy1-Back", "frames 120", "quit" });
+
+            string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
+
+            Assert.Contains("main: Pausing", screens[3]);
+            Assert.Contains("Menu/ContinuePlaying/Label: Keep Playing", screens[3]);
+            Assert.Contains("Menu/AccessibilityLeaveButton/Label: Leave", screens[3]);
+            Assert.Contains("main: Playing", screens[4]);
+            Assert.Contains("main: SelectMode", screens[5]);
+            // About 11 s of play in 41 s: the clock stood still while paused and ran again after.
+            Assert.InRange(SavedStats(folder).Get(StatType.TotalPlayTimeInSeconds), 9, 13);
+        }
+    }
+}
