@@ -123,7 +123,6 @@ namespace Bellalin.Host
                     output.Write(this.Screen());
                     break;
                 case "quit":
-                    Engine.SendApplicationQuit();
                     return false;
                 default:
                     output.WriteLine("unknown command: " + parts[0]);
@@ -210,20 +209,27 @@ namespace Bellalin.Host
             new GameObject("AnalyticsReporter", typeof(Bellalin.Unity.Assets.AnalyticsReporter));
             new GameObject("BackgroundImage", typeof(BackgroundView));
             new GameObject("ViewPoolRoot", typeof(Bellalin.Unity.Assets.ViewPoolRootManager));
-            // The quests' thumbnails: as the scene holds them, three blank images in each challenge
-            // collection of the atlas (the images 0-2 that ChallengeBucketManager's quests name).
+            // The atlas: as the scene holds them, every sprite list of it holds blank images (the
+            // views index them by quest image, countdown step, block face, medal, ...).
             var atlases = new GameObject("Atlases", typeof(Atlases)).GetComponent<Atlases>();
-            atlases.ChallengeIconSprites = new Sprite[3];
-            atlases.ChallengeBackgroundSprites = new Sprite[3];
-            atlases.ChallengeBaseSprites = new Sprite[3];
-            for (int i = 0; i < 3; i++)
+            foreach (var field in typeof(Atlases).GetFields())
             {
-                atlases.ChallengeIconSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-                atlases.ChallengeBackgroundSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-                atlases.ChallengeBaseSprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                if (field.FieldType == typeof(Sprite[]))
+                {
+                    var sprites = new Sprite[16];
+                    for (int i = 0; i < sprites.Length; i++)
+                    {
+                        sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                    }
+                    field.SetValue(atlases, sprites);
+                }
             }
-            // The block faces, one of which the waiting screens (SigningIn, WaitingOnSession) show.
-            atlases.BlockFaces = new[] { Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) };
+            // The particles (e.g. the confetti of the quest-completed screen): one blank image per particle name.
+            atlases.StandardParticles = new Sprite[Enum.GetValues(typeof(Bellalin.Common.Models.Particles.ParticleName)).Length];
+            for (int i = 0; i < atlases.StandardParticles.Length; i++)
+            {
+                atlases.StandardParticles[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            }
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
             // The avatars' body frames: one blank frame per avatar type, as the scene holds them.

@@ -31,6 +31,7 @@ namespace Bellalin.Host
                 bool reached = host.RunUntil(() => host.MainState != null && host.MainState.GameStateType == GameStateType.Overworld, 60 * 60);
                 host.RunFrames(30);
                 Console.Write(host.Screen());
+                Engine.SendApplicationQuit();
                 return reached ? 0 : 1;
             }
 
@@ -42,10 +43,8 @@ namespace Bellalin.Host
                     break;
                 }
             }
-            if (!Engine.QuitRequested)
-            {
-                Engine.SendApplicationQuit();
-            }
+            // Unity tells the scripts once when the player ends, whether the game quit or the input did.
+            Engine.SendApplicationQuit();
             return 0;
         }
     }

@@ -154,12 +154,13 @@ namespace UnityEngine
 
 		/// <summary>
 		/// The first component of that type; on a placeholder object a missing concrete one is added blank,
-		/// except a game script on an object that already holds one (its content is known, as a prefab's is).
+		/// except a game script on a top placeholder that the host built with its scripts (its content is
+		/// known, as a prefab's is).
 		/// </summary>
 		public Component GetComponent(Type type)
 		{
 			Component found = this.FindComponent(type);
-			bool known = type.Assembly != typeof(Object).Assembly && this.components.Any(c => c.GetType().Assembly != typeof(Object).Assembly);
+			bool known = this.placeholderDepth == 0 && type.Assembly != typeof(Object).Assembly && this.components.Any(c => c.GetType().Assembly != typeof(Object).Assembly);
 			if (found == null && this.IsPlaceholder && !known && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				found = this.AddComponent(type);

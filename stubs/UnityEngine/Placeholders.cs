@@ -19,7 +19,7 @@ namespace UnityEngine
 	internal static class Placeholders
 	{
 		/// <summary>Placeholders nested deeper than this get no placeholders of their own (scripts referring to each other).</summary>
-		const int MaxDepth = 2;
+		const int MaxDepth = 4;
 
 		static readonly Dictionary<Type, FieldInfo[]> serializedFields = new Dictionary<Type, FieldInfo[]>();
 

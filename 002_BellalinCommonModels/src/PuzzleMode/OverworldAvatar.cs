@@ -151,6 +151,7 @@ namespace Bellalin.Common.Models.PuzzleMode
                 {
                     shotPending = false;
                     shotTime = 0f;
+                    AnimationState = CharacterAnimationState.Idle;
                     overworld.TryStartGame();
                 }
             }
