@@ -224,12 +224,6 @@ namespace Bellalin.Host
                     field.SetValue(atlases, sprites);
                 }
             }
-            // The particles (e.g. the confetti of the quest-completed screen): one blank image per particle name.
-            atlases.StandardParticles = new Sprite[Enum.GetValues(typeof(Bellalin.Common.Models.Particles.ParticleName)).Length];
-            for (int i = 0; i < atlases.StandardParticles.Length; i++)
-            {
-                atlases.StandardParticles[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-            }
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
             // The avatars' body frames: one blank frame per avatar type, as the scene holds them.

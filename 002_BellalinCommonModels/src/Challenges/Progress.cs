@@ -18,6 +18,7 @@ namespace Bellalin.Common.Models.Challenges
 		private int experience;
 		private int pendingExperience;
 		private IScoreboardSetResult leaderboardResult;
+		private IScoreboardSetResult questsResult;
 
 		public Progress(IPlayerProfile profile)
 		{
@@ -108,6 +109,16 @@ namespace Bellalin.Common.Models.Challenges
 					leaderboardResult.Dispose();
 				}
 				leaderboardResult = ScoreboardService.SaveHighScore(ScoreboardId.OverallXp, score);
+				// The quests board counts the quests completed, for profiles that keep quests.
+				if (profile.Challenges != null)
+				{
+					var quests = new Score(ScoreboardId.Quests, null, 0, profile.CharacterIndex, profile.Challenges.TotalChallengeCount, profile.PlatformServicesType, profile);
+					if (questsResult != null)
+					{
+						questsResult.Dispose();
+					}
+					questsResult = ScoreboardService.SaveHighScore(ScoreboardId.Quests, quests);
+				}
 			}
 		}
 	}

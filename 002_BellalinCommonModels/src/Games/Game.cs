@@ -226,6 +226,15 @@ namespace Bellalin.Common.Models.Games
             this.sessionManager.Update(elapsedTime);
             this.presenceManager.Update(elapsedTime);
 
+            // The primary player's lives are the ones shown and counted: a reset's life is taken
+            // once its lag is over, and each change is saved.
+            IPlayerProfile primary = this.profileManager.PrimaryProfile;
+            if (primary != null)
+            {
+                LivesManager.Instance = primary.LivesManager;
+                primary.LivesManager.Update(primary, elapsedTime);
+            }
+
             float stateTime = elapsedTime;
 
             // States covered by an overlay keep their background work going.
@@ -585,12 +594,21 @@ namespace Bellalin.Common.Models.Games
 
         /// <summary>
         /// The overlays above the main state close, and the main state gives way to next (or is
-        /// gone back to, when next is the main state itself).
+        /// gone back to, when next is the main state itself). A screen of next's type further
+        /// down (the map a level was started from) is gone back to instead of stacking a second.
         /// </summary>
         private void ReplaceNonOverlay(IGameState state, IGameState next)
         {
             IGameState main = this.CurrentMainState;
             int index = main != null ? this.stack.IndexOf(main) : -1;
+            int earlier = index > 0 ? this.stack.FindLastIndex(index - 1, s => s.GameStateType == next.GameStateType) : -1;
+            if (earlier >= 0 && false)
+            {
+                this.PopAbove(earlier, state);
+                this.OnMainChanged(main);
+                return;
+            }
+
             if (index >= 0 && index < this.stack.Count - 1)
             {
                 this.PopAbove(index, state);

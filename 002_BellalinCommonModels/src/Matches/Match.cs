@@ -5,6 +5,7 @@ namespace Bellalin.Common.Models.Matches
     using Bellalin.Common.Models.Achievements;
     using Bellalin.Common.Models.Games.Modes;
     using Bellalin.Common.Models.Input;
+    using Bellalin.Common.Models.Lobby;
     using Bellalin.Common.Models.Matches.States;
     using Bellalin.Common.Models.Matches.Targeters;
     using Bellalin.Common.Models.Players;
@@ -13,11 +14,13 @@ namespace Bellalin.Common.Models.Matches
     using Bellalin.Common.Models.Settings;
     using Bellalin.Common.Models.Simulations;
     using Bellalin.Common.Models.Sounds;
+    using Bellalin.Common.Models.Stats;
 
     /// <summary>
     /// Plays the session's game: one board per seat (an empty seat's waits for a player), rounds
     /// started after an optional countdown, and the results reported to the session, which
-    /// decides whether the next round or the end of the game follows.
+    /// decides whether the next round or the end of the game follows. In a mode with a
+    /// leaderboard, a lone player's score goes to its board when a round ends.
     /// </summary>
     public sealed class Match : IMatch
     {
@@ -29,11 +32,12 @@ namespace Bellalin.Common.Models.Matches
         private readonly ISoundPlayer soundPlayer;
         private readonly IEventTracker eventTracker;
         private readonly ISimulationTargeter targeter;
+        private readonly ScoreKeeper scoreKeeper;
         private bool isShutdown;
         private float timeUntilNextRound;
         private bool boardsRestarted;
 
-        public Match(ISession session, ISettings settings, ISimulationFactory simulationFactory, ISoundPlayer soundPlayer, IEventTracker eventTracker)
+        public Match(ISession session, ISettings settings, ISimulationFactory simulationFactory, IScoreboardService scoreboardService, ISoundPlayer soundPlayer, IEventTracker eventTracker)
         {
             this.session = session;
             this.settings = settings;
@@ -43,6 +47,11 @@ namespace Bellalin.Common.Models.Matches
             this.Players = new List<IPlayer>();
             this.Simulations = new List<ISimulation>();
             this.MatchState = MatchState.WaitingToStart;
+            if (settings.MatchModeSettings.ShowScoreboard)
+            {
+                // The board the lobby shows and brags about after the round.
+                this.scoreKeeper = new ScoreKeeper(scoreboardService, Configuring.CalculateScoreboardId(settings));
+            }
 
             // Every seat gets a board, empty ones too (they wait for a player), so the boards
             // line up with the session's players.
@@ -162,6 +171,14 @@ namespace Bellalin.Common.Models.Matches
             this.MatchState = MatchState.Playing;
             this.HasStarted = true;
             this.session.LocalRoundStarted();
+            if (this.scoreKeeper != null)
+            {
+                // The round's score is the mode's primary stat; a mode that keeps no best of its
+                // own (Marathon) has the round's score stand for it.
+                MatchModeSettings mode = this.settings.MatchModeSettings;
+                this.scoreKeeper.StartRound(this.Players, mode.HighscoreStat ?? mode.PrimaryStat, mode.PrimaryStat);
+            }
+
             foreach (ISimulation simulation in this.Simulations)
             {
                 simulation.Start(this.Players);
@@ -252,6 +269,11 @@ namespace Bellalin.Common.Models.Matches
 
             this.isShutdown = true;
             this.CountingDown = null;
+            if (this.scoreKeeper != null)
+            {
+                this.scoreKeeper.Dispose();
+            }
+
             this.session.RoundChange -= this.OnRoundChange;
             this.session.MatchAction -= this.OnMatchAction;
             foreach (ISimulation simulation in this.Simulations)
@@ -337,6 +359,11 @@ namespace Bellalin.Common.Models.Matches
             this.MatchState = gameOver ? MatchState.GameOver : MatchState.RoundOver;
             this.timeUntilNextRound = TimeBetweenRounds;
             this.MarkResults(winner, gameOver);
+            if (this.scoreKeeper != null)
+            {
+                this.scoreKeeper.StopRound(this.Simulations[0].ElapsedPlayTime);
+            }
+
             this.session.LocalRoundEnded(winner, 0, gameOver);
         }
 
@@ -544,6 +571,8 @@ namespace Bellalin.Common.Models.Matches
                 }
                 else
                 {
+                    // A solo puzzle emptied is the player's win.
+                    source.Player.Stats.Increment(this.settings.MatchModeSettings.VictoryStat);
                     this.EndRound(source.Player, true);
                 }
             }

@@ -10,13 +10,14 @@ namespace Bellalin.Common.Models.Matches
     using Bellalin.Common.Models.Stats;
 
     /// <summary>
-    /// Makes matches with the game's settings, boards and sound. High scores, replays and the
-    /// overlay are handled by the lobby and playing states, so the match does not take them.
+    /// Makes matches with the game's settings, boards, sound and the scoreboard service their
+    /// high scores go to. Replays and the overlay are handled by the lobby and playing states.
     /// </summary>
     public sealed class MatchFactory : IMatchFactory
     {
         private readonly ISettings settings;
         private readonly ISimulationFactory simulationFactory;
+        private readonly IScoreboardService scoreboardService;
         private readonly ISoundPlayer soundPlayer;
         private readonly IEventTracker eventTracker;
 
@@ -24,13 +25,14 @@ namespace Bellalin.Common.Models.Matches
         {
             this.settings = settings;
             this.simulationFactory = simulationFactory;
+            this.scoreboardService = scoreboardService;
             this.soundPlayer = soundPlayer;
             this.eventTracker = eventTracker;
         }
 
         public IMatch CreateMatch(ISession session)
         {
-            return new Match(session, this.settings, this.simulationFactory, this.soundPlayer, this.eventTracker);
+            return new Match(session, this.settings, this.simulationFactory, this.scoreboardService, this.soundPlayer, this.eventTracker);
         }
     }
 }

@@ -269,8 +269,11 @@ namespace Bellalin.Common.Models.Players {
             if (profile != null && this.saveNextUpdate) {
                 this.saveNextUpdate = false;
                 this.Refresh();
-                // Refresh runs before saving so the stored lives and timestamps are current.
-                profile.AttemptToSaveGame(null, false);
+                // Refresh runs before saving so the stored lives and timestamps are current. The
+                // lives are saved with the player settings, and at once: a skipped save would give
+                // the lives back on the next start.
+                profile.PlayerSettings.HasChanges = true;
+                profile.AttemptToSaveGame(null, true);
             }
         }
 

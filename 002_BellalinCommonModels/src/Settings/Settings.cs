@@ -201,6 +201,7 @@ namespace Bellalin.Common.Models.Settings {
 			mode.ShowHint = true;
 			mode.ShowCountdown = false;
 			mode.LobbyStats = new StatType[0];
+			mode.VictoryStat = StatType.TotalMatchVictoriesStoryLevel;
 			return mode;
 		}
 

@@ -153,6 +153,15 @@ namespace Bellalin.Common.Models.Games.States
             get { return this.pendingRequest != null; }
         }
 
+        /// <summary>
+        /// Shown over the screen it interrupts (a match keeps waiting under it), as the out-of-lives
+        /// screen is; a root upsell is a screen of its own.
+        /// </summary>
+        public override bool IsOverlay
+        {
+            get { return !this.IsRootState; }
+        }
+
         public override bool IsGui
         {
             get { return true; }

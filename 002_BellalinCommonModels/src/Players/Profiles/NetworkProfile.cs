@@ -646,12 +646,12 @@ namespace Bellalin.Common.Models.Players.Profiles
 
 		/// <summary>
 		/// Saves at most once per LastTick, so several marks in the same tick produce a single
-		/// write. A callback always forces a save attempt so the caller is notified. Without a
-		/// repository, the callback runs at once.
+		/// write. A callback or forceSave always forces a save attempt. Without a repository, the
+		/// callback runs at once.
 		/// </summary>
 		public void AttemptToSaveGame(Action onSaveCompleted, bool forceSave)
 		{
-			if (playerRepository != null && (LastTick != tickForLastSave || onSaveCompleted != null))
+			if (playerRepository != null && (LastTick != tickForLastSave || onSaveCompleted != null || forceSave))
 			{
 				SaveProfile(onSaveCompleted, forceSave);
 				// The tick is recorded after the save is requested. A repeat call in the same

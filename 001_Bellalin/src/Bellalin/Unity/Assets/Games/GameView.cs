@@ -236,6 +236,7 @@ namespace Bellalin.Unity.Assets.Games
             viewMap[(int)GameStateType.SigningIn] = this.SigningInPrefab;
             viewMap[(int)GameStateType.PairController] = this.SelectModePrefab;
             viewMap[(int)GameStateType.PairControllerForEngagement] = this.SelectModePrefab;
+            viewMap[(int)GameStateType.SelectExtra] = this.SelectModePrefab;
             viewMap[(int)GameStateType.SignOutConfirmation] = this.AlertPrefab;
             viewMap[(int)GameStateType.ArcadeTrialExpired] = this.ArcadeTrialExpiredPrefab;
             viewMap[(int)GameStateType.ArcadeLeaderboard] = this.ArcadeLeaderboardPrefab;

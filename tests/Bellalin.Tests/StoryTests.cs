@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.IO;
+using Bellalin.Common.Models.PlatformServices;
+using Bellalin.Common.Models.Players;
+using Bellalin.Common.Models.Players.Profiles;
+using Bellalin.Common.Models.Settings;
+using Dramelix.PlatformSpecific;
+using Dramelix.PlatformSpecific.Persistence;
+using UnityEngine;
+using Xunit;
+
+namespace Bellalin.Tests
+{
+    [Collection("Host")]
+    public class StoryTests
+    {
+        /// <summary>
+        /// A new player is put on the map at level 100, whose puzzle starts as the columns
+        /// "", BBB, RB, BB, RR (top first) with the ship under the middle one: three blue from
+        /// column 1, then blue 2, 3, 3, then red 2, 4, 4 empty the board.
+        /// </summary>
+        private static readonly string[] SolveLevel100 =
+        {
+            "touch MoveShipLeft", "touch Fire", "touch Fire", "touch Fire",
+            "touch MoveShipRight", "touch Fire", "touch MoveShipRight", "touch Fire", "touch Fire",
+            "touch MoveShipLeft", "touch Fire", "touch MoveShipRight", "touch MoveShipRight", "touch Fire", "touch Fire",
+        };
+
+        [Fact]
+        public void TheFirstLevelPlayedFromTheMapToItsWinIsSavedAsCleared()
+        {
+            string folder = HostRun.NewDataFolder();
+            var commands = new List<string> { "frames 600", "touch SelectOption", "frames 70" };
+            foreach (string input in SolveLevel100)
+            {
+                commands.Add(input);
+                commands.Add("frames 30");
+            }
+            // Ready goes back to the map, which hops on to level 101 and starts it: that start
+            // saves the profile.
+            commands.AddRange(new[] { "frames 300", "screen", "touch SetReady", "frames 180", "screen", "quit" });
+
+            string output = HostRun.Run(folder, commands.ToArray());
+
+            int results = output.IndexOf("main: Configuring");
+            Assert.True(results > 0, output);
+            Assert.Contains("main: Playing", output.Substring(results));
+
+            string saves = Path.Combine(folder, "persistent");
+            Engine.Reset();
+            IPlatformServices services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(saves, Path.Combine(folder, "cache"));
+            var repository = new AndroidPlayerRepository(services.GameServiceSettings, saves);
+            var profile = new NetworkProfile(PlayerId.GetFakePlayerId(), string.Empty, repository, new Settings(services.GameServiceSettings), PlatformServicesType.GooglePlayGames, services.EntitlementManager);
+            Assert.True(profile.GetLevelStatus(100).IsCleared());
+            Assert.False(profile.GetLevelStatus(101).IsCleared());
+        }
+    }
+}
