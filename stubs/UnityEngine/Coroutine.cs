@@ -7,7 +7,8 @@ namespace UnityEngine
 	/// <summary>
 	/// A running coroutine: a stack of enumerators stepped by the frame loop. Yields understood: null
 	/// (next frame), WaitForSeconds, nested IEnumerator (run at once), any YieldInstruction
-	/// (Coroutine, AsyncOperation, WWW, ...) until its KeepWaiting is false; anything else waits a frame.
+	/// (Coroutine, AsyncOperation, WWW, ...) from the next frame on, once its KeepWaiting is false;
+	/// anything else waits a frame.
 	/// </summary>
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -39,7 +40,7 @@ namespace UnityEngine
 			}
 			if (this.waitingOn is YieldInstruction instruction)
 			{
-				return !instruction.KeepWaiting;
+				return Time.frameCount > this.yieldFrame && !instruction.KeepWaiting;
 			}
 			return Time.frameCount > this.yieldFrame;
 		}
@@ -95,10 +96,6 @@ namespace UnityEngine
 				{
 					this.resumeTime = Time.time + wait.seconds;
 					return;
-				}
-				if (current is YieldInstruction instruction && !instruction.KeepWaiting)
-				{
-					continue;
 				}
 				return;
 			}

@@ -74,6 +74,22 @@ namespace Bellalin.Tests
         }
 
         [Fact]
+        public void TrialUpsellAfterAMinuteLeadsThroughTheResultsBackToTheModes()
+        {
+            string folder = NewPlayerWithAStoryVictory();
+            var commands = new List<string>(ToMarathon);
+            // A trial player's minute runs out; Back dismisses the upsell to the results, and Back
+            // again leaves them for the modes (the stopped match is not left underneath).
+            commands.AddRange(new[] { "button Joy1-Fire", "frames 3900", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
+
+            string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
+
+            Assert.Contains("overlay: ArcadeTrialExpired", screens[3]);
+            Assert.Contains("main: Configuring", screens[4]);
+            Assert.Contains("main: SelectMode", screens[5]);
+        }
+
+        [Fact]
         public void PauseStopsTheMarathonClockUntilThePlayerResumes()
         {
             string folder = NewPlayerWithAStoryVictory();

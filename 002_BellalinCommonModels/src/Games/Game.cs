@@ -602,7 +602,7 @@ namespace Bellalin.Common.Models.Games
             IGameState main = this.CurrentMainState;
             int index = main != null ? this.stack.IndexOf(main) : -1;
             int earlier = index > 0 ? this.stack.FindLastIndex(index - 1, s => s.GameStateType == next.GameStateType) : -1;
-            if (earlier >= 0 && false)
+            if (earlier >= 0)
             {
                 this.PopAbove(earlier, state);
                 this.OnMainChanged(main);
