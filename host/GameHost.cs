@@ -255,6 +255,7 @@ namespace Bellalin.Host
 
             BuildChallengesSlots(gameView);
             BuildOutOfLivesSubheader(gameView);
+            BuildConfiguringSlot(gameView);
 
             // What the scene's objects hold below them is blank content, made when it is asked for.
             foreach (GameObject root in Engine.RootObjects)
@@ -297,6 +298,29 @@ namespace Bellalin.Host
             gameView.PlayerOutOfLivesPrefab.GetComponent<PlayerOutOfLivesView>().Subheader = subheader.GetComponent<TMPro.TextMeshProUGUI>();
         }
 
+        /// <summary>
+        /// The lobby's seat prefab, holding its configure view. The modifier label and the ready
+        /// label sit in containers of their own, which the view hides or presses as a whole.
+        /// </summary>
+        private static void BuildConfiguringSlot(GameView gameView)
+        {
+            GameObject slot = Engine.NewPrefab("SimulationPrefab", typeof(RectTransform), typeof(Bellalin.Unity.Assets.Simulations.ArcadeConfigureSimulationView));
+            slot.IsPlaceholder = true;
+            var view = slot.GetComponent<Bellalin.Unity.Assets.Simulations.ArcadeConfigureSimulationView>();
+            GameObject modifier = Engine.NewPrefab("ModifierContainer", typeof(RectTransform));
+            modifier.transform.SetParent(slot.transform, false);
+            GameObject modifierText = Engine.NewPrefab("ModifierText", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI));
+            modifierText.transform.SetParent(modifier.transform, false);
+            view.ModifierText = modifierText.GetComponent<TMPro.TextMeshProUGUI>();
+            GameObject ready = Engine.NewPrefab("ReadyContainer", typeof(RectTransform), typeof(Button));
+            ready.transform.SetParent(slot.transform, false);
+            GameObject readyText = Engine.NewPrefab("ReadyText", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI));
+            readyText.transform.SetParent(ready.transform, false);
+            view.ReadyContainer = ready.transform;
+            view.ReadyText = readyText.GetComponent<TMPro.TextMeshProUGUI>();
+            gameView.ConfiguringPrefab.GetComponent<Bellalin.Unity.Assets.Lobby.ConfiguringView>().SimulationPrefab = slot;
+        }
+
         /// <summary>A slot prefab holding its view; the view's row prefab fields (name, and name with Portrait) hold the row's view.</summary>
         private static GameObject SlotPrefab(string name, Type slotView, string rowField, Type rowView)
         {
@@ -332,6 +356,7 @@ namespace Bellalin.Host
         private static readonly Dictionary<string, Type[]> ViewOfPrefab = new Dictionary<string, Type[]>
         {
             { "AttractingPrefab", new[] { typeof(AttractingView) } },
+            { "ConfiguringPrefab", new[] { typeof(Bellalin.Unity.Assets.Lobby.ConfiguringView) } },
             { "PausingPrefab", new[] { typeof(PausingView) } },
             { "PlayingPrefab", new[] { typeof(PlayingView) } },
             { "SelectModePrefab", new[] { typeof(SelectModeView) } },

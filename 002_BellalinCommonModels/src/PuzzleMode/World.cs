@@ -77,7 +77,7 @@ namespace Bellalin.Common.Models.PuzzleMode
         public WorldTransitionArrow[] WorldTransitionArrows { get; private set; }
 
         /// <summary>
-        /// Gets whether this is the shortened world of the trial
+        /// Gets whether this is the world of the trial
         /// </summary>
         public virtual bool IsTrialWorld
         {

@@ -8,19 +8,25 @@ using Bellalin.Common.Models.Sounds;
 namespace Bellalin.Common.Models.PuzzleMode.Worlds
 {
     /// <summary>
-    /// The plain pattern the story worlds share: levels snake across the map ten to a row, each
-    /// level one map cell from the next (the map moves between neighbouring cells), level
-    /// ids are world number * 100 + index, the tenth and twentieth levels are boss battles, the
-    /// practice puzzle (id ending in 99) hangs off level index 19, and each world has its opening
-    /// scene before level 1 (world 10's is World10Cutscene1), a scene after level 10 and the
-    /// passage scenes around level 20; scenes with nothing to show yet are left out by Level.
+    /// The plain pattern the story worlds share, the shape of <see cref="World12"/> in its plainest
+    /// form: thirty levels (the Overworld walks indexes 0 to 29 and treats 29 as the end of the
+    /// path) snake up the map ten to a row as World12's do, from the bottom right leftwards, then
+    /// rightwards, then leftwards again, each level one map cell from the next (the map moves
+    /// between neighbouring cells); level ids are world number * 100 + index; the tenth,
+    /// twentieth and thirtieth levels, at the row ends, are boss battles (the last one, x29, gives
+    /// the world's reward); the practice puzzle (id ending in 99) hangs off level index 19, in the
+    /// free cell on its right; the arrow to the previous world sits one step before the first
+    /// level (on the right, as World12's) and the arrow to the next one step past the last.
+    /// Each world has its opening scene before level 1 (world 10's is World10Cutscene1), a scene
+    /// after level 10 and the passage scenes around level 20; scenes with nothing to show yet are
+    /// left out by Level.
     /// </summary>
     internal static class StoryWorldLayout
     {
         /// <summary>
-        /// Levels in a plain world
+        /// Levels in a plain world, as many as the Overworld's rules count in every world
         /// </summary>
-        public const int NumberOfLevels = 20;
+        public const int NumberOfLevels = 30;
 
         /// <summary>
         /// Index of the level the practice puzzle hangs off
@@ -57,15 +63,15 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
         {
             var band = index / LevelsPerRow;
             var step = index % LevelsPerRow;
-            return band % 2 == 0 ? 1 + step : LevelsPerRow - step;
+            return band % 2 == 0 ? LevelsPerRow - step : 1 + step;
         }
 
         /// <summary>
-        /// Gets the map row of a level
+        /// Gets the map row of a level: rows count downwards, so the path climbs from row 5
         /// </summary>
         public static int RowOf(int index)
         {
-            return 2 + index / LevelsPerRow;
+            return 5 - index / LevelsPerRow;
         }
 
         /// <summary>
@@ -143,11 +149,12 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
         }
 
         /// <summary>
-        /// Builds the practice puzzle of a world, one row above the level it hangs off
+        /// Builds the practice puzzle of a world in the free cell beside the level it hangs off:
+        /// that level ends a rightward row, so the cell on its right is off the path
         /// </summary>
         public static PracticePuzzleInfo CreatePracticePuzzle(int worldNumber)
         {
-            return CreatePracticePuzzle(worldNumber, ColumnOf(PracticeConnectingLevelIndex), RowOf(PracticeConnectingLevelIndex) + 1);
+            return CreatePracticePuzzle(worldNumber, ColumnOf(PracticeConnectingLevelIndex) + 1, RowOf(PracticeConnectingLevelIndex));
         }
 
         /// <summary>
@@ -160,20 +167,33 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
         }
 
         /// <summary>
-        /// Builds the arrows to the previous world (before the first level) and the next world (after the last)
+        /// Builds the arrows to the previous world (one step before the first level) and the next
+        /// world (one step past the last), each pointing the way the path goes on
         /// </summary>
         public static WorldTransitionArrow[] CreateArrows(int worldNumber, Level[] levels)
         {
             var arrows = new List<WorldTransitionArrow>();
             if (worldNumber > 1)
-                arrows.Add(new WorldTransitionArrow(levels[0].Column - 1, levels[0].Row, WorldTransitionArrow.Direction.Left, false));
+                arrows.Add(Arrow(levels[0], levels[1], false));
             if (worldNumber < 12)
-            {
-                var last = levels[levels.Length - 1];
-                arrows.Add(new WorldTransitionArrow(last.Column - 1, last.Row, WorldTransitionArrow.Direction.Left, true));
-            }
+                arrows.Add(Arrow(levels[levels.Length - 1], levels[levels.Length - 2], true));
 
             return arrows.ToArray();
+        }
+
+        /// <summary>
+        /// Builds the arrow one step from an end level, on the side away from its neighbour (rows
+        /// count downwards, as the Overworld's MenuDown adds a row)
+        /// </summary>
+        private static WorldTransitionArrow Arrow(Level end, Level neighbour, bool leadsToNextWorld)
+        {
+            int column = end.Column - neighbour.Column;
+            int row = end.Row - neighbour.Row;
+            var direction = column > 0 ? WorldTransitionArrow.Direction.Right
+                : column < 0 ? WorldTransitionArrow.Direction.Left
+                : row > 0 ? WorldTransitionArrow.Direction.Down
+                : WorldTransitionArrow.Direction.Up;
+            return new WorldTransitionArrow(end.Column + column, end.Row + row, direction, leadsToNextWorld);
         }
 
         private static Cutscene Scene(string name, bool playBeforeLevel)

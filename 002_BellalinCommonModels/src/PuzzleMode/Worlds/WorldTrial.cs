@@ -34,7 +34,7 @@ namespace Bellalin.Common.Models.PuzzleMode.Worlds
         }
 
         /// <summary>
-        /// Gets whether this is the shortened world of the trial
+        /// Gets whether this is the world of the trial, which has no practice puzzle
         /// </summary>
         public override bool IsTrialWorld
         {

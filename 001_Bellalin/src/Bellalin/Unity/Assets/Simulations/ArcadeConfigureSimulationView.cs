@@ -352,9 +352,9 @@ namespace Bellalin.Unity.Assets.Simulations
             if (firstTime)
             {
                 currentState = DataContext.CurrentConfiguringState;
-                // Stats and medals appear only when the slot is already Ready and shows a human or
-                // robot player.
-                if (DataContext.CurrentConfiguringState == ConfiguringState.Ready && DataContext.PlayerTypeForDisplay.IsHumanOrRobot())
+                // Stats and medals appear only when the slot is showing the last game's results and
+                // shows a human or robot player.
+                if (DataContext.CurrentConfiguringState == ConfiguringState.Showing && DataContext.PlayerTypeForDisplay.IsHumanOrRobot())
                 {
                     if (statsAndMedals == null)
                     {
