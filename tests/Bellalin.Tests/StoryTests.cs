@@ -44,6 +44,8 @@ namespace Bellalin.Tests
 
             int results = output.IndexOf("main: Configuring");
             Assert.True(results > 0, output);
+            // The results show the level's slot with the player's card: rank and experience.
+            Assert.Contains("ConfiguringPrefab(Clone)/SimulationPrefab(Clone)/Panel/ProfilePrefab(Clone)/ExperienceText: ", output.Substring(results));
             Assert.Contains("main: Playing", output.Substring(results));
 
             string saves = Path.Combine(folder, "persistent");

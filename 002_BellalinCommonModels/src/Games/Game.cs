@@ -41,6 +41,7 @@ namespace Bellalin.Common.Models.Games
 
         private IGameState alertState;
         private IGameState transitioningState;
+        private BackgroundType? mainBackground;
         private float transitionTimer;
         private float idleTime;
         private BackgroundType currentBackground = BackgroundType.Default;
@@ -640,11 +641,17 @@ namespace Bellalin.Common.Models.Games
             this.OnMainChanged(oldMain);
         }
 
-        /// <summary>Starts the transition when the main state changed.</summary>
+        /// <summary>
+        /// Starts the transition when the main state changed, or when the same main state asks
+        /// for another background of its own (the map moving to another world).
+        /// </summary>
         private void OnMainChanged(IGameState oldMain)
         {
             IGameState newMain = this.CurrentMainState;
-            if (newMain == oldMain || newMain == null)
+            BackgroundType? background = newMain == null ? null : newMain.BackgroundType;
+            bool backgroundChanged = newMain == oldMain && background.HasValue && this.mainBackground.HasValue && background != this.mainBackground;
+            this.mainBackground = background;
+            if ((newMain == oldMain && !backgroundChanged) || newMain == null)
             {
                 return;
             }
