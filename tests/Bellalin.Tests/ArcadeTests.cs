@@ -72,6 +72,8 @@ namespace Bellalin.Tests
             Assert.Contains("Menu/InfinipuzzleArcadeLocked/Label", screens[1]);
             Assert.Contains("main: Playing", screens[2]);
             Assert.Contains("main: Configuring", screens[3]);
+            // The results list the score: the blocks smashed in the match (MatchScore, whose label is blank).
+            Assert.Matches(@"Stats/Label: : [1-9][0-9]* ", screens[3]);
             Assert.Contains("main: SelectMode", screens[4]);
             IStatTracker stats = SavedStats(folder);
             // The profile keeps what outlasts the round: the shots and the time the board held out.

@@ -156,7 +156,7 @@ namespace Bellalin.Common.Models.Settings {
 				ShouldWinningShotSlowDownGame = true,
 				ShowCountdown = true,
 				VictoryStat = StatType.WinsInSession,
-				LobbyStats = new[] { StatType.WinsInSession },
+				LobbyStats = new[] { StatType.MatchScore },
 				StatLabel = StringId.SpeedrunScore,
 				OneStatLabel = StringId.SpeedrunScore,
 				UnlimitedStatLabel = StringId.SpeedrunScore,
@@ -165,11 +165,11 @@ namespace Bellalin.Common.Models.Settings {
 		}
 
 		/// <summary>
-		/// The stats every mode keeps: play time; the others stay Invalid unless a mode has its
-		/// own.
+		/// The stats every mode keeps: play time and the blocks smashed in the match (MatchScore,
+		/// the score the results screen lists); the others stay Invalid unless a mode has its own.
 		/// </summary>
 		private static MatchStatSettings NewMatchStatSettings() {
-			return new MatchStatSettings { TotalPlaytime = StatType.TotalPlayTimeInSeconds };
+			return new MatchStatSettings { TotalPlaytime = StatType.TotalPlayTimeInSeconds, BlockSmashed = StatType.MatchScore };
 		}
 
 		/// <summary>Two to four players race through the same puzzles; rounds decide the match.</summary>
@@ -222,7 +222,6 @@ namespace Bellalin.Common.Models.Settings {
 			mode.MatchStatSettings.ScoreInRound = StatType.MarathonScoreInRound;
 			mode.PrimaryStat = StatType.MarathonScoreInRound;
 			mode.DisplayStat = StatType.MarathonScoreInRound;
-			mode.LobbyStats = new[] { StatType.MarathonScoreInRound };
 			mode.ShakeWhenAlmostFull = true;
 			mode.AwardBonusBlocksWhenCleared = true;
 			mode.ShowMarkerAfterInterval = true;
@@ -243,7 +242,6 @@ namespace Bellalin.Common.Models.Settings {
 			mode.PrimaryStat = StatType.HeartbeatScoreInRound;
 			mode.DisplayStat = StatType.HeartbeatScoreInRound;
 			mode.HighscoreStat = StatType.BestDecisecondsElapsedSinceFirstBlockShotInHeartbeat;
-			mode.LobbyStats = new[] { StatType.HeartbeatScoreInRound };
 			mode.ShowScoreboard = true;
 			mode.ScoreboardId = Bellalin.Common.Models.Stats.ScoreboardId.Heartbeat;
 			return mode;
@@ -261,7 +259,6 @@ namespace Bellalin.Common.Models.Settings {
 			mode.PrimaryStat = StatType.InfinipuzzleScoreInRound;
 			mode.DisplayStat = StatType.InfinipuzzleScoreInRound;
 			mode.HighscoreStat = StatType.BestInfinipuzzleRoundUsingNoModifier;
-			mode.LobbyStats = new[] { StatType.InfinipuzzleScoreInRound };
 			mode.ShowScoreboard = true;
 			mode.ScoreboardId = Bellalin.Common.Models.Stats.ScoreboardId.Infinipuzzle;
 			return mode;

@@ -56,6 +56,7 @@ namespace Bellalin.Unity.Assets.Simulations
             if (this.statsView != null)
             {
                 this.statsView.Initialize(this.DataContext);
+                this.statsView.AnimateIn();
             }
         }
 
