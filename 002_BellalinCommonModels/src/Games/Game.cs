@@ -271,6 +271,8 @@ namespace Bellalin.Common.Models.Games
             }
 
             this.ApplyNavigation();
+            // The main state may ask for another background of its own (the map changing worlds).
+            this.OnMainChanged(this.CurrentMainState);
             this.ProcessAlerts();
 
             this.UpdateAttractMode(stateTime);

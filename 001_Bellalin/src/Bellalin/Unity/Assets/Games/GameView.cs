@@ -132,6 +132,7 @@ namespace Bellalin.Unity.Assets.Games
         public Material GlassMaterial;
         public GameObject GlobalSpinner;
         private IGameState currentMainState;
+        private BackgroundType? currentMainBackground;
         private IGameState currentOverlayState;
         private IGameState currentAlertState;
         private GameObject currentMainStateView;
@@ -763,6 +764,14 @@ namespace Bellalin.Unity.Assets.Games
             this.game.Update(Time.deltaTime);
             
             this.UpdateCurrentState(this.game.CurrentOverlayState, ref this.currentOverlayState, ref this.currentOverlayStateView);
+            // The same main state asking for another background of its own (the map changing
+            // worlds) gets its view built anew for it.
+            BackgroundType? mainBackground = this.game.CurrentMainState == null ? null : this.game.CurrentMainState.BackgroundType;
+            if (this.game.CurrentMainState == this.currentMainState && mainBackground.HasValue && this.currentMainBackground.HasValue && mainBackground != this.currentMainBackground)
+            {
+                this.UpdateCurrentState(null, ref this.currentMainState, ref this.currentMainStateView);
+            }
+            this.currentMainBackground = mainBackground;
             this.UpdateCurrentState(this.game.CurrentMainState, ref this.currentMainState, ref this.currentMainStateView);
             this.UpdateCurrentState(this.game.CurrentAlertState, ref this.currentAlertState, ref this.currentAlertStateView);
             if (this.background != this.game.CurrentBackground)
