@@ -88,7 +88,7 @@ namespace Bellalin.Tests
             var commands = new List<string>(ToMarathon);
             // A trial player's minute runs out; Back dismisses the upsell to the results, and Back
             // again leaves them for the modes (the stopped match is not left underneath).
-            commands.AddRange(new[] { "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 3800", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
+            commands.AddRange(new[] { "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 4400", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
 
             string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
 

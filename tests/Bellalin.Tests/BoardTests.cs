@@ -1,3 +1,4 @@
+using Bellalin.Common.Models.Simulations;
 using Xunit;
 
 namespace Bellalin.Tests
@@ -39,9 +40,11 @@ namespace Bellalin.Tests
         }
 
         [Fact]
-        public void ABadShotIsTurnedAwayThreeTimesThenMismatchesAndAddsARow()
+        public void ABadShotIsTurnedAwayThreeTimesThenMismatchesAndTheStoryPuzzleStartsAgain()
         {
             var board = StoryBoard.LaidOut("YBBRY", "RBRYB", "RRYBB");
+            bool defeated = false;
+            board.Simulation.Defeated += (sender, e) => defeated = true; // as Match listens
             board.ShootAt(0);
 
             for (int i = 0; i < 3; i++)
@@ -51,18 +54,19 @@ namespace Bellalin.Tests
                 Assert.Equal(0, board.Mismatches);
             }
 
-            // The fourth takes the block and breaks the pattern, which puts a row of new blocks
-            // on top of the board.
+            // The fourth breaks the pattern: a story puzzle allows no mistake, so the slow losing
+            // shot follows the block off the board and defeats the board when it lands.
             board.ShootAt(2);
-            string[] expected = { "YR", "BBR", "BR", "RYB", "YBB" };
-            string[] columns = board.Columns();
-            for (int column = 0; column < expected.Length; column++)
-            {
-                Assert.Equal(expected[column].Length + 1, columns[column].Length);
-                Assert.EndsWith(expected[column], columns[column]);
-            }
             Assert.Equal(1, board.Mismatches);
             Assert.Equal(0, board.Matches);
+            Assert.True(board.RunUntil(() => defeated, 1f));
+            Assert.Equal(SimulationState.Respawning, board.Simulation.SimulationState);
+            // The level stays open: the puzzle starts again as it was laid out.
+            Assert.True(board.RunUntil(() => board.Simulation.SimulationState == SimulationState.Playing, 5f));
+            board.Run(1f);
+            Assert.Equal(new[] { "YRR", "BBR", "BRY", "RYB", "YBB" }, board.Columns());
+            Assert.True(board.ShootAt(0));
+            Assert.Equal(new[] { "YR", "BBR", "BRY", "RYB", "YBB" }, board.Columns());
         }
 
         [Fact]

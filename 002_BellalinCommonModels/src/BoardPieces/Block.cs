@@ -266,9 +266,12 @@ namespace Bellalin.Common.Models.BoardPieces
         {
             if (leavingDirection != 0)
             {
-                Y += leavingDirection * LeavingSpeed * elapsedTime;
+                // Once its time is up the block stops; it dies then, unless the missile that sent
+                // it off (a losing shot) is still on its way, which destroys it when it arrives.
+                if (leavingTimer > 0f)
+                    Y += leavingDirection * LeavingSpeed * elapsedTime;
                 leavingTimer -= elapsedTime;
-                if (leavingTimer <= 0f)
+                if (leavingTimer <= 0f && !IsScheduledToBeRemovedByMissile)
                 {
                     IsAlive = false;
                 }

@@ -200,6 +200,8 @@ namespace Bellalin.Common.Models.Settings {
 			mode.CanPressResetToDiscardTriplet = true;
 			mode.ShowHint = true;
 			mode.ShowCountdown = false;
+			mode.NumberOfMistakesAllowed = 0;
+			mode.NumberOfLives = -1;
 			mode.LobbyStats = new StatType[0];
 			mode.VictoryStat = StatType.TotalMatchVictoriesStoryLevel;
 			return mode;
