@@ -219,7 +219,7 @@ namespace Bellalin.Host
                     var sprites = new Sprite[16];
                     for (int i = 0; i < sprites.Length; i++)
                     {
-                        sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                        sprites[i] = BlankSprite();
                     }
                     field.SetValue(atlases, sprites);
                 }
@@ -232,7 +232,7 @@ namespace Bellalin.Host
             animations.CharacterBaseFrames = new Sprite[Enum.GetValues(typeof(Bellalin.Common.Models.Players.AvatarType)).Length];
             for (int i = 0; i < animations.CharacterBaseFrames.Length; i++)
             {
-                animations.CharacterBaseFrames[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                animations.CharacterBaseFrames[i] = BlankSprite();
             }
             new GameObject("ParticleContainerPrefab", typeof(Bellalin.Unity.Assets.Boards.BoardParticleContainerView));
 
@@ -387,6 +387,11 @@ namespace Bellalin.Host
             { "RateGameMenuPrefab", new[] { typeof(RateGameMenuView) } },
             { "PlayerOutOfLivesPrefab", new[] { typeof(PlayerOutOfLivesView) } },
         };
+
+        private static Sprite BlankSprite()
+        {
+            return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        }
 
         private static string Describe(IGameState state)
         {

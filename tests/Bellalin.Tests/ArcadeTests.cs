@@ -1,19 +1,11 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.Modes;
 using Bellalin.Common.Models.Matches;
-using Bellalin.Common.Models.PlatformServices;
-using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.Players.Profiles;
 using Bellalin.Common.Models.Replays;
-using Bellalin.Common.Models.Settings;
 using Bellalin.Common.Models.Simulations;
 using Bellalin.Common.Models.Stats;
-using Dramelix.PlatformSpecific;
 using Bellalin.Unity.Assets.Stats;
-using Dramelix.PlatformSpecific.Persistence;
 using UnityEngine;
 using Xunit;
 
@@ -35,18 +27,13 @@ namespace Bellalin.Tests
         private static string NewPlayerWithAStoryVictory()
         {
             string folder = HostRun.NewDataFolder();
-            typeof(StartTests).GetMethod("SaveProfileWithStoryVictory", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { Path.Combine(folder, "persistent") });
+            HostRun.SaveStoryVictory(folder);
             return folder;
         }
 
         private static IStatTracker SavedStats(string folder)
         {
-            string saves = Path.Combine(folder, "persistent");
-            Engine.Reset();
-            IPlatformServices services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(saves, Path.Combine(folder, "cache"));
-            var repository = new AndroidPlayerRepository(services.GameServiceSettings, saves);
-            return new NetworkProfile(PlayerId.GetFakePlayerId(), string.Empty, repository, new Settings(services.GameServiceSettings), PlatformServicesType.GooglePlayGames, services.EntitlementManager).Stats;
+            return HostRun.SavedProfile(folder).Stats;
         }
 
         [Fact]
@@ -88,7 +75,7 @@ namespace Bellalin.Tests
             var commands = new List<string>(ToMarathon);
             // A trial player's minute runs out; Back dismisses the upsell to the results, and Back
             // again leaves them for the modes (the stopped match is not left underneath).
-            commands.AddRange(new[] { "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 60", "button Joy1-Fire", "frames 4400", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
+            commands.AddRange(new[] { "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 4400", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
 
             string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
 

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Bellalin.Common.Models.Achievements;
 using Bellalin.Common.Models.Challenges;
 using Bellalin.Common.Models.Persistence;
@@ -53,8 +51,7 @@ namespace Bellalin.Tests
         public void TheQuestListAndTheStatsPagesShowTheProfile()
         {
             string folder = HostRun.NewDataFolder();
-            typeof(StartTests).GetMethod("SaveProfileWithStoryVictory", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { Path.Combine(folder, "persistent") });
+            HostRun.SaveStoryVictory(folder);
 
             string[] screens = HostRun.Run(folder,
                 "frames 600", "click PopupCanvas/TitlePrefab(Clone)/Menu/Challenges", "frames 60", "screen",

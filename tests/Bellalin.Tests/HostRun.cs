@@ -2,6 +2,16 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Bellalin.Common.Models.Network.Messages;
+using Bellalin.Common.Models.Persistence;
+using Bellalin.Common.Models.PlatformServices;
+using Bellalin.Common.Models.Players;
+using Bellalin.Common.Models.Players.Profiles;
+using Bellalin.Common.Models.Settings;
+using Bellalin.Common.Models.Stats;
+using Dramelix.PlatformSpecific;
+using Dramelix.PlatformSpecific.Persistence;
+using UnityEngine;
 using Xunit;
 
 namespace Bellalin.Tests
@@ -20,6 +30,43 @@ namespace Bellalin.Tests
             string folder = Path.Combine(Path.GetTempPath(), "bellalin-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>Saves in dataFolder the platform's own fallback profile, given a story victory, as the game saves it.</summary>
+        public static void SaveStoryVictory(string dataFolder)
+        {
+            string folder = Path.Combine(dataFolder, "persistent");
+            Engine.Reset();
+            Directory.CreateDirectory(folder);
+            var services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(folder, Path.Combine(folder, "cache"));
+            var settings = new Settings(services.GameServiceSettings);
+            var profiles = services.CreatePlayerProfileFactory(new Bellalin.Unity.Assets.Graphics.UnityPictureFactory(), settings);
+            services.CreateSessionManager(null, null, new NetworkMessageFactory(), null, null, null, null, settings, null, null);
+            bool saved = false;
+            for (int frame = 0; frame < 600 && !saved; frame++)
+            {
+                Engine.RunFrame(1f / 60f);
+                services.Update(Time.deltaTime);
+                PlayerRepositoryBase.Instance.Update(Time.deltaTime);
+                var profile = profiles.ProfileManager.PrimaryProfile;
+                if (profile != null && profile.Stats.Get(StatType.TotalMatchVictoriesStoryLevel) == 0)
+                {
+                    profile.Stats.Set(StatType.TotalMatchVictoriesStoryLevel, 1);
+                    profile.AttemptToSaveGame(() => saved = true, true);
+                }
+            }
+            Assert.True(saved);
+            Assert.NotEmpty(Directory.GetFiles(folder, "*.sav"));
+        }
+
+        /// <summary>The profile saved in dataFolder, read back by the platform's own repository.</summary>
+        public static IPlayerProfile SavedProfile(string dataFolder)
+        {
+            string saves = Path.Combine(dataFolder, "persistent");
+            Engine.Reset();
+            IPlatformServices services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(saves, Path.Combine(dataFolder, "cache"));
+            var repository = new AndroidPlayerRepository(services.GameServiceSettings, saves);
+            return new NetworkProfile(PlayerId.GetFakePlayerId(), string.Empty, repository, new Settings(services.GameServiceSettings), PlatformServicesType.GooglePlayGames, services.EntitlementManager);
         }
 
         public static string Run(string dataFolder, params string[] commands)

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Input;
@@ -22,8 +20,8 @@ namespace Bellalin.Tests
         public void IdleTimeOnTheTitleStartsAttractModeAndInputEndsIt()
         {
             string folder = HostRun.NewDataFolder();
-            // A player with a story victory stays on the title (StartTests seeds that save).
-            typeof(StartTests).GetMethod("SaveProfileWithStoryVictory", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Path.Combine(folder, "persistent") });
+            // A player with a story victory stays on the title.
+            HostRun.SaveStoryVictory(folder);
 
             string[] screens = HostRun.Run(folder, "frames 600", "screen", "frames 3700", "screen", "touch SetReady", "frames 5", "screen").Split("> screen");
 

@@ -1,11 +1,4 @@
 using System.IO;
-using System.Linq;
-using Bellalin.Common.Models.Network.Messages;
-using Bellalin.Common.Models.Persistence;
-using Bellalin.Common.Models.Settings;
-using Bellalin.Common.Models.Stats;
-using Dramelix.PlatformSpecific;
-using UnityEngine;
 using Xunit;
 
 namespace Bellalin.Tests
@@ -28,7 +21,7 @@ namespace Bellalin.Tests
         public void PlayerWithAStoryVictorySeesTheTitleMenu()
         {
             string folder = HostRun.NewDataFolder();
-            SaveProfileWithStoryVictory(Path.Combine(folder, "persistent"));
+            HostRun.SaveStoryVictory(folder);
 
             string output = HostRun.Run(folder, "frames 600", "screen");
 
@@ -39,32 +32,6 @@ namespace Bellalin.Tests
             Assert.Contains("Menu/Challenges/Label", output);
             Assert.Contains("Menu/ViewExtras/Label", output);
             Assert.DoesNotContain("Menu/MultiPlayerStart", output);
-        }
-
-        /// <summary>The platform's own fallback profile, given a story victory and saved as the game saves it.</summary>
-        private static void SaveProfileWithStoryVictory(string folder)
-        {
-            Engine.Reset();
-            Directory.CreateDirectory(folder);
-            var services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(folder, Path.Combine(folder, "cache"));
-            var settings = new Settings(services.GameServiceSettings);
-            var profiles = services.CreatePlayerProfileFactory(new Bellalin.Unity.Assets.Graphics.UnityPictureFactory(), settings);
-            services.CreateSessionManager(null, null, new NetworkMessageFactory(), null, null, null, null, settings, null, null);
-            bool saved = false;
-            for (int frame = 0; frame < 600 && !saved; frame++)
-            {
-                Engine.RunFrame(1f / 60f);
-                services.Update(Time.deltaTime);
-                PlayerRepositoryBase.Instance.Update(Time.deltaTime);
-                var profile = profiles.ProfileManager.PrimaryProfile;
-                if (profile != null && profile.Stats.Get(StatType.TotalMatchVictoriesStoryLevel) == 0)
-                {
-                    profile.Stats.Set(StatType.TotalMatchVictoriesStoryLevel, 1);
-                    profile.AttemptToSaveGame(() => saved = true, true);
-                }
-            }
-            Assert.True(saved);
-            Assert.NotEmpty(Directory.GetFiles(folder, "*.sav"));
         }
     }
 }

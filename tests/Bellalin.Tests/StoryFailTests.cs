@@ -1,12 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using Bellalin.Common.Models.PlatformServices;
-using Bellalin.Common.Models.Players;
-using Bellalin.Common.Models.Players.Profiles;
-using Bellalin.Common.Models.Settings;
-using Dramelix.PlatformSpecific;
-using Dramelix.PlatformSpecific.Persistence;
-using UnityEngine;
 using Xunit;
 
 namespace Bellalin.Tests
@@ -41,11 +33,7 @@ namespace Bellalin.Tests
             Assert.StartsWith("main: Playing", output.Substring(lost));
             Assert.Contains("main: Configuring", output.Substring(lost));
 
-            string saves = Path.Combine(folder, "persistent");
-            Engine.Reset();
-            IPlatformServices services = PlatformServicesFactory.CreateFactory().CreatePlatformServices(saves, Path.Combine(folder, "cache"));
-            var repository = new AndroidPlayerRepository(services.GameServiceSettings, saves);
-            var profile = new NetworkProfile(PlayerId.GetFakePlayerId(), string.Empty, repository, new Settings(services.GameServiceSettings), PlatformServicesType.GooglePlayGames, services.EntitlementManager);
+            var profile = HostRun.SavedProfile(folder);
             Assert.True(profile.GetLevelStatus(100).IsCleared());
         }
     }
