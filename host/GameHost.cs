@@ -166,6 +166,21 @@ namespace Bellalin.Host
                 text.AppendLine("native: " + call);
             }
             Engine.JavaCalls.Clear();
+            // The hearts are images: while the lives indicator is on screen, its full ones are counted.
+            var livesIndicator = GameObject.Find("LivesIndicator");
+            if (livesIndicator != null && livesIndicator.transform.localPosition.y > -0.5f)
+            {
+                int full = 0, shown = 0;
+                foreach (Transform heart in livesIndicator.transform)
+                {
+                    if (heart.name.StartsWith("Heart", StringComparison.Ordinal) && heart.name != "Heart" && heart.gameObject.activeSelf)
+                    {
+                        shown++;
+                        full += heart.Find("FullLife").gameObject.activeSelf ? 1 : 0;
+                    }
+                }
+                text.AppendLine("lives: " + full + " of " + shown);
+            }
             foreach (GameObject root in Engine.RootObjects)
             {
                 AppendTexts(root, root.name, text);
@@ -189,6 +204,17 @@ namespace Bellalin.Host
                         : new[] { AudioClip.Create(field.Name, 0, 1, 44100, false) });
                 }
             }
+            // The free-to-play lives below the camera: a heart with its full and empty images,
+            // copied once per life, and the time to the next life; it starts off screen.
+            var lives = new GameObject("LivesIndicator");
+            lives.transform.SetParent(camera.transform, false);
+            lives.transform.localPosition = new Vector3(0, -1, 0);
+            new GameObject("LivesText", typeof(TMPro.TextMeshPro)).transform.SetParent(lives.transform, false);
+            var heart = new GameObject("Heart");
+            heart.transform.SetParent(lives.transform, false);
+            new GameObject("FullLife", typeof(SpriteRenderer)).transform.SetParent(heart.transform, false);
+            new GameObject("EmptyLife", typeof(SpriteRenderer)).transform.SetParent(heart.transform, false);
+            lives.AddComponent<Bellalin.Unity.Assets.LivesIndicatorView>().HeartPrefab = heart;
             var globalCanvas = new GameObject("GlobalCanvas", typeof(Canvas));
             var popupCanvas = new GameObject("PopupCanvas", typeof(Canvas), typeof(Bellalin.Unity.Assets.Notifications.NotificationsView));
             var popup = new GameObject("Popup", typeof(PopupManagerView));
@@ -226,7 +252,7 @@ namespace Bellalin.Host
             }
             new GameObject("Fonts", typeof(Fonts));
             new GameObject("GlobalParticles", typeof(ParticleContainerView));
-            // The avatars' body frames: one blank frame per avatar type, as the scene holds them.
+            // The avatars' body frames (one per avatar type) and shooting frames, blank.
             var animations = new GameObject("CharacterAnimationManager", typeof(Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView))
                 .GetComponent<Bellalin.Unity.Assets.AnimationManagement.CharacterAnimationView>();
             animations.CharacterBaseFrames = new Sprite[Enum.GetValues(typeof(Bellalin.Common.Models.Players.AvatarType)).Length];
@@ -234,6 +260,7 @@ namespace Bellalin.Host
             {
                 animations.CharacterBaseFrames[i] = BlankSprite();
             }
+            animations.ShootingFrames = new[] { BlankSprite(), BlankSprite(), BlankSprite() };
             new GameObject("ParticleContainerPrefab", typeof(Bellalin.Unity.Assets.Boards.BoardParticleContainerView));
 
             var game = new GameObject("Game");

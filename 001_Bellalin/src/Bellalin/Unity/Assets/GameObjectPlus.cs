@@ -7,9 +7,10 @@ namespace Bellalin.Unity.Assets
     /// <summary>
     /// A game object with helpers for the whole tree under it: opacity, layers and sorting layers.
     /// Opacity multiplies each sprite's and graphic's own alpha, remembered the first time that
-    /// renderer is seen, so setting 1 again restores the original look.
+    /// renderer is seen, so setting 1 again restores the original look. A value type: a field
+    /// never assigned holds no object.
     /// </summary>
-    public class GameObjectPlus
+    public struct GameObjectPlus
     {
         private readonly Dictionary<Component, float> baseAlphas = new Dictionary<Component, float>();
 
@@ -60,7 +61,7 @@ namespace Bellalin.Unity.Assets
         public void Nullify()
         {
             this.GameObject = null;
-            this.baseAlphas.Clear();
+            this.baseAlphas?.Clear();
         }
 
         public static void SetLayerRecursively(GameObject gameObject, string layerName)
