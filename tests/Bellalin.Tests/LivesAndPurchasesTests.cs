@@ -84,11 +84,11 @@ namespace Bellalin.Tests
             const string Menu = "PopupCanvas/SelectModePrefab(Clone)/Menu/";
             string output = HostRun.Run(folder,
                 "frames 600", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 120",
-                "click " + Menu + "DisableAds", "frames 60", "click " + Menu + "UpgradeToUnlockStoryMode", "frames 60", "screen", "quit");
+                "click " + Menu + "DisableAds", "frames 60", "click " + Menu + "UpgradeToUnlockArcadeMode", "frames 60", "screen", "quit");
 
             Assert.Contains("main: SelectMode", output);
             Assert.Contains(Menu + "DisableAds/Label: Remove Ads", output);
-            Assert.Contains(Menu + "UpgradeToUnlockStoryMode/Label", output);
+            Assert.Contains(Menu + "UpgradeToUnlockArcadeMode/Label", output);
             Assert.Contains(Menu + "MarathonArcadeLocked/Label", output);
         }
 

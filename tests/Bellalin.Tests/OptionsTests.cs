@@ -53,6 +53,34 @@ namespace Bellalin.Tests
         }
 
         [Fact]
+        public void AChosenLanguageShowsTheMenusInItNowAndAfterARestart()
+        {
+            const string Menu = "PopupCanvas/Popup/OptionsMenuPrefab(Clone)/Menu/";
+            const string Extras = "GlobalCanvas/SelectModePrefab(Clone)/Menu/";
+            string folder = HostRun.NewDataFolder();
+            HostRun.SaveStoryVictory(folder);
+
+            // Each tap on the language steps once: English, Arabic, Czech, Danish, German.
+            var commands = new List<string> { "frames 600", "click PopupCanvas/TitlePrefab(Clone)/Menu/ViewExtras", "frames 30", "click " + Extras + "ViewSettings", "frames 60", "click " + Menu + "Language", "frames 30", "screen" };
+            for (int tap = 0; tap < 3; tap++)
+            {
+                commands.AddRange(new[] { "click " + Menu + "Language", "frames 30" });
+            }
+            commands.AddRange(new[] { "screen", "button Joy1-Back", "frames 60", "click " + Extras + "GoBack", "frames 120", "quit" });
+            string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
+
+            // Arabic falls back to the English texts; German has its own.
+            Assert.Contains("العربية", screens[1]);
+            Assert.Contains(Menu + "Language/Label: Language", screens[1]);
+            Assert.Contains("Deutsch", screens[2]);
+            Assert.Contains(Menu + "Language/Label: Sprache", screens[2]);
+
+            // The title saved the choice: the next start's menus are German.
+            string output = HostRun.Run(folder, "frames 600", "click PopupCanvas/TitlePrefab(Clone)/Menu/ViewExtras", "frames 30", "screen", "quit");
+            Assert.Contains(Extras + "ViewSettings/Label: Einstellungen", output);
+        }
+
+        [Fact]
         public void AVolumeAndALanguageChosenInTheOptionsAreThereAfterANewLoad()
         {
             string folder = Path.Combine(HostRun.NewDataFolder(), "persistent");

@@ -4,8 +4,8 @@ namespace Bellalin.Common.Models.Commands
     using Bellalin.Common.Models.Resources;
 
     /// <summary>
-    /// A menu option with a value chosen from a list. Choosing a value by setting SelectedIndex
-    /// calls the change handler with it.
+    /// A menu option with a value chosen from a list. Choosing a value (by setting SelectedIndex
+    /// or executing, which steps to the next value) calls the change handler with it.
     /// </summary>
     public class ArgumentCommand<T> : IArgumentCommand
     {
@@ -75,10 +75,11 @@ namespace Bellalin.Common.Models.Commands
         }
 
         /// <summary>
-        /// Does nothing: the menu controls set SelectedIndex before they execute their command.
+        /// Steps to the next value, wrapping round.
         /// </summary>
         public void Execute()
         {
+            this.SelectedIndex = (this.selectedIndex + 1) % this.options.Length;
         }
     }
 }

@@ -11,13 +11,15 @@ namespace Bellalin.Common.Models.Entitlements
 		/// <summary>
 		/// The free mobile edition, given to every Android player. Nothing in it is purchased: the
 		/// story is free to play (the free-to-play build leads a new player into level 100 and
-		/// limits the story by lives), arcade stays trial-only, hosting is not available.
+		/// limits the story by lives), so only arcade, trial-only, is left to upgrade; hosting is
+		/// not available.
 		/// </summary>
 		public static readonly Entitlement MobileEntitlement = new Entitlement
 		{
 			Name = StringId.MobileSku,
 			Level = 10,
 			CanPlayStory = FeatureAvailability.Unlocked,
+			CanUpgradeForStory = false,
 			ShouldAskToRateGame = true
 		};
 

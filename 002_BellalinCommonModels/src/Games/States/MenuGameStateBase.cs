@@ -125,12 +125,6 @@ namespace Bellalin.Common.Models.Games.States
             {
                 if (this.SelectedOptionsIndex >= 0 && this.SelectedOptionsIndex < this.Options.Length)
                 {
-                    // Choosing an option with values steps to its next value.
-                    if (this.Options[this.SelectedOptionsIndex].InnerCommand is IArgumentCommand)
-                    {
-                        return this.StepSelectedArgument(1);
-                    }
-
                     return this.Execute(this.Options[this.SelectedOptionsIndex].InnerCommand, controller);
                 }
 

@@ -39,9 +39,8 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
 				DataContext.SetController(TouchController.Instance);
 				// Adding Options.Length before the modulo keeps the index non-negative: with 3
 				// options at index 0 and direction -1, (0 - 1 + 3) % 3 = 2 wraps to the last
-				// option.
+				// option. Executing would step once more, so the click only sets the index.
 				command.SelectedIndex = (command.SelectedIndex + direction + command.Options.Length) % command.Options.Length;
-				DataContext.Execute();
 			}
 		}
 
