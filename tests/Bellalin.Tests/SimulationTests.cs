@@ -72,6 +72,21 @@ namespace Bellalin.Tests
         /// The bottom row offers one block of each colour; only column 0 holds three of a colour.
         /// </summary>
         [Fact]
+        public void AMismatchWithAMistakeToSpareLeavesTheShipFreeToMoveAndFire()
+        {
+            // Blue from the bottom of column 0, then red from column 1: a mismatch, one mistake left.
+            var board = StoryBoard.LaidOut(1, PlayerType.Local, (settings, player) => new ScriptedBrain(player, new int[0]), "RB", "RB", "BR");
+            Assert.True(board.ShootAt(0));
+            Assert.True(board.ShootAt(1));
+            Assert.Equal(1, board.Mismatches);
+
+            // Once the broken pattern has played out the ship moves back and fires again.
+            board.Run(3);
+            Assert.True(board.ShootAt(0));
+            Assert.Equal(0, board.Simulation.Ship.Column);
+        }
+
+        [Fact]
         public void TheRobotBrainFindsTheOnlyTripletOnTheBoard()
         {
             var board = StoryBoard.LaidOut(PlayerType.RobotMedium, (settings, player) => new PlayerBrainFactory(null, settings).Create(player), "RYBGP", "RGPYB", "RBYGP");

@@ -55,7 +55,7 @@ namespace Bellalin.Tests
             var puzzles = new PuzzleModeFactory(loader.Load, loader);
             puzzles.AddPuzzleIndexMaps(PuzzleFormat.Story, UnityEngine.Resources.Load<UnityEngine.TextAsset>("PuzzleData/StoryMainData").bytes);
             puzzles.InitializePlayedPuzzlesCache();
-            return Start(puzzles, puzzleId, playerType, createBrain);
+            return Start(puzzles, puzzleId, playerType, createBrain, 0);
         }
 
         /// <summary>
@@ -68,20 +68,27 @@ namespace Bellalin.Tests
 
         public static StoryBoard LaidOut(PlayerType playerType, Func<ISettings, IPlayer, IPlayerBrain> createBrain, params string[] rows)
         {
+            return LaidOut(0, playerType, createBrain, rows);
+        }
+
+        /// <summary>A laid out board on which a player may make mistakesAllowed mismatches before losing.</summary>
+        public static StoryBoard LaidOut(int mistakesAllowed, PlayerType playerType, Func<ISettings, IPlayer, IPlayerBrain> createBrain, params string[] rows)
+        {
             byte[] text = Encoding.UTF8.GetBytes(string.Join("\n", rows) + "\n");
             var puzzles = new PuzzleModeFactory((IPuzzleModeFactory factory, int fileIndex, int offset, int? removals, out PuzzleData data) => factory.LoadPuzzleFromBinaryData(offset, text, removals, out data), null);
             puzzles.AddPuzzleIndexMaps(PuzzleFormat.Story, Encoding.UTF8.GetBytes("0 0 0 0.05\n"));
             puzzles.InitializePlayedPuzzlesCache();
-            StoryBoard board = Start(puzzles, 0, playerType, createBrain);
+            StoryBoard board = Start(puzzles, 0, playerType, createBrain, mistakesAllowed);
             board.RunUntil(() => !board.Simulation.Board.HasPendingRowToAddForInitialConfiguration, 60);
             return board;
         }
 
-        private static StoryBoard Start(IPuzzleModeFactory puzzles, int puzzleId, PlayerType playerType, Func<ISettings, IPlayer, IPlayerBrain> createBrain)
+        private static StoryBoard Start(IPuzzleModeFactory puzzles, int puzzleId, PlayerType playerType, Func<ISettings, IPlayer, IPlayerBrain> createBrain, int mistakesAllowed)
         {
             GameServiceSettings serviceSettings = ModelSetup.AndroidServiceSettings();
             var settings = new Settings(serviceSettings);
             settings.MatchModeSettings = settings.MatchModesAvailable[(int)ModeType.StandardStoryPuzzle];
+            settings.MatchModeSettings.NumberOfMistakesAllowed = mistakesAllowed;
             World world = Overworld.GetWorld(serviceSettings, 0, true);
             ((PuzzleAvatarSelector)settings.MatchModeSettings.AvatarSelector).CurrentWorld = world;
             settings.PuzzleSettings.SelectedWorld = world;

@@ -284,6 +284,10 @@ namespace Bellalin.Common.Models.BoardPieces
             }
 
             base.Update(elapsedTime);
+            // A losing shot with a mistake to spare does not end the round: once it has landed
+            // the ship may move and fire again.
+            if (HasFiredFinalShot && !board.HasMissiles)
+                HasFiredFinalShot = false;
             if (AnimationState == CharacterAnimationState.BootUp && X == Column && Y == Row)
                 AnimationState = CharacterAnimationState.BootUpComplete;
         }
