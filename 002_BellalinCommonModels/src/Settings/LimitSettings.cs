@@ -26,6 +26,35 @@ namespace Bellalin.Common.Models.Settings {
 		}
 
 		/// <summary>
+		/// Keeps a mode's limits, modifiers included, on the profile's entry for the mode; modes
+		/// without an entry keep nothing.
+		/// </summary>
+		public static void SaveToProfile(Players.Profiles.IPlayerProfile profile, MatchModeSettings mode) {
+			if (profile == null) {
+				return;
+			}
+
+			LimitSettings saved = CreateFromMatchModeLimitSettings(mode.MatchLimitSetting);
+			switch (mode.ModeType) {
+				case Games.Modes.ModeType.Freeplay:
+					profile.FreeplaySettings = saved;
+					break;
+				case Games.Modes.ModeType.Elimination:
+					profile.EliminationSettings = saved;
+					break;
+				case Games.Modes.ModeType.PuzzleRace:
+					profile.PuzzleRaceSettings = saved;
+					break;
+				case Games.Modes.ModeType.TugOfWar:
+					profile.TugOfWarSettings = saved;
+					break;
+				case Games.Modes.ModeType.InfinitePuzzle:
+					profile.InfinipuzzleSettings = saved;
+					break;
+			}
+		}
+
+		/// <summary>
 		/// Puts a player's saved choices back into a mode's limits; nothing changes when the
 		/// player has none saved. A saved option index beyond the mode's options is ignored.
 		/// </summary>

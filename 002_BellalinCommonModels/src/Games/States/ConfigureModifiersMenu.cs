@@ -1,7 +1,6 @@
 namespace Bellalin.Common.Models.Games.States
 {
     using Bellalin.Common.Models.Commands;
-    using Bellalin.Common.Models.Games.Modes;
     using Bellalin.Common.Models.Input;
     using Bellalin.Common.Models.Players.Profiles;
     using Bellalin.Common.Models.Resources;
@@ -51,7 +50,7 @@ namespace Bellalin.Common.Models.Games.States
         public override void Exit(IGameState nextGameState)
         {
             base.Exit(nextGameState);
-            this.Save();
+            LimitSettings.SaveToProfile(this.profile, this.settings.MatchModeSettings);
         }
 
         protected override ICommand[] GetOptions()
@@ -116,35 +115,6 @@ namespace Bellalin.Common.Models.Games.States
 
             this.ModifierSettings.SetModifier(modifier, ConfigurationModifierAvailability.Enabled);
             this.SoundPlayer.Play(SoundEffect.SelectOption);
-        }
-
-        /// <summary>Keeps the mode's limits, modifiers included, on the profile's entry for the mode.</summary>
-        private void Save()
-        {
-            if (this.profile == null)
-            {
-                return;
-            }
-
-            LimitSettings saved = LimitSettings.CreateFromMatchModeLimitSettings(this.settings.MatchModeSettings.MatchLimitSetting);
-            switch (this.settings.MatchModeSettings.ModeType)
-            {
-                case ModeType.Freeplay:
-                    this.profile.FreeplaySettings = saved;
-                    break;
-                case ModeType.Elimination:
-                    this.profile.EliminationSettings = saved;
-                    break;
-                case ModeType.PuzzleRace:
-                    this.profile.PuzzleRaceSettings = saved;
-                    break;
-                case ModeType.TugOfWar:
-                    this.profile.TugOfWarSettings = saved;
-                    break;
-                case ModeType.InfinitePuzzle:
-                    this.profile.InfinipuzzleSettings = saved;
-                    break;
-            }
         }
     }
 }

@@ -79,38 +79,12 @@ namespace Bellalin.Common.Models.Games.States
         private void OnScoreChanged(ArgumentCommand<int> command, int index)
         {
             this.settings.MatchModeSettings.MatchLimitSetting.SelectedOptionIndex = index;
-            this.SaveLimits();
+            LimitSettings.SaveToProfile(this.profile, this.settings.MatchModeSettings);
         }
 
         private void ConfigureModifiers()
         {
             this.NavigateTo(this.Versus.CreateGameState(GameStateType.ConfigureModifiersMenu, this.HostController), GameStateChangeType.Push);
-        }
-
-        /// <summary>Copies the mode's limits to the matching entry of the host's profile.</summary>
-        protected void SaveLimits()
-        {
-            if (this.profile == null)
-            {
-                return;
-            }
-
-            LimitSettings saved = LimitSettings.CreateFromMatchModeLimitSettings(this.settings.MatchModeSettings.MatchLimitSetting);
-            switch (this.settings.MatchModeSettings.ModeType)
-            {
-                case ModeType.Freeplay:
-                    this.profile.FreeplaySettings = saved;
-                    break;
-                case ModeType.Elimination:
-                    this.profile.EliminationSettings = saved;
-                    break;
-                case ModeType.PuzzleRace:
-                    this.profile.PuzzleRaceSettings = saved;
-                    break;
-                case ModeType.TugOfWar:
-                    this.profile.TugOfWarSettings = saved;
-                    break;
-            }
         }
 
         private LimitSettings ProfileLimits(ModeType modeType)
