@@ -173,7 +173,8 @@ namespace Bellalin.Host
                 int full = 0, shown = 0;
                 foreach (Transform heart in livesIndicator.transform)
                 {
-                    if (heart.name.StartsWith("Heart", StringComparison.Ordinal) && heart.name != "Heart" && heart.gameObject.activeSelf)
+                    // The hearts, not the copies that play a heart's change over it.
+                    if (heart.gameObject.activeSelf && heart.name.StartsWith("Heart", StringComparison.Ordinal) && !heart.name.EndsWith(" Animation", StringComparison.Ordinal))
                     {
                         shown++;
                         full += heart.Find("FullLife").gameObject.activeSelf ? 1 : 0;
