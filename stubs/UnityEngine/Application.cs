@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine (Unity is not on this machine): the running application. Folders, language
-// and the quit flag come from Engine; loading a level records its index in Engine.LoadedLevels and
-// the host builds the level's objects (Engine.LevelLoader).
+// and the quit flag come from Engine; the host builds the objects of a level the game loads
+// (Engine.LevelLoader).
 namespace UnityEngine
 {
 	/// <summary>The running application: data folders, language, log event, quit and level loading.</summary>
@@ -32,7 +32,7 @@ namespace UnityEngine
 			Engine.QuitRequested = true;
 		}
 
-		/// <summary>Records the level index in Engine.LoadedLevels; at the end of the frame Engine.LevelLoader builds it and the operation is done.</summary>
+		/// <summary>At the end of the frame Engine.LevelLoader builds the level and the operation is done.</summary>
 		public static AsyncOperation LoadLevelAdditiveAsync(int index)
 		{
 			return Engine.RequestLevel(index);

@@ -46,20 +46,5 @@ namespace UnityEngine
 			}
 			return true;
 		}
-
-		public bool GetData(float[] data, int offsetSamples)
-		{
-			if (this.data == null)
-			{
-				return false;
-			}
-			int start = offsetSamples * this.channels;
-			int count = System.Math.Min(data.Length, this.data.Length - start);
-			if (count > 0)
-			{
-				System.Array.Copy(this.data, start, data, 0, count);
-			}
-			return true;
-		}
 	}
 }

@@ -48,21 +48,6 @@ namespace UnityEngine
 			return this.owner.GetComponent(type);
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return this.owner.GetComponentInChildren<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return this.owner.GetComponentInChildren<T>(includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return this.owner.GetComponentInChildren(type);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return this.owner.GetComponentsInChildren<T>();
@@ -121,21 +106,6 @@ namespace UnityEngine
 		public void SendMessageUpwards(string methodName)
 		{
 			this.owner.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			this.owner.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			this.owner.SendMessageUpwards(methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			this.owner.SendMessageUpwards(methodName, value, options);
 		}
 	}
 }

@@ -9,13 +9,11 @@
 //   Engine.NewPrefab(name, types) makes an object outside the scene (no life cycle until Instantiate);
 //   GameObject.IsPlaceholder marks blank content whose missing children/components are made on demand;
 //   Camera.main is the camera on an object named "Main Camera" (else the first camera);
-//   Engine.Input.SetButton/SetAxis/PressKey/SetMouse(...) for the next frame, then Engine.RunFrame(1f / 60f);
+//   Engine.Input.SetButton/SetAxis/PressKey(...) for the next frame, then Engine.RunFrame(1f / 60f);
 //   Engine.LevelLoader = index => ... builds a level that Application.LoadLevelAdditiveAsync asked for;
-//   Engine.SendApplicationPause(bool) / Engine.SendApplicationQuit(); read Engine.QuitRequested,
-//   Engine.LoadedLevels, Engine.JavaCalls; Engine.RootObjects lists the scene's top objects;
-//   Engine.Reset() clears the scene and clock before the next game in one process.
-// Engine.Verbose writes Debug.Log* to stderr; Engine.RethrowExceptions makes script exceptions escape
-// RunFrame (Unity itself logs them and goes on).
+//   Engine.SendApplicationQuit(); read Engine.QuitRequested, Engine.JavaCalls; Engine.RootObjects lists
+//   the scene's top objects; Engine.Reset() clears the scene and clock before the next game in one process.
+// Engine.Verbose writes Debug.Log* to stderr.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,14 +58,8 @@ namespace UnityEngine
 		/// <summary>Write Debug.Log* messages to standard error.</summary>
 		public static bool Verbose { get; set; }
 
-		/// <summary>Let exceptions thrown by scripts escape RunFrame instead of only being logged.</summary>
-		public static bool RethrowExceptions { get; set; }
-
 		/// <summary>Set when the game called Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
-
-		/// <summary>Indexes of the levels the game asked Application to load, in order.</summary>
-		public static List<int> LoadedLevels { get; } = new List<int>();
 
 		/// <summary>Static Java calls the game made (AndroidJavaClass.CallStatic), as "Class.Method(arg | arg)".</summary>
 		public static List<string> JavaCalls { get; } = new List<string>();
@@ -107,13 +99,6 @@ namespace UnityEngine
 			public static void PressKey(KeyCode key)
 			{
 				UnityEngine.Input.next.keys.Add(key);
-			}
-
-			/// <summary>Place the mouse (screen pixels) and hold the given buttons (0 left, 1 right, 2 middle) during the next frame.</summary>
-			public static void SetMouse(Vector3 position, params int[] buttons)
-			{
-				UnityEngine.Input.next.mousePosition = position;
-				UnityEngine.Input.next.mouseButtons.UnionWith(buttons);
 			}
 		}
 
@@ -170,7 +155,6 @@ namespace UnityEngine
 
 		internal static AsyncOperation RequestLevel(int index)
 		{
-			LoadedLevels.Add(index);
 			AsyncOperation operation = new AsyncOperation();
 			operation.done = false;
 			pendingLevels.Add(new KeyValuePair<int, AsyncOperation>(index, operation));
@@ -184,18 +168,6 @@ namespace UnityEngine
 				if (b.started && !b.destroyed && b.isActiveAndEnabled)
 				{
 					Messaging.CallLifecycle(b, message);
-				}
-			}
-		}
-
-		/// <summary>Sends OnApplicationPause(paused) to every active behaviour.</summary>
-		public static void SendApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour b in behaviours.ToList())
-			{
-				if (!b.destroyed && b.isActiveAndEnabled)
-				{
-					Messaging.Call(b, "OnApplicationPause", paused, true);
 				}
 			}
 		}
@@ -256,7 +228,7 @@ namespace UnityEngine
 			return new GameObject(name, false, components);
 		}
 
-		/// <summary>Empties the scene and resets clock, input, quit flag, loaded levels, log handlers and the resource cache.</summary>
+		/// <summary>Empties the scene and resets clock, input, quit flag, log handlers and the resource cache.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in AllSceneObjects().ToList())
@@ -277,7 +249,6 @@ namespace UnityEngine
 			UnityEngine.Input.Reset();
 			Resources.ClearCache();
 			QuitRequested = false;
-			LoadedLevels.Clear();
 			JavaCalls.Clear();
 			Application.ClearLogHandlers();
 		}
@@ -318,16 +289,12 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Logs an exception thrown by a script (and rethrows it if asked).</summary>
+		/// <summary>Logs an exception thrown by a script.</summary>
 		internal static void ReportException(Exception e)
 		{
 			if (e is System.Reflection.TargetInvocationException && e.InnerException != null)
 			{
 				e = e.InnerException;
-			}
-			if (RethrowExceptions)
-			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
 			}
 			Debug.LogException(e);
 		}

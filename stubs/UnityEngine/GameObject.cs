@@ -173,32 +173,6 @@ namespace UnityEngine
 			return this.components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return this.GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return (T)(object)this.GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return this.GetComponentInChildren(type, false);
-		}
-
-		/// <summary>The first such component here or below; on a placeholder object with none, a blank one is added to it.</summary>
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			Component found = this.GetComponentsInChildren(type, includeInactive).FirstOrDefault();
-			if (found == null && this.IsPlaceholder)
-			{
-				found = this.GetComponent(type);
-			}
-			return found;
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return this.GetComponentsInChildren<T>(false);
@@ -297,21 +271,6 @@ namespace UnityEngine
 		public void SendMessageUpwards(string methodName)
 		{
 			Messaging.Upwards(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			Messaging.Upwards(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			Messaging.Upwards(this, methodName, null, false, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			Messaging.Upwards(this, methodName, value, true, options);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine (Unity is not on this machine): keyboard, mouse, buttons and axes.
-// The host sets what is held for the next frame through Engine.Input (SetButton, SetAxis, PressKey,
-// SetMouse); Engine.RunFrame latches it: held this frame and not the last one means "Down", held the
-// last frame and not this one means "Up". The mouse stays where it was last put.
+// The host sets what is held for the next frame through Engine.Input (SetButton, SetAxis, PressKey);
+// Engine.RunFrame latches it: held this frame and not the last one means "Down". Nothing moves or
+// presses the mouse here: it stays at (0, 0) with no button held.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -28,7 +28,6 @@ namespace UnityEngine
 			previous = current;
 			current = next;
 			next = new State();
-			next.mousePosition = current.mousePosition;
 		}
 
 		internal static void Reset()
@@ -64,11 +63,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static float GetAxis(string axisName)
-		{
-			return GetAxisRaw(axisName);
-		}
-
 		public static float GetAxisRaw(string axisName)
 		{
 			float value;
@@ -85,11 +79,6 @@ namespace UnityEngine
 			return current.buttons.Contains(buttonName) && !previous.buttons.Contains(buttonName);
 		}
 
-		public static bool GetButtonUp(string buttonName)
-		{
-			return !current.buttons.Contains(buttonName) && previous.buttons.Contains(buttonName);
-		}
-
 		public static bool GetKey(KeyCode key)
 		{
 			return current.keys.Contains(key);
@@ -100,11 +89,6 @@ namespace UnityEngine
 			return current.keys.Contains(key) && !previous.keys.Contains(key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return !current.keys.Contains(key) && previous.keys.Contains(key);
-		}
-
 		public static bool GetMouseButton(int button)
 		{
 			return current.mouseButtons.Contains(button);
@@ -113,17 +97,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button)
 		{
 			return current.mouseButtons.Contains(button) && !previous.mouseButtons.Contains(button);
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return !current.mouseButtons.Contains(button) && previous.mouseButtons.Contains(button);
-		}
-
-		/// <summary>No joysticks are attached.</summary>
-		public static string[] GetJoystickNames()
-		{
-			return new string[0];
 		}
 	}
 }

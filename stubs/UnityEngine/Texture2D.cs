@@ -11,23 +11,15 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		/// <summary>The pixels last loaded, as given (e.g. RGBA32 rows); nothing is drawn from them.</summary>
-		public byte[] GetRawTextureData()
-		{
-			return this.rawData ?? new byte[0];
-		}
-
+		/// <summary>Loads pixels (e.g. RGBA32 rows): nothing is drawn from them here.</summary>
 		public void LoadRawTextureData(byte[] data)
 		{
-			this.rawData = data;
 		}
 
 		/// <summary>Uploads the pixels to the graphics card: nothing to do here.</summary>
 		public void Apply()
 		{
 		}
-
-		byte[] rawData;
 
 		/// <summary>A texture with the size written in a PNG header.</summary>
 		internal static Texture2D FromPng(byte[] png)
