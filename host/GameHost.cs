@@ -414,6 +414,7 @@ namespace Bellalin.Host
             { "ArcadeLeaderboardPrefab", new[] { typeof(ArcadeLeaderboardView) } },
             { "RateGameMenuPrefab", new[] { typeof(RateGameMenuView) } },
             { "PlayerOutOfLivesPrefab", new[] { typeof(PlayerOutOfLivesView) } },
+            { "ArcadeTrialExpiredPrefab", new[] { typeof(TrialExpiredView) } },
         };
 
         private static Sprite BlankSprite()

@@ -73,13 +73,15 @@ namespace Bellalin.Tests
         {
             string folder = NewPlayerWithAStoryVictory();
             var commands = new List<string>(ToMarathon);
-            // A trial player's minute runs out; Back dismisses the upsell to the results, and Back
-            // again leaves them for the modes (the stopped match is not left underneath).
-            commands.AddRange(new[] { "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 4400", "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
+            // A trial player's minute runs out; the upsell's dismiss button leaves it for the results,
+            // and Back leaves them for the modes (the stopped match is not left underneath).
+            const string Upsell = "PopupCanvas/ArcadeTrialExpiredPortraitPrefab(Clone)/";
+            commands.AddRange(new[] { "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 30", "axis Joy1-Horizontal1 1", "frames 30", "button Joy1-Fire", "frames 4400", "screen", "click " + Upsell + "DismissButton", "frames 120", "screen", "button Joy1-Back", "frames 120", "screen", "quit" });
 
             string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
 
             Assert.Contains("overlay: ArcadeTrialExpired", screens[3]);
+            Assert.Contains(Upsell + "Header: Time Is Up!", screens[3]);
             Assert.Contains("main: Configuring", screens[4]);
             Assert.Contains("main: SelectMode", screens[5]);
         }
