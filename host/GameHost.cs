@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using Bellalin.Common.Models.Games.States;
+using Bellalin.Common.Models.Players;
 using Bellalin.Unity.Assets.Backgrounds;
 using Bellalin.Unity.Assets.Games;
 using Bellalin.Unity.Assets.Games.States;
@@ -181,6 +182,20 @@ namespace Bellalin.Host
                     }
                 }
                 text.AppendLine("lives: " + full + " of " + shown);
+            }
+            // The boards are drawn, not text: the match's mode, then each seated board by its
+            // avatar, player type, state, blocks and modifiers.
+            var match = GameView.Versus == null ? null : GameView.Versus.Match;
+            if (match != null)
+            {
+                text.AppendLine("match: " + GameView.Versus.MatchSettings.ModeType);
+                foreach (var simulation in match.Simulations)
+                {
+                    if (simulation.Player.PlayerType != PlayerType.None)
+                    {
+                        text.AppendLine("board " + simulation.Slot + ": " + (AvatarType)simulation.CharacterIndex + ", " + simulation.Player.PlayerType + ", " + simulation.SimulationState + ", " + simulation.NumberOfBlocks + " blocks, modifiers " + simulation.ConfigurationModifierSettings.EnabledModifiers);
+                    }
+                }
             }
             foreach (GameObject root in Engine.RootObjects)
             {

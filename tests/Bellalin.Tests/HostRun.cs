@@ -32,8 +32,11 @@ namespace Bellalin.Tests
             return folder;
         }
 
-        /// <summary>Saves in dataFolder the platform's own fallback profile, given a story victory, as the game saves it.</summary>
-        public static void SaveStoryVictory(string dataFolder)
+        /// <summary>
+        /// Saves in dataFolder the platform's own fallback profile, given a story victory and the
+        /// story levels cleared (the map then selects the level after the last), as the game saves it.
+        /// </summary>
+        public static void SaveStoryVictory(string dataFolder, params int[] levelsCleared)
         {
             string folder = Path.Combine(dataFolder, "persistent");
             Engine.Reset();
@@ -42,8 +45,11 @@ namespace Bellalin.Tests
             var settings = new Settings(services.GameServiceSettings);
             var profiles = services.CreatePlayerProfileFactory(new Bellalin.Unity.Assets.Graphics.UnityPictureFactory(), settings);
             services.CreateSessionManager(null, null, new NetworkMessageFactory(), null, null, null, null, settings, null, null);
-            bool saved = false;
-            for (int frame = 0; frame < 600 && !saved; frame++)
+            // A level's clear starts a save of its own; the changes made meanwhile are written by
+            // the save after it, which a second forced save waits for.
+            int saves = 0;
+            bool saving = false;
+            for (int frame = 0; frame < 600 && saves < 2; frame++)
             {
                 Engine.RunFrame(1f / 60f);
                 services.Update(Time.deltaTime);
@@ -52,10 +58,24 @@ namespace Bellalin.Tests
                 if (profile != null && profile.Stats.Get(StatType.TotalMatchVictoriesStoryLevel) == 0)
                 {
                     profile.Stats.Set(StatType.TotalMatchVictoriesStoryLevel, 1);
-                    profile.AttemptToSaveGame(() => saved = true, true);
+                    foreach (int levelId in levelsCleared)
+                    {
+                        profile.SelectedWorld = levelId / 100 - 1;
+                        profile.SelectedLevelId = levelId;
+                        profile.MarkCurrentLevelAsCompleted(levelId, 0);
+                        profile.SelectedLevelId = levelId + 1;
+                    }
+
+                    saving = true;
+                    profile.AttemptToSaveGame(() => saves++, true);
+                }
+                else if (saves == 1 && saving)
+                {
+                    saving = false;
+                    profile.AttemptToSaveGame(() => saves++, true);
                 }
             }
-            Assert.True(saved);
+            Assert.Equal(2, saves);
             Assert.NotEmpty(Directory.GetFiles(folder, "*.sav"));
         }
 

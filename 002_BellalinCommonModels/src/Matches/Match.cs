@@ -542,8 +542,9 @@ namespace Bellalin.Common.Models.Matches
         }
 
         /// <summary>
-        /// An emptied board wins a puzzle round for its player: alone, that ends the game; against
-        /// others, the round counts as a win and the game ends once the wins reach the score to win.
+        /// An emptied board wins a puzzle round for its player: alone or in a story level (a boss
+        /// battle), that ends the game; against others, the round counts as a win and the game ends
+        /// once the wins reach the score to win.
         /// </summary>
         private void OnEmptied(object sender, EventArgs e)
         {
@@ -567,7 +568,7 @@ namespace Bellalin.Common.Models.Matches
                 if (seated > 1)
                 {
                     source.Player.Stats.Increment(this.settings.MatchModeSettings.VictoryStat);
-                    this.EndRound(source.Player, source.HasWonGame);
+                    this.EndRound(source.Player, source.HasWonGame || this.IsStoryMode);
                 }
                 else
                 {

@@ -7,6 +7,7 @@ namespace Bellalin.Common.Models.Sessions
     using Bellalin.Common.Models.Matches;
     using Bellalin.Common.Models.Players;
     using Bellalin.Common.Models.Players.Profiles;
+    using Bellalin.Common.Models.PuzzleMode.Worlds;
     using Bellalin.Common.Models.Settings;
 
     /// <summary>
@@ -27,18 +28,21 @@ namespace Bellalin.Common.Models.Sessions
             for (int i = 0; i < settings.MatchPlayerSettings.MaxPlayers; i++)
             {
                 IPlayer player;
-                // The host sits in the first slot. The null controller (attract mode) seats no
-                // one, so every slot starts without a human there.
-                if (i == 0 && hostController.Id != ControllerId.None)
+                PlayerType? bossBattleSeat = BossBattleSeat(settings.MatchModeSettings as BossBattleSettings, i);
+                // The host sits in the first slot, or in a boss battle where it lines up the local
+                // player. The null controller (attract mode) seats no one, so every slot starts
+                // without a human there.
+                if (bossBattleSeat.HasValue ? bossBattleSeat == PlayerType.Local : i == 0 && hostController.Id != ControllerId.None)
                 {
                     player = playerFactory.Create(primaryProfile, PlayerType.Local, hostController);
+                    this.hostPlayer = player;
                 }
                 else
                 {
-                    // The robots the host chose last time come back in their slots; any other
-                    // slot starts empty.
-                    PlayerType playerType = PlayerType.None;
-                    if (primaryProfile != null && primaryProfile.DefaultPlayerTypes != null && i < primaryProfile.DefaultPlayerTypes.Length && primaryProfile.DefaultPlayerTypes[i].IsRobot())
+                    // A boss battle seats its bosses; elsewhere the robots the host chose last
+                    // time come back in their slots. Any other slot starts empty.
+                    PlayerType playerType = bossBattleSeat ?? PlayerType.None;
+                    if (!bossBattleSeat.HasValue && primaryProfile != null && primaryProfile.DefaultPlayerTypes != null && i < primaryProfile.DefaultPlayerTypes.Length && primaryProfile.DefaultPlayerTypes[i].IsRobot())
                     {
                         playerType = primaryProfile.DefaultPlayerTypes[i];
                     }
@@ -50,7 +54,7 @@ namespace Bellalin.Common.Models.Sessions
                 this.players.Add(player);
             }
 
-            this.hostPlayer = this.players.Count > 0 ? this.players[0] : null;
+            this.hostPlayer = this.hostPlayer ?? (this.players.Count > 0 ? this.players[0] : null);
             // A local session is in its lobby from the start.
             this.SessionState = SessionState.InLobby;
         }
@@ -414,6 +418,21 @@ namespace Bellalin.Common.Models.Sessions
             }
 
             return anyHuman;
+        }
+
+        /// <summary>
+        /// The player type that a boss battle lines up in a slot (None where it lines up nobody), or
+        /// null outside boss battles.
+        /// </summary>
+        private static PlayerType? BossBattleSeat(BossBattleSettings bossBattle, int slot)
+        {
+            if (bossBattle == null)
+            {
+                return null;
+            }
+
+            int index = slot - bossBattle.SlotOffset;
+            return index >= 0 && index < bossBattle.PlayerTypes.Length ? bossBattle.PlayerTypes[index] ?? PlayerType.None : PlayerType.None;
         }
 
         private int FindSlot(PlayerType playerType)

@@ -1,5 +1,6 @@
 namespace Bellalin.Common.Models.Settings {
 	using System;
+	using System.Reflection;
 	using Bellalin.Common.Models.Games.Modes;
 	using Bellalin.Common.Models.Players;
 	using Bellalin.Common.Models.Resources;
@@ -80,5 +81,18 @@ namespace Bellalin.Common.Models.Settings {
 		public StringId OneUnlimitedStatLabel { get; set; }
 		public bool ShowScoreboard { get; set; }
 		public ScoreboardId? ScoreboardId { get; set; }
+
+		/// <summary>
+		/// Gives each value that a story level's own settings leave unset the value of the mode of
+		/// its type.
+		/// </summary>
+		public void TakeUnsetValuesFrom(MatchModeSettings mode) {
+			foreach (PropertyInfo property in typeof(MatchModeSettings).GetProperties()) {
+				object value = property.GetValue(this, null);
+				if (value == null || (property.PropertyType.IsValueType && value.Equals(Activator.CreateInstance(property.PropertyType)))) {
+					property.SetValue(this, property.GetValue(mode, null), null);
+				}
+			}
+		}
 	}
 }

@@ -112,7 +112,7 @@ namespace Bellalin.Common.Models.Settings {
 				Heartbeat(),
 				TugOfWar(),
 				StoryInfinipuzzle(),
-				Story(ModeType.PuzzleBossBattle, StringId.Story, PuzzleFormat.Story, 4),
+				BossBattle(),
 				Story(ModeType.SpecialPortraitModeBossBattle, StringId.Story, PuzzleFormat.Story, 4),
 				Versus(ModeType.BattleMode, StringId.Battle)
 			};
@@ -204,6 +204,13 @@ namespace Bellalin.Common.Models.Settings {
 			mode.NumberOfLives = -1;
 			mode.LobbyStats = new StatType[0];
 			mode.VictoryStat = StatType.TotalMatchVictoriesStoryLevel;
+			return mode;
+		}
+
+		/// <summary>A story level raced against the bosses: the first to empty its board places first.</summary>
+		private static MatchModeSettings BossBattle() {
+			var mode = Story(ModeType.PuzzleBossBattle, StringId.Story, PuzzleFormat.Story, 4);
+			mode.PrimaryStat = StatType.BoardEmptiedInSession;
 			return mode;
 		}
 

@@ -616,6 +616,8 @@ namespace Bellalin.Common.Models.Games.States
             }
 
             avatarSelector.CurrentWorld = SelectedWorld;
+            // On the map the story mode is in force again; the practice puzzle plays with it.
+            settings.MatchModeSettings = matchModeSettings;
             isLevelSelected = false;
             StartLevelScheduled = false;
             ShouldHighlightLevel = false;
@@ -791,6 +793,14 @@ namespace Bellalin.Common.Models.Games.States
                 // four to 1, twelve to 2.
                 if (CurrentLevel < SelectedWorld.Levels.Length)
                 {
+                    // The level plays with its own settings; what they leave unset comes from the
+                    // story mode of their type. A boss battle gives each slot its own avatar.
+                    MatchModeSettings levelSettings = SelectedWorld.LevelSpecificMatchModeSettings[CurrentLevel];
+                    BossBattleSettings bossBattleSettings = levelSettings as BossBattleSettings;
+                    levelSettings.AvatarSelector = bossBattleSettings != null ? new HardCodedAvatarSelector(bossBattleSettings.Avatars, bossBattleSettings.SlotOffset) : (IAvatarSelector)avatarSelector;
+                    levelSettings.TakeUnsetValuesFrom(settings.MatchModesAvailable[(int)levelSettings.ModeType]);
+                    settings.MatchModeSettings = levelSettings;
+
                     if (SelectedWorld.Levels[CurrentLevel].LevelType == LevelType.InfinipuzzleThreeSegment)
                     {   
                         SelectedWorld.LevelSpecificMatchModeSettings[CurrentLevel].MatchLimitSetting.SelectedOptionIndex = 0;
