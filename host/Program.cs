@@ -23,6 +23,8 @@ namespace Bellalin.Host
                 }
             }
 
+            // BELLALIN_ACCOUNT names the Play Games account on this device (none by default, so sign-in fails).
+            Social.Account = Environment.GetEnvironmentVariable("BELLALIN_ACCOUNT");
             // BELLALIN_DATA chooses the folder the saves go to (the system temp folder by default).
             var host = new GameHost(Environment.GetEnvironmentVariable("BELLALIN_DATA"));
             host.Start();

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Bellalin.Common.Models.Games;
 using Bellalin.Common.Models.Games.Modes;
 using Bellalin.Common.Models.Matches;
@@ -31,6 +33,21 @@ namespace Bellalin.Tests
             return folder;
         }
 
+        /// <summary>Shots up and down the board: mismatches add rows until the board is full.</summary>
+        private static IEnumerable<string> ShotsUntilTheBoardFills()
+        {
+            for (int sweep = 0; sweep < 40; sweep++)
+            {
+                for (int shot = 0; shot < 4; shot++)
+                {
+                    yield return "button Joy1-Fire";
+                    yield return "frames 8";
+                    yield return "axis Joy1-Horizontal1 " + (sweep % 2 == 0 ? "1" : "-1");
+                    yield return "frames 6";
+                }
+            }
+        }
+
         private static IStatTracker SavedStats(string folder)
         {
             return HostRun.SavedProfile(folder).Stats;
@@ -41,14 +58,7 @@ namespace Bellalin.Tests
         {
             string folder = NewPlayerWithAStoryVictory();
             var commands = new List<string>(ToMarathon);
-            // Shots up and down the board: mismatches add rows until the board is full.
-            for (int sweep = 0; sweep < 40; sweep++)
-            {
-                for (int shot = 0; shot < 4; shot++)
-                {
-                    commands.AddRange(new[] { "button Joy1-Fire", "frames 8", "axis Joy1-Horizontal1 " + (sweep % 2 == 0 ? "1" : "-1"), "frames 6" });
-                }
-            }
+            commands.AddRange(ShotsUntilTheBoardFills());
             commands.AddRange(new[] { "screen", "button Joy1-Back", "frames 120", "screen", "button Joy1-Back", "frames 120", "quit" });
 
             string[] screens = HostRun.Run(folder, commands.ToArray()).Split("> screen");
@@ -66,6 +76,29 @@ namespace Bellalin.Tests
             // The profile keeps what outlasts the round: the shots and the time the board held out.
             Assert.True(stats.Get(StatType.MissilesFired) > 0);
             Assert.True(stats.Get(StatType.LongestTimeToBeDefeated) > 0);
+        }
+
+        [Fact]
+        public void ASignedInPlayersMarathonScoreIsListedOnItsLeaderboard()
+        {
+            string folder = NewPlayerWithAStoryVictory();
+            var commands = new List<string>(ToMarathon);
+            commands.AddRange(ShotsUntilTheBoardFills());
+            // From the results back to the title (Arcade still chosen), then Extras, Leaderboards,
+            // and two boards right from Overall and Quests to Marathon.
+            commands.AddRange(new[] { "screen", "button Joy1-Back", "frames 120", "button Joy1-Back", "frames 120", "axis Joy1-Vertical1 -1", "frames 5", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 120" });
+            commands.AddRange(new[] { "axis Joy1-Vertical1 -1", "frames 5", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 240", "axis Joy1-Horizontal1 1", "frames 60", "axis Joy1-Horizontal1 1", "frames 240", "screen", "quit" });
+
+            string[] screens = HostRun.RunSignedIn(folder, "Ada Lovelace", commands.ToArray()).Split("> screen");
+
+            Assert.Contains("main: Configuring", screens[3]);
+            Assert.Contains("ProfilePrefab(Clone)/NameText: Ada Lovelace", screens[3]);
+            string score = Regex.Match(screens[3], @"Stats/Label: : ([1-9][0-9]*) ").Groups[1].Value;
+            Assert.NotEmpty(score);
+            Assert.Contains("main: Challenges", screens[4]);
+            Assert.Contains("LeaderboardPortraitPrefab(Clone)/HeaderText: Marathon", screens[4]);
+            Assert.Contains("LeaderboardEntryPrefab(Clone)/PositionAndName: 1. Ada Lovelace", screens[4]);
+            Assert.Contains("LeaderboardEntryPrefab(Clone)/ScoreText: " + score + Environment.NewLine, screens[4]);
         }
 
         [Fact]

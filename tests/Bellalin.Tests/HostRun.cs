@@ -74,13 +74,19 @@ namespace Bellalin.Tests
             return RunIn(SourceFolder(), dataFolder, commands);
         }
 
+        /// <summary>As Run, with the named player's Play Games account on the device (BELLALIN_ACCOUNT).</summary>
+        public static string RunSignedIn(string dataFolder, string account, params string[] commands)
+        {
+            return RunIn(SourceFolder(), dataFolder, commands, account);
+        }
+
         /// <summary>The host finds the game's resources above its working folder: the tests' source folder.</summary>
         private static string SourceFolder([CallerFilePath] string path = null)
         {
             return Path.GetDirectoryName(path);
         }
 
-        private static string RunIn(string workingFolder, string dataFolder, string[] commands)
+        private static string RunIn(string workingFolder, string dataFolder, string[] commands, string account = null)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Bellalin.Host.dll") + "\"")
             {
@@ -91,6 +97,10 @@ namespace Bellalin.Tests
                 WorkingDirectory = workingFolder,
             };
             start.Environment["BELLALIN_DATA"] = dataFolder;
+            if (account != null)
+            {
+                start.Environment["BELLALIN_ACCOUNT"] = account;
+            }
             using (var process = Process.Start(start))
             {
                 process.StandardInput.Write(string.Join("\n", commands));

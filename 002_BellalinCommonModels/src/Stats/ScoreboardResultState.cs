@@ -11,7 +11,6 @@ namespace Bellalin.Common.Models.Stats
 		Error,
 		QueryFailed,
 		PrivilegesNotAllowed,
-		READING_VALUE,
 		WRITING_VALUE,
 		WRITE_FAILED,
 		UNSUPPORTED

@@ -11,6 +11,13 @@ namespace GooglePlayGames.BasicApi
 			this.Scores = new IScore[0];
 		}
 
+		/// <summary>A page that was read: valid, with these scores.</summary>
+		internal LeaderboardScoreData(IScore[] scores)
+		{
+			this.Valid = true;
+			this.Scores = scores;
+		}
+
 		public bool Valid { get; private set; }
 
 		public IScore[] Scores { get; private set; }

@@ -266,8 +266,8 @@ namespace Dramelix.PlatformSpecific
         }
 
         /// <summary>
-        /// Returns null for any AchievementId without a case, so a new achievement needs a key
-        /// added here.
+        /// An AchievementId without a case (the game's own achievements and the act trackers)
+        /// takes a key made from its name.
         /// </summary>
         internal static string GetGoogleKeyForAchievement(AchievementId achievement)
         {
@@ -319,11 +319,12 @@ namespace Dramelix.PlatformSpecific
                     return "GPG_ACHIEVEMENT_ID_PRESS_X1_EXPERT";
             }
 
-            return null;
+            return "GPG_ACHIEVEMENT_ID_" + achievement.ToString().ToUpperInvariant();
         }
 
         /// <summary>
-        /// Returns null for any ScoreboardId without a case.
+        /// A ScoreboardId without a case (the game's own boards: the arcade modes, overall and
+        /// quests) takes a key made from its name.
         /// </summary>
         internal static string GetGoogleKeyForLeaderboard(Bellalin.Common.Models.Stats.ScoreboardId scoreboard)
         {
@@ -363,7 +364,7 @@ namespace Dramelix.PlatformSpecific
                     return "GPG_LEADERBOARD_ID_EVENT_LEVEL";
             }
 
-            return null;
+            return "GPG_LEADERBOARD_ID_" + scoreboard.ToString().ToUpperInvariant();
         }
     }
 }

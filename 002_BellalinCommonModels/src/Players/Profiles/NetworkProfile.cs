@@ -540,10 +540,10 @@ namespace Bellalin.Common.Models.Players.Profiles
 		}
 
 		/// <summary>
-		/// Network players always count. Local ones count only once AdditionalData has been
-		/// attached.
+		/// Network players and signed-in Play Games players always count. Local ones count only
+		/// once AdditionalData has been attached.
 		/// </summary>
-		public bool HasNetworkProfile { get { return PlayerId.PlayerType == PlayerType.Network || AdditionalData != null; } }
+		public bool HasNetworkProfile { get { return PlayerId.PlayerType == PlayerType.Network || PlayerId.PlayerType == PlayerType.ANDROID_USER || AdditionalData != null; } }
 
 		public CultureInfo CultureInfo
 		{

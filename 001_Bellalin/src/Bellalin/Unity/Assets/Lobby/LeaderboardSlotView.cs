@@ -316,7 +316,7 @@ namespace Bellalin.Unity.Assets.Lobby
                 SubheaderText.text = Strings.Localize(leaderboardType.Value.ToStringId(), new object[0]);
                 DOTween.Restart(BoardFlipPreId, true);
             }
-            if (scoreboard.State == ScoreboardResultState.READING_VALUE)
+            if (scoreboard.State == ScoreboardResultState.Success)
             {
                 if (scoreboard.Scores.Count == 0)
                 {
