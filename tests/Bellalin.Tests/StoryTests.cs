@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Bellalin.Tests
@@ -43,6 +45,29 @@ namespace Bellalin.Tests
             var profile = HostRun.SavedProfile(folder);
             Assert.True(profile.GetLevelStatus(100).IsCleared());
             Assert.False(profile.GetLevelStatus(101).IsCleared());
+        }
+
+        [Fact]
+        public void TheBossLevelAfterLevel108IsRacedAgainstItsBossesThroughToTheResultsAndTheMap()
+        {
+            // Levels 100-108 cleared: the map selects 109, a boss battle, which Fire starts. The
+            // player does not shoot, so a boss empties its board first.
+            string folder = HostRun.NewDataFolder();
+            HostRun.SaveStoryVictory(folder, Enumerable.Range(100, 9).ToArray());
+
+            string[] screens = HostRun.Run(folder, "frames 600", "button Joy1-Fire", "frames 120", "button Joy1-Fire", "frames 300", "screen",
+                "frames 3000", "screen", "button Joy1-Back", "frames 300", "screen", "quit").Split("> screen");
+
+            Assert.Contains("match: PuzzleBossBattle", screens[1]);
+            Assert.Contains("board 0: QueenOfTheNile, Local,", screens[1]);
+            Assert.Contains("board 1: GoblinKing, RobotHard,", screens[1]);
+            Assert.Contains("board 2: SeaQueen, RobotHard,", screens[1]);
+            Assert.Contains("board 3: SausageKing, RobotHard,", screens[1]);
+            // The results have a slot for each of the four boards.
+            Assert.Contains("main: Configuring", screens[2]);
+            Assert.Equal(4, Regex.Matches(screens[2], "SimulationPrefab\\(Clone\\)/Panel/ProfilePrefab\\(Clone\\)/LevelText").Count);
+            Assert.Contains("main: Overworld", screens[3]);
+            Assert.False(HostRun.SavedProfile(folder).GetLevelStatus(109).IsCleared());
         }
     }
 }

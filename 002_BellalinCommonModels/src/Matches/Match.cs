@@ -302,8 +302,9 @@ namespace Bellalin.Common.Models.Matches
 
         /// <summary>
         /// A board that has reached the score to win ends the game. With several seated boards the
-        /// round ends when at most one is still playing, won by that one; a lone board that is
-        /// defeated ends the game with no winner.
+        /// round ends when at most one is still playing, won by that one (in a story level, a boss
+        /// battle, that round is the game); a lone board that is defeated ends the game with no
+        /// winner.
         /// </summary>
         private void CheckForRoundEnd()
         {
@@ -345,7 +346,7 @@ namespace Bellalin.Common.Models.Matches
                         survivor.Player.Stats.Increment(this.settings.MatchModeSettings.VictoryStat);
                     }
 
-                    this.EndRound(winner, survivor != null && survivor.HasWonGame);
+                    this.EndRound(winner, (survivor != null && survivor.HasWonGame) || this.IsStoryMode);
                 }
             }
             else if (seated == 1 && playing == 0)

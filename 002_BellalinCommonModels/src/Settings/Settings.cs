@@ -207,10 +207,14 @@ namespace Bellalin.Common.Models.Settings {
 			return mode;
 		}
 
-		/// <summary>A story level raced against the bosses: the first to empty its board places first.</summary>
+		/// <summary>
+		/// A story level raced against the bosses: as in the versus modes, the board emptied first
+		/// wins, and the wins place the players.
+		/// </summary>
 		private static MatchModeSettings BossBattle() {
 			var mode = Story(ModeType.PuzzleBossBattle, StringId.Story, PuzzleFormat.Story, 4);
-			mode.PrimaryStat = StatType.BoardEmptiedInSession;
+			mode.PrimaryStat = StatType.WinsInSession;
+			mode.VictoryStat = StatType.WinsInSession;
 			return mode;
 		}
 
