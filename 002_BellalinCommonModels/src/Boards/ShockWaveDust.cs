@@ -1,12 +1,9 @@
-using Bellalin.Common.Models.Resources;
-using Bellalin.Common.Models.Settings;
-
 namespace Bellalin.Common.Models.Boards
 {
     /// <summary>
-    /// Dust thrown up by a shock wave
+    /// Dust thrown up by a shock wave: it moves as a vanished block's puff of dust does, for longer
     /// </summary>
-    public class ShockWaveDust : TimedBoardParticle
+    public class ShockWaveDust : PoofDust
     {
         public override ParticleType ParticleType
         {
@@ -16,20 +13,6 @@ namespace Bellalin.Common.Models.Boards
         protected override float Lifetime
         {
             get { return 1.0f; }
-        }
-
-        /// <summary>
-        /// Starts the particle
-        /// </summary>
-        public void Reset(uint id, ShockWaveSettings shockWaveSettings, float x, float y, float z, float vx, float vy, float vz, float rotation, float rotationalVelocity, bool isFront)
-        {
-            Start(id, x, y, z);
-            VelocityX = vx * 60f;
-            VelocityY = vy * 60f;
-            VelocityZ = vz * 60f;
-            ZRotation = rotation;
-            RotationalVelocity = rotationalVelocity * 60f;
-            IsFront = isFront;
         }
     }
 }
