@@ -6,6 +6,7 @@ using System.Text;
 using Bellalin.Common.Models.Games.States;
 using Bellalin.Common.Models.Players;
 using Bellalin.Unity.Assets.Backgrounds;
+using Bellalin.Unity.Assets.Boards;
 using Bellalin.Unity.Assets.Games;
 using Bellalin.Unity.Assets.Games.States;
 using Bellalin.Unity.Assets.Leaderboards;
@@ -277,11 +278,12 @@ namespace Bellalin.Host
                 animations.CharacterBaseFrames[i] = BlankSprite();
             }
             animations.ShootingFrames = new[] { BlankSprite(), BlankSprite(), BlankSprite() };
-            new GameObject("ParticleContainerPrefab", typeof(Bellalin.Unity.Assets.Boards.BoardParticleContainerView));
+            var mapParticles = new GameObject("ParticleContainerPrefab", typeof(BoardParticleContainerView)).GetComponent<BoardParticleContainerView>();
 
             var game = new GameObject("Game");
             var versus = new GameObject("Versus", typeof(VersusView), typeof(AvatarsView));
             versus.transform.SetParent(game.transform, false);
+            BuildBoardParticles(versus.GetComponent<VersusView>(), mapParticles);
             game.AddComponent<BackgroundManager>();
             var gameView = game.AddComponent<GameView>();
             foreach (var field in typeof(GameView).GetFields())
@@ -339,6 +341,23 @@ namespace Bellalin.Host
             GameObject subheader = Engine.NewPrefab("Subheader", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI));
             subheader.transform.SetParent(panel.transform, false);
             gameView.PlayerOutOfLivesPrefab.GetComponent<PlayerOutOfLivesView>().Subheader = subheader.GetComponent<TMPro.TextMeshProUGUI>();
+        }
+
+        /// <summary>
+        /// The particle prefab, holding its view, that the map's particle container and each board's
+        /// "ParticleContainer" (in the match's simulation prefab) show their particles with.
+        /// </summary>
+        private static void BuildBoardParticles(VersusView versus, BoardParticleContainerView mapParticles)
+        {
+            mapParticles.ParticlePrefab = Engine.NewPrefab("ParticlePrefab", typeof(BoardParticleView));
+            GameObject simulation = Engine.NewPrefab("SimulationPrefab", typeof(Bellalin.Unity.Assets.Simulations.SimulationView));
+            simulation.IsPlaceholder = true;
+            GameObject particles = Engine.NewPrefab("ParticleContainer", typeof(BoardParticleContainerView));
+            particles.transform.SetParent(simulation.transform.Find("Board"), false);
+            particles.GetComponent<BoardParticleContainerView>().ParticlePrefab = mapParticles.ParticlePrefab;
+            versus.MatchPrefab = Engine.NewPrefab("MatchPrefab", typeof(Bellalin.Unity.Assets.Matches.MatchView));
+            versus.MatchPrefab.IsPlaceholder = true;
+            versus.MatchPrefab.GetComponent<Bellalin.Unity.Assets.Matches.MatchView>().SimulationPrefab = simulation;
         }
 
         /// <summary>

@@ -117,6 +117,8 @@ namespace Bellalin.Tests
                 WorkingDirectory = workingFolder,
             };
             start.Environment["BELLALIN_DATA"] = dataFolder;
+            // The game's log goes to standard error, which must hold no script exception.
+            start.Environment["BELLALIN_VERBOSE"] = "1";
             if (account != null)
             {
                 start.Environment["BELLALIN_ACCOUNT"] = account;
@@ -129,6 +131,7 @@ namespace Bellalin.Tests
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 Assert.True(process.ExitCode == 0, "host exited with " + process.ExitCode + ": " + errors.Result);
+                Assert.DoesNotContain("Exception:", errors.Result);
                 return output;
             }
         }
