@@ -164,16 +164,5 @@ namespace Bellalin.Tests
             }
             Run(game, services, 31);
         }
-
-        private sealed class SilentSoundPlayer : ISoundPlayer
-        {
-            public bool Play(SoundEffect sound) { return true; }
-            public bool Play(SoundEffect sound, SoundSource source) { return true; }
-            public void Play(Music music) { }
-            public void TogglePause(bool isPaused) { }
-            public void ChangeGameState(GameStateType newState, GameStateType oldState) { }
-            public void LoadSoundGroup(GameStateType state) { }
-            public void UnloadSoundGroup(GameStateType state) { }
-        }
     }
 }

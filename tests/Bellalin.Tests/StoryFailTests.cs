@@ -16,10 +16,7 @@ namespace Bellalin.Tests
             var commands = new List<string> { "frames 600", "touch SelectOption", "frames 70", "touch Fire", "frames 30",
                 "touch MoveShipRight", "frames 30", "touch MoveShipRight", "frames 30",
                 "touch Fire", "frames 30", "touch Fire", "frames 30", "touch Fire", "frames 30", "touch Fire", "frames 300", "screen" };
-            foreach (string input in new[] {
-                "touch MoveShipLeft", "touch Fire", "touch Fire", "touch Fire",
-                "touch MoveShipRight", "touch Fire", "touch MoveShipRight", "touch Fire", "touch Fire",
-                "touch MoveShipLeft", "touch Fire", "touch MoveShipRight", "touch MoveShipRight", "touch Fire", "touch Fire" })
+            foreach (string input in StoryTests.SolveLevel100)
             {
                 commands.Add(input);
                 commands.Add("frames 30");

@@ -13,7 +13,7 @@ namespace Bellalin.Tests
         /// "", BBB, RB, BB, RR (top first) with the ship under the middle one: three blue from
         /// column 1, then blue 2, 3, 3, then red 2, 4, 4 empty the board.
         /// </summary>
-        private static readonly string[] SolveLevel100 =
+        internal static readonly string[] SolveLevel100 =
         {
             "touch MoveShipLeft", "touch Fire", "touch Fire", "touch Fire",
             "touch MoveShipRight", "touch Fire", "touch MoveShipRight", "touch Fire", "touch Fire",
