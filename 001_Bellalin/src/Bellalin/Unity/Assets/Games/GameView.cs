@@ -803,9 +803,9 @@ namespace Bellalin.Unity.Assets.Games
                 this.soundPlayer.PlayAmbience(ambience.GetValueOrDefault());
             }
 
-            if (this.showCursor != this.settings.ExpoSettings.AlwaysHideCursor)
+            if (this.showCursor == this.settings.ExpoSettings.AlwaysHideCursor)
             {
-                this.showCursor = this.settings.ExpoSettings.AlwaysHideCursor;
+                this.showCursor = !this.settings.ExpoSettings.AlwaysHideCursor;
                 Cursor.visible = this.showCursor;
             }
 
