@@ -521,6 +521,7 @@ namespace Bellalin.Unity.Assets.Games
                 verticalContentSizeFitter.childForceExpandWidth = true;
                 verticalContentSizeFitter.childForceExpandHeight = false;
                 verticalGlobalButtonsContainer.gameObject.SetActive(false);
+                lastPortraitGlobalButtonsShouldBeVertical = false;
             }
 
             bool useVerticalMenu = UseVertical();
