@@ -185,7 +185,7 @@ namespace Bellalin.Unity.Assets.Games
         {
             // Excludes the title and footer slots. For example, width 800 with 3 options gives
             // (800 - 40) / 3, about 253 per slot.
-            var options = HasTitle ? controls.Length - 2 : controls.Length;
+            var options = HasTitle ? controls.Length - (DataContext.IsTouch ? 1 : 2) : controls.Length;
 
             var width = CalculateMenuWidth();
             var top = 0f;
