@@ -62,6 +62,7 @@ namespace Bellalin.Unity.Assets.Games
                 if (this.cachedSprite == null)
                 {
                     this.cachedSprite = UnityEngine.Object.Instantiate(this.modeNameView.gameObject);
+                    this.cachedSprite.SetActive(true);
                     this.cachedSprite.transform.SetParent(this.transform, false);
                     this.cachedSprite.transform.localScale = new Vector3(1, 1, 1);
                     this.cachedSprite.transform.eulerAngles = Vector3.zero;
@@ -89,6 +90,7 @@ namespace Bellalin.Unity.Assets.Games
 
                         if (iconId != 0)
                         {
+                            this.cachedSprite.SetActive(false);
                             this.StartCoroutine(this.LoadIconSprite(iconId));
                         }
                     }
@@ -316,7 +318,7 @@ namespace Bellalin.Unity.Assets.Games
                 {
                     // The first simulation whose final shot fired is chosen. It stays chosen until
                     // the zoom-out finishes, even if a later board fires too.
-                    if (this.DataContext.Match != null && LayoutManager.Instance.IsInPortraitMode() == false)
+                    if (this.simulationToZoomTo == null && this.DataContext.Match != null && LayoutManager.Instance.IsInPortraitMode() == false)
                     {
                         for (int i = 0; i < this.DataContext.Match.Simulations.Count; i++)
                         {
