@@ -204,9 +204,9 @@ namespace Bellalin.Unity.Assets.Leaderboards
 				{
 					if (scoreboardBounds.Contains(point, allowInverse: true))
 					{
-						// Row below the top edge, truncated toward zero. Example: with scoreHeight
+						// Row below the top edge, truncated toward zero, plus the viewport offset. Example: with scoreHeight
 						// 0.48, a touch 1.0 below the top gives -(int)(-1.0 / 0.48) = 2.
-						int touchedIndex = -(int)((point.y - scoreboardBounds.y) / scoreHeight);
+						int touchedIndex = -(int)((point.y - scoreboardBounds.y) / scoreHeight) + base.DataContext.ViewportOffset;
 						// Touching the row that is already selected sends MENU_2 as input instead
 						// of reselecting it.
 						if (base.DataContext.SelectedScoreIndex == touchedIndex)
