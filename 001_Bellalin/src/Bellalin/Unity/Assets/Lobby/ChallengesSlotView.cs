@@ -40,7 +40,10 @@ namespace Bellalin.Unity.Assets.Lobby
         {
             // Releases the back prompt bound to menu_back in OnInitialize so the binding does not
             // outlive this view.
-            ChallengesView.UnregisterButtons(BackOptionText.gameObject);            
+            if(BackOptionText != null)
+            {
+                ChallengesView.UnregisterButtons(BackOptionText.gameObject);
+            }
         }
 
         protected override void OnInitialize()
