@@ -36,7 +36,10 @@ namespace Bellalin.Unity.Assets.Lobby
             // Unregisters the same object OnInitialize registered: BackButton when set, otherwise
             // BackOption's object.
             base.SoftDestroy();          
-            ChallengesView.UnregisterButtons(BackButton ?? BackOption.gameObject);
+            if(BackButton != null || BackOption != null)
+            {
+                ChallengesView.UnregisterButtons(BackButton ?? BackOption.gameObject);
+            }
         }
 
 
