@@ -39,6 +39,7 @@ namespace Bellalin.Unity.Assets.PuzzleMode
 
         private GameObject shadowPlane;
         private SpriteRenderer shadowSprite;
+        private AvatarType? shownAvatarType;
 
         private Color AvatarColor
         {
@@ -94,6 +95,10 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                 else if (this.currentState != null && this.currentState.Id == OverworldState.Idle)
                 {
                     //do nothing
+                }
+                else if (this.currentState != null && this.currentState.Id == OverworldState.ChangingAvatar)
+                {
+                    StartCoroutine(this.UpdateAvatar(model.CurrentState as ChangingAvatar));
                 }
                 else if (this.currentState != null && this.currentState.Id == OverworldState.MovingAround)
                 {
@@ -268,6 +273,17 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                 needsLayerUpdate = true;
             }
 
+            if (this.shownAvatarType != model.AvatarType)
+            {
+                this.shownAvatarType = model.AvatarType;
+                this.baseCharacterSprite.sprite = characterAnimationManager.CharacterBaseFrames[(int)model.AvatarType.Value];
+                this.baseCharacterPlane.SetActive(true);
+                this.rightHandPlane.SetActive(true);
+                this.leftHandPlane.SetActive(true);
+                this.rightFootPlane.SetActive(model.AvatarType != AvatarType.LichKing);
+                this.leftFootPlane.SetActive(model.AvatarType != AvatarType.LichKing);
+            }
+
             if (needsLayerUpdate)
             {
                 // Runs after the children are created so that the new planes also land on the
@@ -347,6 +363,7 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                     }
                     else
                     {
+                        this.shownAvatarType = null;
                         // The hand and foot planes are created in the same block as the shooting
                         // plane, so this one check covers them all.
                         if (this.shootingAnimationPlane != null)
