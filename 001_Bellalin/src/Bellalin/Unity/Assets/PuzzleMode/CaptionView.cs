@@ -479,8 +479,8 @@ namespace Bellalin.Unity.Assets.PuzzleMode
             }
 
             // ShowInFlash plays its beginning sound inside FlashScreen, at the peak of the flash,
-            // so it is not played here as well.
-            if (currentCaption.Effect != CaptionEffect.ShowInFlash)
+            // so it is not played here as well when the flash runs.
+            if (currentCaption.Effect != CaptionEffect.ShowInFlash || LayoutManager.Instance.IsInPortraitMode() || !PlatformServicesView.Instance.GameServiceSettings.SupportsCameraShaders)
             {
                 DataContext.PlayCurrentSoundBeginning();
             }
@@ -546,9 +546,9 @@ namespace Bellalin.Unity.Assets.PuzzleMode
                 yield return new WaitForSeconds(timeToWait);
             }
 
-            // Zoom effects play the end sound from their own coroutines (AnimateZoomIn,
+            // In landscape, zoom effects play the end sound from their own coroutines (AnimateZoomIn,
             // AnimateDramaticZoom) so it lines up with the zoom rather than the last letter.
-            if (!zoomIn)
+            if (!zoomIn || LayoutManager.Instance.IsInPortraitMode())
             {
                 DataContext.PlayCurrentSoundEnd();
             }
