@@ -557,6 +557,16 @@ namespace Bellalin.Unity.Assets.Simulations
             // action.
             if (!LayoutManager.Instance.IsInPortraitMode())
             {
+                for (int i = SideContainer.childCount - 1; i >= 0; --i)
+                {
+                    Transform oldChild = SideContainer.GetChild(i);
+                    if (oldChild.GetComponent<SlotButtonView>() != null)
+                    {
+                        oldChild.SetParent(null);
+                        Destroy(oldChild.gameObject);
+                    }
+                }
+
                 for (int i = 0; i < optionButtonStrings.Count; ++i)
                 {
                     StringId optionString = optionButtonStrings[i];
