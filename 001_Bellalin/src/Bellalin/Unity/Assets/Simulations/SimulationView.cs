@@ -452,7 +452,7 @@ namespace Bellalin.Unity.Assets.Simulations
         /// </summary>
         private void UpdatePlayerScore()
         {
-            if (!DataContext.HideScore && (statToShow.HasValue || DataContext.AdditionalStatText.HasValue || statToShow != DataContext.StatToShow))
+            if (!DataContext.HideScore && (DataContext.StatToShow.HasValue || DataContext.AdditionalStatText.HasValue))
             {
                 // From here statToShow follows DataContext.StatToShow.
                 statToShow = DataContext.StatToShow;
