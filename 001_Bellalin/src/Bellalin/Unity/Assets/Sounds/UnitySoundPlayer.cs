@@ -630,7 +630,7 @@ namespace Bellalin.Unity.Assets.Sounds
         public void Play(Music music)
         {
             StopCoroutine("PlayMusicInternal");
-            StartCoroutine(PlayMusicInternal(music));
+            StartCoroutine("PlayMusicInternal", music);
         }
 
         private IEnumerator PlayMusicInternal(Music music)
