@@ -183,8 +183,8 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
             }
             else
             {
-                // StatusToStringId maps ChallengeAvailable to StringId.Challenge, so that status
-                // is captioned with the command's own description.
+                // StatusToStringId maps ChallengeAvailable to StringId.ChallengeAvailable, so that
+                // status is captioned with the challenge text for the option.
                 var status = StatusToStringId(command.GetStatusHandler(command.SelectedOption));
                 var selectedOptionText = ConfigurationModifierDescription.GetDisplayString(command.SelectedOption);
 
@@ -228,7 +228,7 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
                 case ConfigurationModifierAvailability.Active:
                     return StringId.Active;
                 case ConfigurationModifierAvailability.ChallengeAvailable:
-                    return StringId.Challenge;
+                    return StringId.ChallengeAvailable;
                 case ConfigurationModifierAvailability.Available:
                     return StringId.Available;
                 case ConfigurationModifierAvailability.Unlocked:
