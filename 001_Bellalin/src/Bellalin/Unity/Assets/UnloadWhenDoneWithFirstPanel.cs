@@ -11,7 +11,7 @@ namespace Bellalin.Unity.Assets {
 
         public override bool ShouldUnloadAsset(Game game) {
             // Assets are never freed while a screen transition is still running.
-            if(game.ActiveTransitionCount > 0) {
+            if(game != null && game.ActiveTransitionCount > 0) {
                 return false;
             }
             // Without a profile manager or primary profile there is no selected world to check, so
