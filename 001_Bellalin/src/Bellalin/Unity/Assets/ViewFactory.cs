@@ -75,7 +75,7 @@ namespace Bellalin.Unity.Assets
             // Entry i is the pool size for the ViewType whose value is i, one per value below
             // TotalNumberOfViewTypes. Keep the order in step with the enum.
             viewTypeAllocationCounts = new int[] {
-                boardParticleAllocationCount, match3ParticleAllocationCount, sequenceCountParticleAllocationCount, afterImageParticleAllocationCount, 120, shockWaveDustAllocationCount, patternCompleteParticleAllocationCount, patternBrokenParticleAllocationCount, 12, 460, 90, 20, 5, 10, 10, 5, 5, 5, sparkleParticleAllocationCount, 20, 92, 16, 5, playerProfileViewAllocation, 5
+                boardParticleAllocationCount, match3ParticleAllocationCount, sequenceCountParticleAllocationCount, afterImageParticleAllocationCount, shockWaveDustAllocationCount, patternCompleteParticleAllocationCount, patternBrokenParticleAllocationCount, 120, 12, 460, 90, 20, 5, 10, 10, 5, 5, 5, sparkleParticleAllocationCount, 20, 92, 16, 5, playerProfileViewAllocation, 5
             };
         }
 
