@@ -37,6 +37,7 @@ namespace Dramelix.PlatformSpecific.Network
 			this.pendingLeaderboardMessages.Add(androidLeaderboardRequest);
 			if (!flag)
 			{
+				this.startedLeaderboardMessages.Add(androidLeaderboardRequest);
 				androidLeaderboardRequest.HandleMessage();
 			}
 		}
@@ -44,14 +45,22 @@ namespace Dramelix.PlatformSpecific.Network
 		public void RemoveMessage(AndroidLeaderboardRequest leaderboardRequest)
 		{
 			this.pendingLeaderboardMessages.Remove(leaderboardRequest);
+			this.startedLeaderboardMessages.Remove(leaderboardRequest);
 			bool isBlockingMessage = leaderboardRequest.IsBlockingMessage;
 			if (isBlockingMessage)
 			{
-				// Removing a blocking request handles every request still queued, including any
-				// that already started.
+				// Removing a blocking request handles queued requests that have not started yet,
+				// up to and including the next blocking request.
 				foreach (AndroidLeaderboardRequest androidLeaderboardRequest in this.pendingLeaderboardMessages)
 				{
-					androidLeaderboardRequest.HandleMessage();
+					if (this.startedLeaderboardMessages.Add(androidLeaderboardRequest))
+					{
+						androidLeaderboardRequest.HandleMessage();
+					}
+					if (androidLeaderboardRequest.IsBlockingMessage)
+					{
+						break;
+					}
 				}
 			}
 		}
@@ -74,9 +83,12 @@ namespace Dramelix.PlatformSpecific.Network
 				this.pendingLeaderboardMessages[i].CleanupNativeResources();
 			}
 			this.pendingLeaderboardMessages.Clear();
+			this.startedLeaderboardMessages.Clear();
 		}
 
 		private readonly List<AndroidLeaderboardRequest> pendingLeaderboardMessages;
+
+		private readonly HashSet<AndroidLeaderboardRequest> startedLeaderboardMessages = new HashSet<AndroidLeaderboardRequest>();
 
 		private readonly INetworkMessageFactory networkMessageFactory;
 	}
