@@ -1117,7 +1117,7 @@ namespace Bellalin.Common.Models.Boards
                     this.rowsToAdd.Enqueue(block);
                     // Inserting at index 0 puts the block at the top of the column straight away
                     // so board logic sees it, while rowsToAdd drives the visual drop-in later.
-                    Columns[i].Insert(0, block);
+                    Columns[column % this.NumberOfColumns].Insert(0, block);
                 }
                 else
                 {
