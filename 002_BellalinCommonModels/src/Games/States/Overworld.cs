@@ -338,7 +338,7 @@ namespace Bellalin.Common.Models.Games.States
                 // On free-to-play builds the home button appears only after at least one story
                 // match win.
                 var totalVictories = profile.Stats.Get(Stats.StatType.TotalMatchVictoriesStoryLevel);
-                return this.settings.GameServiceSettings.IsFreeToPlay && totalVictories > 0;
+                return !this.settings.GameServiceSettings.IsFreeToPlay || totalVictories > 0;
             }
         }
 
