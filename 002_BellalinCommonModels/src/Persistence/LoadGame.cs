@@ -195,6 +195,29 @@ namespace Bellalin.Common.Models.Persistence
             // Finishes only if the network side has already reported, succeeded or failed.
             if (FailedToLoadNetworkData || pendingNetworkData != null)
             {
+                if (pendingNetworkData != null)
+                {
+                    var pendingSettings = pendingNetworkData.One;
+                    var pendingStats = pendingNetworkData.Two;
+                    var pendingChallenges = pendingNetworkData.Three;
+
+                    // Player overrides their online save.
+                    if (this.Stats.Id < pendingStats.Id && !localDataIsLegacySave)
+                    {
+                        this.PlayerSettings.Reset();
+                        this.Stats.ResetAll();
+                        this.Challenges.Reset();
+                    }
+
+                    Bellalin.Common.Models.Persistence.PlayerSettings.Merge(pendingSettings, this.PlayerSettings, false);
+                    StatTracker.Merge(pendingStats, this.Stats, false);
+                    ChallengeMaker.Merge(pendingChallenges, this.Challenges);
+
+                    hasMergedLocalData = true;
+                    hasMergedNetworkData = true;
+                    pendingNetworkData = null;
+                }
+
                 MarkLoadAsFinished();
             }
         }
