@@ -263,6 +263,11 @@ namespace Bellalin.Common.Models.Persistence
         {
             IsWaitingOnCallback = false;
 
+            if (isNetworkSaveFileCorrupted)
+            {
+                this.Settings.NumberOfFailedNetworkReads += 1;
+            }
+
             // After three corrupted reads the network copy is abandoned: the Id is advanced and
             // the version zeroed so the next write replaces it.
             if (this.Settings.NumberOfFailedNetworkReads >= 3)
