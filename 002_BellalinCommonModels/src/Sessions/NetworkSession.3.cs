@@ -540,7 +540,7 @@ namespace Bellalin.Common.Models.Sessions {
                 INetworkProfile profile = AddProfile(playerId, machineId, false);
                 // The first local profile seen becomes LocalProfile. Every local profile is
                 // flagged as having its character index set.
-                if (profile.IsLocal) {
+                if (profile != null && profile.IsLocal) {
                     if (LocalProfile == null) {
                         LocalProfile = profile;
                     }
