@@ -68,7 +68,7 @@ namespace Bellalin.Common.Models.Sessions
 						if (message.HistoryTick >= targetNetworkProfile.HistoryAckManager.HistoryTick) {
 							int windowIndex = 0;
 
-							foreach (HistoryWindow playerHistory in message.HistoryWindows) {
+							foreach (HistoryWindow playerHistory in message.HistoryWindows ?? Enumerable.Empty<HistoryWindow>()) {
 								
 								INetworkProfile currProfile = (playerHistory.Player == targetProfile.PlayerId) ? targetNetworkProfile : GetProfile(playerHistory.Player) as INetworkProfile;
 								
