@@ -358,7 +358,7 @@ namespace Bellalin.Common.Models.Sessions
 						}
 					}
 					for (int i = 0; !alreadyPending && i < pendingLocalPlayers.Count; i++) {
-						if (pendingLocalPlayers[i].Equals (controller)) {
+						if (pendingLocalPlayers[i].One.Equals (controller)) {
 							alreadyPending = true;
 							break;
 						}
