@@ -74,11 +74,12 @@ namespace Bellalin.Common.Models.Sessions
 
             int max = Math.Min(list.Count, (int)SessionList.MaxSessions);
 
+            list.Reset();
+
             for (int i = 0; i < max; i++)
             {
                 SessionId sessionId;
-                // Reads from the list's current position, so ids before it are skipped and fewer
-                // than max may be written.
+                // Reads from the start of the list, since the cursor was rewound above.
                 if (list.GetNextSessionId(out sessionId))
                 {
                     writer.Write(sessionId.NetworkId);
