@@ -88,7 +88,16 @@ namespace Bellalin.Common.Models.Stats
             {
                // Removing any old entry first keeps at most one cached result per board, scope and
                // player.
-               this.InvalidateCache(scoreboardId, scoreboardType2);
+               for (int i = 0; i < this.scoreboardResults.Count; i++)
+               {
+                  if (this.scoreboardResults[i].ScoreboardId == scoreboardId && this.scoreboardResults[i].ScoreboardType == scoreboardType2 && this.scoreboardResults[i].PlayerId == profile.PlayerId)
+                  {
+                     this.scoreboardResults[i].Dispose();
+                     this.scoreboardResults.RemoveAt(i);
+                     this.scoreboardTimes.RemoveAt(i);
+                     i--;
+                  }
+               }
                this.scoreboardResults.Add(this.GetScores(profile, scoreboardId, 0, pageSize, scoreboardType2));
                this.scoreboardTimes.Add(now);
             }
