@@ -189,7 +189,7 @@ namespace Bellalin.Tests
             Assert.Contains("main: SelectMode", screens[5]);
             // At most 13 s of play in 41 s: the 30 s in the pause menu did not count. (The save
             // that carries the play time is not always written: a save still in progress drops
-            // later changes, as the first commit's repository does.)
+            // later changes, as the game's repository does.)
             Assert.InRange(SavedStats(folder).Get(StatType.TotalPlayTimeInSeconds), 0, 13);
         }
     }
