@@ -33,9 +33,9 @@ namespace Dramelix.PlatformSpecific.Network
 			AndroidLeaderboardRequest androidLeaderboardRequest = new AndroidLeaderboardRequest(this, message, this.networkMessageFactory);
 			// The head is checked before adding, so a new request never blocks itself. Only the
 			// head is checked, so a blocking request queued behind others holds nothing back.
-			bool flag = this.pendingLeaderboardMessages.Count > 0 && this.pendingLeaderboardMessages[0].IsBlockingMessage;
+			bool headIsBlocking = this.pendingLeaderboardMessages.Count > 0 && this.pendingLeaderboardMessages[0].IsBlockingMessage;
 			this.pendingLeaderboardMessages.Add(androidLeaderboardRequest);
-			if (!flag)
+			if (!headIsBlocking)
 			{
 				this.startedLeaderboardMessages.Add(androidLeaderboardRequest);
 				androidLeaderboardRequest.HandleMessage();
@@ -46,8 +46,7 @@ namespace Dramelix.PlatformSpecific.Network
 		{
 			this.pendingLeaderboardMessages.Remove(leaderboardRequest);
 			this.startedLeaderboardMessages.Remove(leaderboardRequest);
-			bool isBlockingMessage = leaderboardRequest.IsBlockingMessage;
-			if (isBlockingMessage)
+			if (leaderboardRequest.IsBlockingMessage)
 			{
 				// Removing a blocking request handles queued requests that have not started yet,
 				// up to and including the next blocking request.
@@ -68,8 +67,7 @@ namespace Dramelix.PlatformSpecific.Network
 		public void OnMessageRecieved(NetworkMessage message)
 		{
 			EventHandler<NetworkMessageEventArgs> messageReceived = this.MessageReceived;
-			bool flag = messageReceived != null;
-			if (flag)
+			if (messageReceived != null)
 			{
 				messageReceived(this, new NetworkMessageEventArgs(message));
 			}

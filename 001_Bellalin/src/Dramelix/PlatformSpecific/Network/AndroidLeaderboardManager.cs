@@ -55,8 +55,7 @@ namespace Dramelix.PlatformSpecific.Network
 			// Linear search by scoreboard. Boards live until cleanup, and later messages for the
 			// same scoreboard share its queue.
 			AndroidLeaderboard androidLeaderboard = this.leaderboards.Find((AndroidLeaderboard l) => l.ScoreboardId == scoreboardId);
-			bool flag = androidLeaderboard == null;
-			if (flag)
+			if (androidLeaderboard == null)
 			{
 				androidLeaderboard = new AndroidLeaderboard(scoreboardId, this.networkMessageFactory);
 				androidLeaderboard.MessageReceived += new EventHandler<NetworkMessageEventArgs>(this.OnLeaderboardMessageReceived);
@@ -67,8 +66,7 @@ namespace Dramelix.PlatformSpecific.Network
 
 		private void OnLeaderboardMessageReceived(object sender, NetworkMessageEventArgs args)
 		{
-			bool flag = this.MessageReceived != null;
-			if (flag)
+			if (this.MessageReceived != null)
 			{
 				// The sender stays the AndroidLeaderboard, not this manager, so handlers can tell
 				// which scoreboard replied.
