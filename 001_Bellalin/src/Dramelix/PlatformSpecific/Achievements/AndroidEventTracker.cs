@@ -61,14 +61,13 @@ namespace Dramelix.PlatformSpecific.Achievements
 		{
 			// levelId holds act * 100 plus a zero-based level: 305 gives act 3, level 6. Only acts
 			// 1 to 12 and levels 1 to 30 are reported; anything else is dropped.
-			int num = levelId / 100;
-			int num2 = levelId % 100 + 1;
-			bool flag = num < 1 || num > 12 || num2 < 1 || num2 > 30;
-			if (!flag)
+			int act = levelId / 100;
+			int level = levelId % 100 + 1;
+			if (!(act < 1 || act > 12 || level < 1 || level > 30))
 			{
 				// Replaces the passed count with absolute story progress. Act 3, level 6 gives 2 *
 				// 30 + 6 = 66.
-				completedLevelCount = (num - 1) * 30 + num2;
+				completedLevelCount = (act - 1) * 30 + level;
 				// The same count goes to all twelve trackers, with 12 mapping to the story-mode
 				// tracker. Since steps only rise, each tracker keeps the highest count reached.
 				for (int i = 12; i >= 1; i--)
