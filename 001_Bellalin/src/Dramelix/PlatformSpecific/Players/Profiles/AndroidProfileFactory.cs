@@ -345,7 +345,7 @@ namespace Dramelix.PlatformSpecific.Players.Profiles
             {
                 if (user.Picture == null)
                 {
-                    user.Picture = (IPicture)PictureFactory.CreateUpdatablePicture();
+                    user.Picture = PictureFactory.CreateUpdatablePicture();
                 }
 
                 platformServices.PlayerProfileTextures[user.PlayerId.NetworkIdString] = texture;
