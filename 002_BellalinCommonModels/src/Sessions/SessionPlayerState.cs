@@ -93,9 +93,9 @@ namespace Bellalin.Common.Models.Sessions {
 			playerTypeChanged = false;
 			playerRankChanged = false;
 
-			bool flag1 = null != this.profile;
-			bool flag2 = player.PlayerType != PlayerType.Network && player.PlayerType != PlayerType.Closed && player.PlayerType != PlayerType.None;
-			if (flag1 != flag2 || (flag1 && this.profile.PlayerId != this.player.Profile.PlayerId)) {
+			bool hasProfile = null != this.profile;
+			bool needsProfile = player.PlayerType != PlayerType.Network && player.PlayerType != PlayerType.Closed && player.PlayerType != PlayerType.None;
+			if (hasProfile != needsProfile || (hasProfile && this.profile.PlayerId != this.player.Profile.PlayerId)) {
 				if (this.profile != null) {
 					this.profile.Dispose();
 					profileToRemove = this.profile;
@@ -108,7 +108,7 @@ namespace Bellalin.Common.Models.Sessions {
 					IsSpawning = false;
 				}
 
-				if (flag2) {
+				if (needsProfile) {
 					if (player.Profile != null && player.Profile.HasNetworkProfile && player.Profile is INetworkProfile) {
 						this.profile = (INetworkProfile)player.Profile;
 						this.profile.PlayerHistory.ClearHistory();
