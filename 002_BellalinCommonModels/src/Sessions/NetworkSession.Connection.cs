@@ -166,10 +166,10 @@ namespace Bellalin.Common.Models.Sessions {
                 if (!String.IsNullOrEmpty(message.PlayerName)) {
                     // Update machine player as well as guest players
                     profile.UpdateName(message.PlayerName);
-                    foreach (INetworkProfile profile2 in profiles) {
-                        if (profile2.PlayerId.IsChildOf(message.Sender)
-                            && !profile2.PlayerId.PlayerType.IsRobot()) {
-                            profile2.UpdateName(message.PlayerName);
+                    foreach (INetworkProfile otherProfile in profiles) {
+                        if (otherProfile.PlayerId.IsChildOf(message.Sender)
+                            && !otherProfile.PlayerId.PlayerType.IsRobot()) {
+                            otherProfile.UpdateName(message.PlayerName);
                         }
                     }
                 }

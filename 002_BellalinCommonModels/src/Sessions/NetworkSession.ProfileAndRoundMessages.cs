@@ -77,8 +77,8 @@ namespace Bellalin.Common.Models.Sessions
 				IPlayer otherPlayer = GetPlayer(message.Player);
 				if (otherPlayer != null)
 				{
-					Notification notification2 = notificationFactory.CreatePlayerBootedNotification(otherPlayer);
-					notificationManager.AddNotification(notification2);
+					Notification bootedNotification = notificationFactory.CreatePlayerBootedNotification(otherPlayer);
+					notificationManager.AddNotification(bootedNotification);
 					return;
 				}
 			}
@@ -142,16 +142,16 @@ namespace Bellalin.Common.Models.Sessions
 				int j = 0;
 				// Message seeds and local players are paired by index, so only the shorter of the
 				// two lists is applied and extra entries on either side are ignored.
-				int num = Math.Min(message.Seeds.Count, players.Count);
-				while (j < num)
+				int pairedCount = Math.Min(message.Seeds.Count, players.Count);
+				while (j < pairedCount)
 				{
 					int incrementingSeed = players[j].RandomHelperFactory.GetIncrementingSeed(false);
-					int num2 = message.Seeds[j];
+					int messageSeed = message.Seeds[j];
 					// The seed is written only when it differs, so a repeated round message leaves
 					// each player's random sequence where it is.
-					if (incrementingSeed != num2)
+					if (incrementingSeed != messageSeed)
 					{
-						players[j].RandomHelperFactory.SetIncrementingSeed(num2);
+						players[j].RandomHelperFactory.SetIncrementingSeed(messageSeed);
 					}
 					j++;
 				}
@@ -305,12 +305,12 @@ namespace Bellalin.Common.Models.Sessions
 				int count = profiles.Count;
 				while (k < count)
 				{
-					PlayerId playerId2 = profiles[k].PlayerId;
+					PlayerId profilePlayerId = profiles[k].PlayerId;
 					// After the local profile takes a slot, the first other profile already
 					// holding that slot is removed so two profiles never share one.
-					if (playerId2 != LocalProfile.PlayerId && (profiles[k].MultiplayerProfileState & MultiplayerProfileState.Slot) == MultiplayerProfileState.Slot && profiles[k].Slot == LocalProfile.Slot)
+					if (profilePlayerId != LocalProfile.PlayerId && (profiles[k].MultiplayerProfileState & MultiplayerProfileState.Slot) == MultiplayerProfileState.Slot && profiles[k].Slot == LocalProfile.Slot)
 					{
-						RemoveProfile(playerId2);
+						RemoveProfile(profilePlayerId);
 						break;
 					}
 					k++;
@@ -436,11 +436,11 @@ namespace Bellalin.Common.Models.Sessions
 			if (preserveBots)
 			{
 				slotNumber = 0;
-				foreach (IPlayer player2 in Players)
+				foreach (IPlayer player in Players)
 				{
-					if (!player2.PlayerTypeForDisplay.IsHuman() && slotNumber != changedProfile.Slot && AvailableCharactersCache.Contains(player2.CharacterIndex))
+					if (!player.PlayerTypeForDisplay.IsHuman() && slotNumber != changedProfile.Slot && AvailableCharactersCache.Contains(player.CharacterIndex))
 					{
-						AvailableCharactersCache.Remove(player2.CharacterIndex);
+						AvailableCharactersCache.Remove(player.CharacterIndex);
 					}
 					slotNumber++;
 				}
@@ -465,28 +465,28 @@ namespace Bellalin.Common.Models.Sessions
 			}
 			slotNumber = 0;
 			IPlayer duplicatePlayer = null;
-			foreach (IPlayer player3 in Players)
+			foreach (IPlayer player in Players)
 			{
 				// Only one bot sharing the new character is reassigned, and it chooses from what
 				// remains after the other bots' characters are removed.
-				if (!player3.PlayerTypeForDisplay.IsHuman() && slotNumber != changedProfile.Slot)
+				if (!player.PlayerTypeForDisplay.IsHuman() && slotNumber != changedProfile.Slot)
 				{
-					if (player3.CharacterIndex == changedProfile.CharacterIndex)
+					if (player.CharacterIndex == changedProfile.CharacterIndex)
 					{
-						duplicatePlayer = player3;
+						duplicatePlayer = player;
 					}
-					else if (AvailableCharactersCache.Contains(player3.CharacterIndex))
+					else if (AvailableCharactersCache.Contains(player.CharacterIndex))
 					{
-						AvailableCharactersCache.Remove(player3.CharacterIndex);
+						AvailableCharactersCache.Remove(player.CharacterIndex);
 					}
 				}
 				slotNumber++;
 			}
 			if (duplicatePlayer != null)
 			{
-				List<int> filteredAvailableAvatarList2 = hostPlayer.Profile.UnlockableSettings.GetFilteredAvailableAvatarList(AvailableCharactersCache);
-				RandomHelper.SharedRandom.Shuffle(filteredAvailableAvatarList2);
-				duplicatePlayer.CharacterIndex = filteredAvailableAvatarList2[0];
+				List<int> duplicateAvatarList = hostPlayer.Profile.UnlockableSettings.GetFilteredAvailableAvatarList(AvailableCharactersCache);
+				RandomHelper.SharedRandom.Shuffle(duplicateAvatarList);
+				duplicatePlayer.CharacterIndex = duplicateAvatarList[0];
 			}
 		}
 
@@ -508,8 +508,8 @@ namespace Bellalin.Common.Models.Sessions
 			{
 				// The voice channel is created lazily on first decoded audio and uses the
 				// configured sample rate.
-				uint num = microphone.TranslateRemoteVoiceData(compressedData, compressedDataSize, uncompressedVoiceData);
-				if (num > 0U)
+				uint uncompressedSize = microphone.TranslateRemoteVoiceData(compressedData, compressedDataSize, uncompressedVoiceData);
+				if (uncompressedSize > 0U)
 				{
 					if (networkProfile.VoiceChannel == null)
 					{
@@ -517,7 +517,7 @@ namespace Bellalin.Common.Models.Sessions
 					}
 					networkProfile.NetworkVoiceState = VoiceState.Talking;
 					networkProfile.VoiceState = VoiceState.Talking;
-					networkProfile.VoiceChannel.PlayVoiceData(uncompressedVoiceData, num);
+					networkProfile.VoiceChannel.PlayVoiceData(uncompressedVoiceData, uncompressedSize);
 				}
 			}
 		}
@@ -570,9 +570,9 @@ namespace Bellalin.Common.Models.Sessions
 						guests.Add(networkProfile);
 					}
 				}
-				foreach (INetworkProfile profile2 in guests)
+				foreach (INetworkProfile guest in guests)
 				{
-					RemoveProfile(profile2.PlayerId);
+					RemoveProfile(guest.PlayerId);
 				}
 			}
 		}
