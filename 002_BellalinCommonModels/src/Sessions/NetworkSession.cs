@@ -75,7 +75,7 @@ namespace Bellalin.Common.Models.Sessions
 			treatBotSlotsAsClosed = false;
 			// The buffer is twice the sample rate in bytes, so 16000 Hz gives 32000 bytes.
 			uncompressedVoiceData = new byte[settings.AudioSettings.VoiceSampleRate * 2u];
-			unsolicitedMessages = new List<NetworkMessage> (8);
+			unsolicitedMessages = new List<NetworkMessage> (MaxUnsolicitedMessageCount);
 			this.voiceChannelFactory = voiceChannelFactory;
 			this.entitlementManager = entitlementManager;
 
