@@ -13,8 +13,7 @@ namespace Bellalin.Unity.Assets
 		{
 			get
 			{
-				bool flag = PlatformServicesView.instance == null;
-				if (flag)
+				if (PlatformServicesView.instance == null)
 				{
 					// PreLoad runs first so the factory exists. Its error result is not checked
 					// here.
@@ -32,8 +31,7 @@ namespace Bellalin.Unity.Assets
 		/// </summary>
 		public static bool PreLoad()
 		{
-			bool flag = PlatformServicesView.factory == null;
-			if (flag)
+			if (PlatformServicesView.factory == null)
 			{
 				PlatformServicesView.factory = PlatformServicesFactory.CreateFactory();
 			}

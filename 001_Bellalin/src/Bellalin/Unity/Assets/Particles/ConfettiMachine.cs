@@ -18,8 +18,7 @@ namespace Bellalin.Unity.Assets.Particles
 
 		public static void FireConfettiFromBottomCorners()
 		{
-			bool flag = ConfettiMachine.particles == null;
-			if (flag)
+			if (ConfettiMachine.particles == null)
 			{
 				// GameObject.Find returns null when no active object has this name, so
 				// "GlobalParticles" must be in the scene before any confetti fires.
@@ -37,8 +36,7 @@ namespace Bellalin.Unity.Assets.Particles
 
 		public static void FireConfettiFromTop()
 		{
-			bool flag = ConfettiMachine.particles == null;
-			if (flag)
+			if (ConfettiMachine.particles == null)
 			{
 				ConfettiMachine.particles = UnityEngine.GameObject.Find("GlobalParticles").GetComponent<ParticleContainerView>();
 			}

@@ -23,12 +23,10 @@ namespace Bellalin.Unity.Assets.Particles
 		public void AddParticle(ParticleDescription particleDescription)
 		{
 			// When the platform setting disables noncritical particles, nothing is spawned.
-			bool disableNoncriticalParticles = PlatformServicesView.Instance.GameServiceSettings.DisableNoncriticalParticles;
-			if (!disableNoncriticalParticles)
+			if (!PlatformServicesView.Instance.GameServiceSettings.DisableNoncriticalParticles)
 			{
 				// After SoftDestroyChildren has run, no more particles are added.
-				bool flag = this.isDestroyed;
-				if (!flag)
+				if (!this.isDestroyed)
 				{
 					for (int i = 0; i < particleDescription.NumberOfParticles; i++)
 					{
@@ -47,8 +45,7 @@ namespace Bellalin.Unity.Assets.Particles
 			{
 				Transform child = base.transform.GetChild(i);
 				ParticleView component = child.GetComponent<ParticleView>();
-				bool flag = component != null;
-				if (flag)
+				if (component != null)
 				{
 					component.SoftDestroy();
 					// Steps the index back because the loop expects a soft-destroyed child to

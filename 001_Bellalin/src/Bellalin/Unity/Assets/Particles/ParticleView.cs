@@ -17,15 +17,12 @@ namespace Bellalin.Unity.Assets.Particles
 	{
 		public void Update()
 		{
-			bool isPaused = GameView.IsPaused;
-			if (!isPaused)
+			if (!GameView.IsPaused)
 			{
-				bool flag = this.hasBeenSoftDestroyed;
-				if (!flag)
+				if (!this.hasBeenSoftDestroyed)
 				{
 					// Nothing moves before Setup, or while a delayed start is pending.
-					bool flag2 = !this.isSetup || this.isWaiting;
-					if (!flag2)
+					if (this.isSetup && !this.isWaiting)
 					{
 						Vector3 vector = base.transform.localPosition;
 						// Position uses the velocity from before this frame's acceleration.
@@ -38,8 +35,7 @@ namespace Bellalin.Unity.Assets.Particles
 						vector2 += 6.2831855f * this.torque * Time.deltaTime;
 						base.transform.localPosition = vector;
 						base.transform.eulerAngles = vector2;
-						bool flag3 = this.damping > 0f;
-						if (flag3)
+						if (this.damping > 0f)
 						{
 							// A damping of 0.0225 at 60 fps (deltaTime about 0.0167) multiplies
 							// velocity by about 0.9625 each frame.
@@ -47,15 +43,13 @@ namespace Bellalin.Unity.Assets.Particles
 							// Below a speed of about 0.316 (squared 0.1), the particle stops and
 							// damping switches off for good. Acceleration still applies after
 							// that.
-							bool flag4 = this.velocity.sqrMagnitude < 0.1f;
-							if (flag4)
+							if (this.velocity.sqrMagnitude < 0.1f)
 							{
 								this.velocity = Vector3.zero;
 								this.damping = 0f;
 							}
 						}
-						bool flag5 = this.opacityVelocity > 0f;
-						if (flag5)
+						if (this.opacityVelocity > 0f)
 						{
 							// Opacity is shown through scale, not sprite alpha. Setting the x/y
 							// scale to the opacity replaces the random scale from Setup, and the
@@ -63,8 +57,7 @@ namespace Bellalin.Unity.Assets.Particles
 							this.opacity = Mathf.Max(0f, this.opacity - this.opacityVelocity * Time.deltaTime);
 							Vector3 localScale = new Vector3(this.opacity, this.opacity, 1f);
 							base.transform.localScale = localScale;
-							bool flag6 = this.opacity == 0f;
-							if (flag6)
+							if (this.opacity == 0f)
 							{
 								this.opacityVelocity = 0f;
 							}
@@ -72,18 +65,15 @@ namespace Bellalin.Unity.Assets.Particles
 						// Expiry does not end this frame's update, so the scaling below still runs
 						// once.
 						this.lifetime -= Time.deltaTime;
-						bool flag7 = this.lifetime <= 0f;
-						if (flag7)
+						if (this.lifetime <= 0f)
 						{
 							this.isSetup = false;
 							this.SoftDestroy();
 						}
-						bool flag8 = this.scaleRate > 0f;
-						if (flag8)
+						if (this.scaleRate > 0f)
 						{
 							Vector3 localScale2 = base.transform.localScale;
-							bool flag9 = localScale2.sqrMagnitude > 0.1f;
-							if (flag9)
+							if (localScale2.sqrMagnitude > 0.1f)
 							{
 								localScale2.x = Mathf.Max(0f, localScale2.x - this.scaleRate * Time.deltaTime);
 								localScale2.y = Mathf.Max(0f, localScale2.y - this.scaleRate * Time.deltaTime);
@@ -100,8 +90,7 @@ namespace Bellalin.Unity.Assets.Particles
 		/// </summary>
 		public override void SoftDestroy()
 		{
-			bool flag = this.hasBeenSoftDestroyed;
-			if (!flag)
+			if (!this.hasBeenSoftDestroyed)
 			{
 				base.SoftDestroy();
 				this.hasBeenSoftDestroyed = true;
@@ -124,8 +113,7 @@ namespace Bellalin.Unity.Assets.Particles
 			this.spriteRenderer.sprite = Atlases.Instance.StandardParticles[(int)description.ParticleName];
 			// Only Glow draws on "AboveBoards". Every other shape uses "Default".
 			int sortingLayerID = SortingLayer.NameToID("AboveBoards");
-			bool flag = description.ParticleName != ParticleName.Glow;
-			if (flag)
+			if (description.ParticleName != ParticleName.Glow)
 			{
 				sortingLayerID = SortingLayer.NameToID("Default");
 			}
@@ -139,8 +127,7 @@ namespace Bellalin.Unity.Assets.Particles
 			// drawn from the range.
 			this.opacityVelocity = ((description.OpacityVelocityRange.Length == 0f) ? description.OpacityVelocity : RandomHelper.RandomBetween(description.OpacityVelocityRange.X, description.OpacityVelocityRange.Y));
 			float num2 = 1f;
-			bool flag2 = description.ScaleWithVelocityFunction != null;
-			if (flag2)
+			if (description.ScaleWithVelocityFunction != null)
 			{
 				// num is the speed drawn from the theta path. It is 0 when there is no theta
 				// range, so the function then receives 0.
@@ -153,8 +140,7 @@ namespace Bellalin.Unity.Assets.Particles
 			base.transform.localScale = new Vector3(num2, num2, 1f);
 			this.damping = description.Damping;
 			base.transform.localPosition = Vector3.zero;
-			bool coordinatesAreInLogicalSpace = description.CoordinatesAreInLogicalSpace;
-			if (coordinatesAreInLogicalSpace)
+			if (description.CoordinatesAreInLogicalSpace)
 			{
 				base.transform.localPosition = this.GetPositionFor(description);
 			}
@@ -163,8 +149,7 @@ namespace Bellalin.Unity.Assets.Particles
 				// World-space placement. A Z of 0 then forces the local z to 0 instead of the
 				// world z.
 				base.transform.position = this.GetPositionFor(description);
-				bool flag4 = description.Z == 0f;
-				if (flag4)
+				if (description.Z == 0f)
 				{
 					Vector3 localPosition = base.transform.localPosition;
 					localPosition.z = 0f;
@@ -174,8 +159,7 @@ namespace Bellalin.Unity.Assets.Particles
 			base.gameObject.SetActive(true);
 			// Mask 255 tints ColorRGB by a random brightness from 0.5 to 1 at full alpha. Any
 			// other mask picks a random colour from that mask.
-			bool flag5 = description.RandomizedColorMask == 255;
-			if (flag5)
+			if (description.RandomizedColorMask == 255)
 			{
 				float t = RandomHelper.RandomBetween(0.5f, 1f);
 				Color color = new Color(description.ColorRGB.X, description.ColorRGB.Y, description.ColorRGB.Z) * t;
@@ -187,16 +171,14 @@ namespace Bellalin.Unity.Assets.Particles
 				this.spriteRenderer.color = ColorFactory.GetRandomColor(description.RandomizedColorMask);
 			}
 			// A starting opacity below 1 replaces the random scale with the opacity.
-			bool flag6 = description.StartingOpacity < 1f;
-			if (flag6)
+			if (description.StartingOpacity < 1f)
 			{
 				Vector3 localScale = new Vector3(description.StartingOpacity, description.StartingOpacity, 1f);
 				base.transform.localScale = localScale;
 			}
 			// The wait is Delay plus a random share of CreateOverTime. With Delay 0 and
 			// CreateOverTime 0.5, each particle starts within the first half second.
-			bool flag7 = description.CreateOverTime > 0f || description.Delay > 0f;
-			if (flag7)
+			if (description.CreateOverTime > 0f || description.Delay > 0f)
 			{
 				this.isWaiting = true;
 				float howLong = description.Delay + RandomHelper.SharedRandom.RandomBetween(0f, description.CreateOverTime);
@@ -207,8 +189,7 @@ namespace Bellalin.Unity.Assets.Particles
 				this.isWaiting = false;
 			}
 			this.scaleRate = 0f;
-			bool flag8 = description.ScaleRate > 0f;
-			if (flag8)
+			if (description.ScaleRate > 0f)
 			{
 				this.scaleRate = description.ScaleRate;
 			}
@@ -223,8 +204,7 @@ namespace Bellalin.Unity.Assets.Particles
 			base.transform.localPosition = new Vector3(1000f, 1000f);
 			yield return new WaitForSeconds(howLong);
 			base.transform.localPosition = position;
-			bool flag = !base.IsDestroyed;
-			if (flag)
+			if (!base.IsDestroyed)
 			{
 				base.gameObject.SetActive(true);
 				// On start, the scale is set to the opacity, which replaces the random scale from
@@ -240,8 +220,7 @@ namespace Bellalin.Unity.Assets.Particles
 		{
 			float x;
 			float y;
-			bool coordinatesAreInLogicalSpace = description.CoordinatesAreInLogicalSpace;
-			if (coordinatesAreInLogicalSpace)
+			if (description.CoordinatesAreInLogicalSpace)
 			{
 				// Logical space scales the ranges by 0.6 and flips the vertical sign. A vertical
 				// range of (2, 4) gives y between -1.2 and -2.4.
@@ -258,9 +237,8 @@ namespace Bellalin.Unity.Assets.Particles
 
 		private Vector3 GetVelocityFor(ParticleDescription description, out float velocityMagnitude)
 		{
-			bool flag = description.VelocityTheta.Length != 0f;
 			Vector3 result;
-			if (flag)
+			if (description.VelocityTheta.Length != 0f)
 			{
 				result = this.GetVelocityWithTheta(description, out velocityMagnitude);
 			}
