@@ -56,15 +56,15 @@ namespace Bellalin.Unity.Assets.Particles
 			ParticleDescription particleDescription = new ParticleDescription(name, false);
 			// The right side mirrors the left about 90: 180 - 40 = 140 and 180 - 80 = 100. The
 			// speed pair 14 to 24 is shared.
-			int num2 = leftSide ? 40 : 140;
-			int num3 = leftSide ? 80 : 100;
-			int num4 = 14;
-			int num5 = 24;
+			int minimumTheta = leftSide ? 40 : 140;
+			int maximumTheta = leftSide ? 80 : 100;
+			int minimumSpeed = 14;
+			int maximumSpeed = 24;
 			// Starting x band is -11 to -10 on the left and 9 to 10 on the right, with y at -4 on
 			// both sides.
-			int num6 = leftSide ? -11 : 9;
-			int num7 = leftSide ? -10 : 10;
-			particleDescription.Emit(numberOfParticles).Over(0.125f).RunFor(4f).Spin(96f).WithFriction(0.0225f).FadeOut(5f).StartingSpeedUsingTheta(num2, num3, num4, num5).WithGravity(-0.08f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).StartingBetween(num6, -4f, num7, -4f).AtZ(0f);
+			int minimumX = leftSide ? -11 : 9;
+			int maximumX = leftSide ? -10 : 10;
+			particleDescription.Emit(numberOfParticles).Over(0.125f).RunFor(4f).Spin(96f).WithFriction(0.0225f).FadeOut(5f).StartingSpeedUsingTheta(minimumTheta, maximumTheta, minimumSpeed, maximumSpeed).WithGravity(-0.08f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).StartingBetween(minimumX, -4f, maximumX, -4f).AtZ(0f);
 			particles.AddParticle(particleDescription);
 		}
 
@@ -73,9 +73,9 @@ namespace Bellalin.Unity.Assets.Particles
 			int numberOfParticles = 30;
 			ParticleDescription particleDescription = new ParticleDescription(name, false);
 			// Top bursts start across x -10 to 10 at y 7.
-			int num4 = -10;
-			int num5 = 10;
-			particleDescription.Emit(numberOfParticles).Over(0.5f).RunFor(8f).Spin(48f).StartingSpeedsBetween(0f, 0f, -1f, -2f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).FadeOut(4f).StartingBetween(num4, 7f, num5, 7f).AtZ(0f);
+			int minimumX = -10;
+			int maximumX = 10;
+			particleDescription.Emit(numberOfParticles).Over(0.5f).RunFor(8f).Spin(48f).StartingSpeedsBetween(0f, 0f, -1f, -2f).WithStartingOpacity(1f).WithRandomStartingColor(BlockTypeCollisionMaskHelper.GetCollisionMaskIncludingGenericWildcards(BlockType.Wildcard)).ScaleBetween(0.2f, 0.8f).FadeOut(4f).StartingBetween(minimumX, 7f, maximumX, 7f).AtZ(0f);
 			particles.AddParticle(particleDescription);
 		}
 	}

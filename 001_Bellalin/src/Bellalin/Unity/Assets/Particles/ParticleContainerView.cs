@@ -30,9 +30,9 @@ namespace Bellalin.Unity.Assets.Particles
 				{
 					for (int i = 0; i < particleDescription.NumberOfParticles; i++)
 					{
-						GameObject gameObject = ViewFactory.CreateFromPool<object, ParticleView>(this.sharedUnusedFakeModel, this.ParticlePrefab, ViewType.StandardParticle, base.transform);
-						ParticleView component = gameObject.GetComponent<ParticleView>();
-						component.Setup(particleDescription);
+						GameObject particleObject = ViewFactory.CreateFromPool<object, ParticleView>(this.sharedUnusedFakeModel, this.ParticlePrefab, ViewType.StandardParticle, base.transform);
+						ParticleView particle = particleObject.GetComponent<ParticleView>();
+						particle.Setup(particleDescription);
 					}
 				}
 			}
@@ -44,10 +44,10 @@ namespace Bellalin.Unity.Assets.Particles
 			for (int i = 0; i < base.transform.childCount; i++)
 			{
 				Transform child = base.transform.GetChild(i);
-				ParticleView component = child.GetComponent<ParticleView>();
-				if (component != null)
+				ParticleView particle = child.GetComponent<ParticleView>();
+				if (particle != null)
 				{
-					component.SoftDestroy();
+					particle.SoftDestroy();
 					// Steps the index back because the loop expects a soft-destroyed child to
 					// leave this transform. A child that stayed would be visited again.
 					i--;

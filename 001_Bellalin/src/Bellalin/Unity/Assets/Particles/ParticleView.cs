@@ -24,17 +24,17 @@ namespace Bellalin.Unity.Assets.Particles
 					// Nothing moves before Setup, or while a delayed start is pending.
 					if (this.isSetup && !this.isWaiting)
 					{
-						Vector3 vector = base.transform.localPosition;
+						Vector3 position = base.transform.localPosition;
 						// Position uses the velocity from before this frame's acceleration.
 						// Acceleration is added once per frame, not scaled by deltaTime.
-						vector += this.velocity * Time.deltaTime;
+						position += this.velocity * Time.deltaTime;
 						this.velocity += this.acceleration;
-						Vector3 vector2 = base.transform.localEulerAngles;
+						Vector3 angles = base.transform.localEulerAngles;
 						// Euler angles are in degrees, so a torque of 96 turns about 603 degrees
 						// per second.
-						vector2 += 6.2831855f * this.torque * Time.deltaTime;
-						base.transform.localPosition = vector;
-						base.transform.eulerAngles = vector2;
+						angles += 6.2831855f * this.torque * Time.deltaTime;
+						base.transform.localPosition = position;
+						base.transform.eulerAngles = angles;
 						if (this.damping > 0f)
 						{
 							// A damping of 0.0225 at 60 fps (deltaTime about 0.0167) multiplies
@@ -72,12 +72,12 @@ namespace Bellalin.Unity.Assets.Particles
 						}
 						if (this.scaleRate > 0f)
 						{
-							Vector3 localScale2 = base.transform.localScale;
-							if (localScale2.sqrMagnitude > 0.1f)
+							Vector3 scale = base.transform.localScale;
+							if (scale.sqrMagnitude > 0.1f)
 							{
-								localScale2.x = Mathf.Max(0f, localScale2.x - this.scaleRate * Time.deltaTime);
-								localScale2.y = Mathf.Max(0f, localScale2.y - this.scaleRate * Time.deltaTime);
-								base.transform.localScale = localScale2;
+								scale.x = Mathf.Max(0f, scale.x - this.scaleRate * Time.deltaTime);
+								scale.y = Mathf.Max(0f, scale.y - this.scaleRate * Time.deltaTime);
+								base.transform.localScale = scale;
 							}
 						}
 					}
@@ -118,26 +118,26 @@ namespace Bellalin.Unity.Assets.Particles
 				sortingLayerID = SortingLayer.NameToID("Default");
 			}
 			this.spriteRenderer.sortingLayerID = sortingLayerID;
-			float num;
-			this.velocity = this.GetVelocityFor(description, out num);
+			float speed;
+			this.velocity = this.GetVelocityFor(description, out speed);
 			this.acceleration = description.Acceleration.ToUnityVector();
 			this.torque = new Vector3(0f, 0f, description.Torque);
 			this.opacity = description.StartingOpacity;
 			// A zero-length range means the fixed OpacityVelocity is used. Otherwise a value is
 			// drawn from the range.
 			this.opacityVelocity = ((description.OpacityVelocityRange.Length == 0f) ? description.OpacityVelocity : RandomHelper.RandomBetween(description.OpacityVelocityRange.X, description.OpacityVelocityRange.Y));
-			float num2 = 1f;
+			float scale = 1f;
 			if (description.ScaleWithVelocityFunction != null)
 			{
-				// num is the speed drawn from the theta path. It is 0 when there is no theta
+				// speed is the magnitude drawn from the theta path. It is 0 when there is no theta
 				// range, so the function then receives 0.
-				num2 = description.ScaleWithVelocityFunction(num);
+				scale = description.ScaleWithVelocityFunction(speed);
 			}
 			else
 			{
-				num2 = RandomHelper.RandomBetween(description.ScaleRange.X, description.ScaleRange.Y);
+				scale = RandomHelper.RandomBetween(description.ScaleRange.X, description.ScaleRange.Y);
 			}
-			base.transform.localScale = new Vector3(num2, num2, 1f);
+			base.transform.localScale = new Vector3(scale, scale, 1f);
 			this.damping = description.Damping;
 			base.transform.localPosition = Vector3.zero;
 			if (description.CoordinatesAreInLogicalSpace)
@@ -254,11 +254,11 @@ namespace Bellalin.Unity.Assets.Particles
 
 		private Vector3 GetVelocityWithTheta(ParticleDescription description, out float magnitude)
 		{
-			float f = RandomHelper.RandomBetween(description.VelocityTheta.X, description.VelocityTheta.Y);
+			float theta = RandomHelper.RandomBetween(description.VelocityTheta.X, description.VelocityTheta.Y);
 			magnitude = RandomHelper.RandomBetween(description.VelocityMagnitude.X, description.VelocityMagnitude.Y);
 			// Degrees to radians. A theta of 90 points straight up: (0, magnitude).
-			float num = 3.1415927f * f / 180f;
-			return new Vector3(Mathf.Cos(num), Mathf.Sin(num)) * magnitude;
+			float radians = 3.1415927f * theta / 180f;
+			return new Vector3(Mathf.Cos(radians), Mathf.Sin(radians)) * magnitude;
 		}
 
 		private SpriteRenderer spriteRenderer;
