@@ -32,18 +32,18 @@ namespace Bellalin.Unity.Assets.Lobby
 			DescriptionText.text = Strings.Localize(MedalMaker.ToLongDescription(medal), new object[0]);
 			// The sprite slot is the medal id minus a fixed base, with two ids mapped to explicit
 			// slots instead. For example, id 1960 gives slot 6.
-			int num = (int)medal.Id - 1954;
+			int spriteIndex = (int)medal.Id - 1954;
 			if((int)medal.Id == 1975)
 			{
-				num = 18;
+				spriteIndex = 18;
 			} else if((int)medal.Id == 1976)
 			{
-				num = 20;
+				spriteIndex = 20;
 			}
 			// An out-of-range slot leaves the image's current sprite unchanged.
-			if(num < Atlases.Instance.MedalSprites.Length && num >= 0)
+			if(spriteIndex < Atlases.Instance.MedalSprites.Length && spriteIndex >= 0)
 			{
-				MedalImage.sprite = Atlases.Instance.MedalSprites[num];
+				MedalImage.sprite = Atlases.Instance.MedalSprites[spriteIndex];
 			}
 			EarnedDescriptionBackground.SetActive(timesEarned > 0);
 			EarnedObj.SetActive(timesEarned > 0);

@@ -78,11 +78,9 @@ namespace Bellalin.Unity.Assets.Games.States
                     this.pendingNextPanelRequest = null;
                 }
             }
-            PanelId? nullable = this.nextPanel;
-            PanelId? nextPanelId = base.DataContext.NextPanelId;
             // A new preload starts each time the model's next panel changes. Preloads pass true as
             // the last loader argument, while panels shown directly pass false.
-            if (nullable != nextPanelId && base.DataContext.PreloadNextPanel)
+            if (this.nextPanel != base.DataContext.NextPanelId && base.DataContext.PreloadNextPanel)
             {
                 this.nextPanel = base.DataContext.NextPanelId;
                 if (this.nextPanel.HasValue)
@@ -132,12 +130,12 @@ namespace Bellalin.Unity.Assets.Games.States
         /// </summary>
         private PanelView CreatePanel(Sprite sprite)
         {
-            GameObject gameObject = ViewFactory.Create<CutscenePlayer, PanelView>(base.DataContext, (!LayoutManager.Instance.IsInPortraitMode() ? this.PanelPrefab : this.PanelPortraitPrefab), base.transform);
-            gameObject.name = string.Concat("Panel", base.DataContext.CurrentPanelId);
-            gameObject.transform.localPosition = Vector3.zero;
-            PanelView components = gameObject.GetComponent<PanelView>();
-            components.SetSprite(sprite);
-            return components;
+            GameObject panelObject = ViewFactory.Create<CutscenePlayer, PanelView>(base.DataContext, (!LayoutManager.Instance.IsInPortraitMode() ? this.PanelPrefab : this.PanelPortraitPrefab), base.transform);
+            panelObject.name = string.Concat("Panel", base.DataContext.CurrentPanelId);
+            panelObject.transform.localPosition = Vector3.zero;
+            PanelView panel = panelObject.GetComponent<PanelView>();
+            panel.SetSprite(sprite);
+            return panel;
         }
     }
 }

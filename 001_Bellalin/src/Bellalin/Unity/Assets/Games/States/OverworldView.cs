@@ -70,10 +70,10 @@ namespace Bellalin.Unity.Assets.Games.States
             {
                 // Level ids are grouped by hundreds: 305 / 100 = 3 and 399 / 100 = 3. Integer
                 // division truncates toward zero, so the initial -1 falls into group 0.
-                int num = base.DataContext.SelectedLevelId / 100;
-                int num1 = this.selectedLevel / 100;
+                int selectedGroup = base.DataContext.SelectedLevelId / 100;
+                int previousGroup = this.selectedLevel / 100;
                 this.selectedLevel = base.DataContext.SelectedLevelId;
-                if (Mathf.Abs(num - num1) == 0)
+                if (Mathf.Abs(selectedGroup - previousGroup) == 0)
                 {
                     ResourceLoader.Sweep(GameView.Game);
                 }
@@ -81,11 +81,11 @@ namespace Bellalin.Unity.Assets.Games.States
                 // panel in that cutscene.
                 if (base.DataContext.SelectedLevel.Cutscenes.Length > 0 && base.DataContext.SupportsCutscenes)
                 {
-                    Cutscene item = base.DataContext.SelectedLevel.Cutscenes[0];
-                    PanelId panelId = item.Panels[0].Id;
-                    string str = PanelViewHelper.PanelIdToName(panelId);
-                    string str1 = PanelViewHelper.ToPath(item.Id, panelId);
-                    ResourceLoader.LoadResource<Sprite>(str, str1, new SelectedLevelResourceScope(base.DataContext, str), true);
+                    Cutscene cutscene = base.DataContext.SelectedLevel.Cutscenes[0];
+                    PanelId panelId = cutscene.Panels[0].Id;
+                    string panelName = PanelViewHelper.PanelIdToName(panelId);
+                    string panelPath = PanelViewHelper.ToPath(cutscene.Id, panelId);
+                    ResourceLoader.LoadResource<Sprite>(panelName, panelPath, new SelectedLevelResourceScope(base.DataContext, panelName), true);
                 }
                 // Play is bound only for cleared levels that have cutscenes. Otherwise it is
                 // cleared, so a binding from the previous level does not linger.
