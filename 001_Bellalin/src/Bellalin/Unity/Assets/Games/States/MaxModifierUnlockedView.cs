@@ -84,13 +84,13 @@ namespace Bellalin.Unity.Assets.Games.States
             this.Description.text = Strings.Localize(base.DataContext.Description.StringId, base.DataContext.Description.Arguments);
             // The profile comes from a pool and is parented beside ProfileContainer. The container
             // only marks the position and is hidden afterwards.
-            PlayerProfileView component = ViewFactory.CreateFromPool<ILobbySlot, PlayerProfileView>(new ProfileHolder(((StoryUnlockedMenu)base.DataContext).Profile, Bellalin.Common.Models.Games.Game.Settings), this.ProfilePrefab, ViewType.PlayerProfileView, this.ProfileContainer.parent).GetComponent<PlayerProfileView>();
-            component.transform.localPosition = this.ProfileContainer.localPosition;
-            RectTransform rectTransforms = component.GetComponent<RectTransform>();
-            rectTransforms.pivot = new Vector2(0.5f, 0.5f);
+            PlayerProfileView profileView = ViewFactory.CreateFromPool<ILobbySlot, PlayerProfileView>(new ProfileHolder(base.DataContext.Profile, Bellalin.Common.Models.Games.Game.Settings), this.ProfilePrefab, ViewType.PlayerProfileView, this.ProfileContainer.parent).GetComponent<PlayerProfileView>();
+            profileView.transform.localPosition = this.ProfileContainer.localPosition;
+            RectTransform rectTransform = profileView.GetComponent<RectTransform>();
+            rectTransform.pivot = new Vector2(0.5f, 0.5f);
             // Centre pivot with a fixed width of 462 units.
-            rectTransforms.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 462f);
-            this.profile = component;
+            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 462f);
+            this.profile = profileView;
             this.ProfileContainer.gameObject.SetActive(false);
             GameView.SoundPlayer.Play(SoundEffect.ArrowHighlight1);
             ConfettiMachine.FireConfettiFromBottomCorners();
