@@ -31,11 +31,11 @@ namespace Bellalin.Unity.Assets.Games
         protected override void OnInitialize()
         {
             Transform toLightenTheWorld = base.transform.FindChild("Status");
-            TextMeshPro component = toLightenTheWorld.GetComponent<TextMeshPro>();
-            component.font = Fonts.Instance.MainTMPFont;
+            TextMeshPro statusText = toLightenTheWorld.GetComponent<TextMeshPro>();
+            statusText.font = Fonts.Instance.MainTMPFont;
             this.promptGameObject = new GameObjectPlus(toLightenTheWorld.gameObject);
-            component.text = string.Empty;
-            this.label = component;
+            statusText.text = string.Empty;
+            this.label = statusText;
             this.UpdateLabel();
             // Starts fully transparent while signing in, so the prompt does not flash before the
             // first Update.

@@ -97,7 +97,7 @@ namespace Bellalin.Unity.Assets.Games
                 }
 
                 AnimationDescription animation;
-                GameObjectPlus gameObject;
+                GameObjectPlus countdownObject;
                 CountingDown countingDown = this.DataContext.Match.CountingDown;
 
                 for (int i = 0; i < countingDown.Animations.Count; i++)
@@ -123,12 +123,12 @@ namespace Bellalin.Unity.Assets.Games
                                 localPosition.z *= i + 1;
                                 newSprite.transform.localPosition = localPosition;
                                 newSprite.GetComponent<CountdownSpriteLoader>().Setup(animation.Id);
-                                gameObject = new GameObjectPlus(newSprite);
+                                countdownObject = new GameObjectPlus(newSprite);
                                 break;
                             case StringId.SelectMode:
                                 // Reuses the mode-name copy instead of instantiating, so it is
                                 // destroyed with the other countdown objects.
-                                gameObject = new GameObjectPlus(this.cachedSprite);
+                                countdownObject = new GameObjectPlus(this.cachedSprite);
                                 this.cachedSprite.transform.localScale = new Vector3(animation.Scale, animation.Scale, 1);
                                 break;
                             case StringId.ForcedVirusFlavor:
@@ -142,16 +142,16 @@ namespace Bellalin.Unity.Assets.Games
                             case StringId.Backwards:
                             case StringId.Cascading:
                             case StringId.FastPace:
-                                gameObject = new GameObjectPlus(UnityEngine.Object.Instantiate(this.ModifierPrefab));
-                                gameObject.GameObject.transform.SetParent(this.transform, false);
-                                gameObject.GameObject.transform.localScale = new Vector3(animation.Scale, animation.Scale, 1);
-                                gameObject.GameObject.transform.eulerAngles = Vector3.zero;
-                                gameObject.GameObject.transform.localPosition = Vector3.zero;
-                                gameObject.GameObject.SetActive(true);
+                                countdownObject = new GameObjectPlus(UnityEngine.Object.Instantiate(this.ModifierPrefab));
+                                countdownObject.GameObject.transform.SetParent(this.transform, false);
+                                countdownObject.GameObject.transform.localScale = new Vector3(animation.Scale, animation.Scale, 1);
+                                countdownObject.GameObject.transform.eulerAngles = Vector3.zero;
+                                countdownObject.GameObject.transform.localPosition = Vector3.zero;
+                                countdownObject.GameObject.SetActive(true);
                                 // Starts transparent. Opacity changes only when keyframes differ
                                 // in opacity.
-                                gameObject.SetOpacity(0f);
-                                gameObject.GameObject.GetComponent<ModifierCountdownView>().SetModifier(animation.Id, animation);
+                                countdownObject.SetOpacity(0f);
+                                countdownObject.GameObject.GetComponent<ModifierCountdownView>().SetModifier(animation.Id, animation);
                                 break;
                             case StringId.DogWalk:
                             case StringId.DogPlayDead:
@@ -180,24 +180,24 @@ namespace Bellalin.Unity.Assets.Games
                                 // Puts the avatar on the layer drawn above the boards.
                                 GameObjectPlus.SetSortLayerRecursively(firstGroup.gameObject, "AboveBoards", true);
                                 firstGroup.SetActive(true);
-                                gameObject = new GameObjectPlus(firstGroup);
+                                countdownObject = new GameObjectPlus(firstGroup);
                                 break;
                             default:
-                                gameObject = new GameObjectPlus(UnityEngine.Object.Instantiate(this.ModifierPrefab));
-                                gameObject.GameObject.transform.SetParent(this.transform, false);
-                                gameObject.GameObject.transform.localScale = new Vector3(animation.Scale, animation.Scale, 1);
-                                gameObject.GameObject.transform.eulerAngles = Vector3.zero;
-                                gameObject.GameObject.transform.localPosition = Vector3.zero;
-                                gameObject.GameObject.SetActive(true);
-                                gameObject.SetOpacity(0f);
-                                gameObject.GameObject.GetComponent<ModifierCountdownView>().SetChallenge(animation.Id, animation);
+                                countdownObject = new GameObjectPlus(UnityEngine.Object.Instantiate(this.ModifierPrefab));
+                                countdownObject.GameObject.transform.SetParent(this.transform, false);
+                                countdownObject.GameObject.transform.localScale = new Vector3(animation.Scale, animation.Scale, 1);
+                                countdownObject.GameObject.transform.eulerAngles = Vector3.zero;
+                                countdownObject.GameObject.transform.localPosition = Vector3.zero;
+                                countdownObject.GameObject.SetActive(true);
+                                countdownObject.SetOpacity(0f);
+                                countdownObject.GameObject.GetComponent<ModifierCountdownView>().SetChallenge(animation.Id, animation);
                                 break;
                         }
-                        this.countDownSprites[animation] = gameObject;
+                        this.countDownSprites[animation] = countdownObject;
                     }
                     else
                     {
-                        gameObject = this.countDownSprites[animation];
+                        countdownObject = this.countDownSprites[animation];
                     }
 
                     // Update x/y/rotation for this frame
@@ -216,24 +216,24 @@ namespace Bellalin.Unity.Assets.Games
                         float yVal = Mathf.Lerp(currentFrame.Y, nextFrame.Y, pctBetweenFrames);
                         float y = yVal;
 
-                        Vector3 pos = gameObject.GameObject.transform.localPosition;
+                        Vector3 pos = countdownObject.GameObject.transform.localPosition;
                         // Keyframe units are scaled by 0.6 and y is flipped. Keyframe (100, 50)
                         // becomes local (60, -30).
                         pos.x = x * 0.6f;
                         pos.y = -y * 0.6f;
-                        gameObject.GameObject.transform.localPosition = pos;
+                        countdownObject.GameObject.transform.localPosition = pos;
 
                         // Update rotation
                         float rotation = Mathf.Lerp(currentFrame.Rotation, nextFrame.Rotation, pctBetweenFrames);
-                        Vector3 rotations = gameObject.GameObject.transform.eulerAngles;
+                        Vector3 rotations = countdownObject.GameObject.transform.eulerAngles;
                         rotations.z = rotation;
-                        gameObject.GameObject.transform.eulerAngles = rotations;
+                        countdownObject.GameObject.transform.eulerAngles = rotations;
 
                         // opacity
                         if (currentFrame.Opacity != nextFrame.Opacity)
                         {
                             float opacity = Mathf.Lerp(currentFrame.Opacity, nextFrame.Opacity, pctBetweenFrames);
-                            gameObject.SetOpacity(opacity);
+                            countdownObject.SetOpacity(opacity);
                         }
 
                         // Check to see if we've passed the point in time where we need to play a sound
@@ -267,7 +267,7 @@ namespace Bellalin.Unity.Assets.Games
                         // Safe inside the loop because it iterates the model's list, not this
                         // dictionary.
                         this.countDownSprites.Remove(animation);
-                        UnityEngine.Object.Destroy(gameObject.GameObject);
+                        UnityEngine.Object.Destroy(countdownObject.GameObject);
                     }
                 }
             }
@@ -415,22 +415,22 @@ namespace Bellalin.Unity.Assets.Games
         /// </summary>
         private IEnumerator AnimateInModeType(Transform transform)
         {
-            GameObjectPlus gameObject = new GameObjectPlus(transform.gameObject);
-            gameObject.SetOpacity(0f);
+            GameObjectPlus modeTypeObject = new GameObjectPlus(transform.gameObject);
+            modeTypeObject.SetOpacity(0f);
             Vector3 position = transform.localPosition;
             Vector3 start = position + new Vector3(0f, 0.4f);
 
             float t = 0;
             while (t < 1)
             {
-                gameObject.SetOpacity(t);
+                modeTypeObject.SetOpacity(t);
                 transform.localPosition = Vector3.Lerp(start, position, t);
 
                 yield return null;
                 t += Time.deltaTime * 2;
             }
 
-            gameObject.SetOpacity(1f);
+            modeTypeObject.SetOpacity(1f);
             transform.localPosition = position;
         }
 
@@ -439,18 +439,18 @@ namespace Bellalin.Unity.Assets.Games
         /// </summary>
         private IEnumerator AnimateOutModeType(Transform transform)
         {
-            GameObjectPlus gameObject = new GameObjectPlus(transform.gameObject);
-            gameObject.SetOpacity(1f);
+            GameObjectPlus modeTypeObject = new GameObjectPlus(transform.gameObject);
+            modeTypeObject.SetOpacity(1f);
 
             float t = 0;
             while (t < 1)
             {
-                gameObject.SetOpacity(1 - t);
+                modeTypeObject.SetOpacity(1 - t);
                 yield return null;
                 t += Time.deltaTime * 4;
             }
 
-            gameObject.SetOpacity(0f);
+            modeTypeObject.SetOpacity(0f);
             transform.gameObject.SetActive(false);
         }
 

@@ -394,10 +394,10 @@ namespace Bellalin.Unity.Assets.Sounds
                 soundEffectPlayers[i] = CreateAudioSource(c);
             }
 
-            GameObject gameObject = new GameObject();
-            gameObject.transform.SetParent(transform, false);
-            gameObject.name = "MusicAudioSource";
-            musicPlayer = CreateAudioSource(gameObject);
+            GameObject musicObject = new GameObject();
+            musicObject.transform.SetParent(transform, false);
+            musicObject.name = "MusicAudioSource";
+            musicPlayer = CreateAudioSource(musicObject);
 
             GameObject ambience = new GameObject();
             ambience.transform.SetParent(transform, false);
@@ -407,10 +407,9 @@ namespace Bellalin.Unity.Assets.Sounds
             ambiencePlayer.loop = true;
 
             // The filter must sit on the same object as musicPlayer, because TogglePause finds it
-            // through musicPlayer.gameObject. The local named gameObject hides the component's own
-            // property; it is the music object. The filter starts disabled, so music is unmuffled
-            // until a pause.
-            AudioLowPassFilter _lowPassFilter = gameObject.AddComponent<AudioLowPassFilter>();
+            // through musicPlayer.gameObject, so it goes on musicObject, not on this component's own
+            // gameObject. The filter starts disabled, so music is unmuffled until a pause.
+            AudioLowPassFilter _lowPassFilter = musicObject.AddComponent<AudioLowPassFilter>();
             _lowPassFilter.enabled = false;
             
             musicPlayer.loop = true;

@@ -36,10 +36,10 @@ namespace Bellalin.Unity.Assets.Games.States
         {
             // Requires an object named "Versus" in the scene. Only its direct child "Match(Clone)"
             // is searched.
-            Transform transform = GameObject.Find("Versus").transform.FindChild("Match(Clone)");
-            if (transform != null)
+            Transform matchTransform = GameObject.Find("Versus").transform.FindChild("Match(Clone)");
+            if (matchTransform != null)
             {
-                this.matchView = transform.GetComponent<MatchView>();
+                this.matchView = matchTransform.GetComponent<MatchView>();
             }
         }
     }

@@ -39,8 +39,8 @@ namespace Bellalin.Unity.Assets.UI.ModernUI
                 // and GetComponent throws.
                 if (instance == null)
                 {
-                    GameObject gameObject = GameObject.Find("Fonts");
-                    instance = gameObject.GetComponent<Fonts>();
+                    GameObject fontsObject = GameObject.Find("Fonts");
+                    instance = fontsObject.GetComponent<Fonts>();
                 }
                 return instance;
             }
