@@ -476,10 +476,10 @@ namespace Bellalin.Unity.Assets.Games
                 this.MouseUp();
             }
 
-            var controllerCommand2 = this.DataContext as ControllerCommand;
-            if (controllerCommand2 != null)
+            var controllerCommand = this.DataContext as ControllerCommand;
+            if (controllerCommand != null)
             {
-                controllerCommand2.Controller = TouchController.Instance;
+                controllerCommand.Controller = TouchController.Instance;
             }
 
             // The state is polled every frame. UpdateOption runs only on a change. Otherwise

@@ -145,13 +145,13 @@ namespace Bellalin.Unity.Assets.Games.States
                 // one level.
                 if (base.DataContext.SelectedWorldIndex < 11 && base.DataContext.IsCleared(base.DataContext.SelectedWorld.Levels[base.DataContext.SelectedWorld.Levels.Length - 1].Id))
                 {
-                    WorldTransitionArrow[] worldTransitionArrows1 = base.DataContext.SelectedWorld.WorldTransitionArrows;
-                    for (int j = 0; j < worldTransitionArrows1.Length; j++)
+                    WorldTransitionArrow[] worldTransitionArrows = base.DataContext.SelectedWorld.WorldTransitionArrows;
+                    for (int j = 0; j < worldTransitionArrows.Length; j++)
                     {
-                        WorldTransitionArrow worldTransitionArrow1 = worldTransitionArrows1[j];
-                        if (worldTransitionArrow1.LeadsToNextWorld)
+                        WorldTransitionArrow worldTransitionArrow = worldTransitionArrows[j];
+                        if (worldTransitionArrow.LeadsToNextWorld)
                         {
-                            switch (worldTransitionArrow1.Orientation)
+                            switch (worldTransitionArrow.Orientation)
                             {
                                 case WorldTransitionArrow.Direction.Left:
                                     {
