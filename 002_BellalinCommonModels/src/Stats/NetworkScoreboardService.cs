@@ -56,7 +56,7 @@ namespace Bellalin.Common.Models.Stats
       /// </summary>
       public IScoreboardGetResult FetchScores(ScoreboardId scoreboardId, ScoreboardType scoreboardType, int pageSize, IPlayerProfile profile)
       {
-         TimeSpan timeSpan = TimeSpan.FromMinutes(this.scoreboardCacheTimeInMinutes);
+         TimeSpan cacheDuration = TimeSpan.FromMinutes(this.scoreboardCacheTimeInMinutes);
          DateTime now = DateTime.Now;
          
          for (int i = 0; i < this.scoreboardResults.Count; i++)
@@ -67,10 +67,9 @@ namespace Bellalin.Common.Models.Stats
                {
                   // For example, with a cache time of 5 minutes, a result fetched 4 minutes ago is
                   // reused and one fetched 6 minutes ago is refetched.
-                  if (now - this.scoreboardTimes[i] < timeSpan)
+                  if (now - this.scoreboardTimes[i] < cacheDuration)
                   {
-                     IScoreboardGetResult result = this.scoreboardResults[i];
-                     return result;
+                     return this.scoreboardResults[i];
                   }
                }
                // Only the first matching entry is checked; a stale or failed match falls through
@@ -78,19 +77,19 @@ namespace Bellalin.Common.Models.Stats
                break;
             }
          }
-         ScoreboardType[] array = this.scoreboardsToUse;
-         for (int j = 0; j < array.Length; j++)
+         ScoreboardType[] typesToUse = this.scoreboardsToUse;
+         for (int j = 0; j < typesToUse.Length; j++)
          {
-            ScoreboardType scoreboardType2 = array[j];
+            ScoreboardType typeToFetch = typesToUse[j];
             // With prefetching on, every configured scope is refreshed together, so switching
             // scopes later can hit the cache.
-            if (this.prefetchOtherScoreboardTypes || scoreboardType2 == scoreboardType)
+            if (this.prefetchOtherScoreboardTypes || typeToFetch == scoreboardType)
             {
                // Removing any old entry first keeps at most one cached result per board, scope and
                // player.
                for (int i = 0; i < this.scoreboardResults.Count; i++)
                {
-                  if (this.scoreboardResults[i].ScoreboardId == scoreboardId && this.scoreboardResults[i].ScoreboardType == scoreboardType2 && this.scoreboardResults[i].PlayerId == profile.PlayerId)
+                  if (this.scoreboardResults[i].ScoreboardId == scoreboardId && this.scoreboardResults[i].ScoreboardType == typeToFetch && this.scoreboardResults[i].PlayerId == profile.PlayerId)
                   {
                      this.scoreboardResults[i].Dispose();
                      this.scoreboardResults.RemoveAt(i);
@@ -98,7 +97,7 @@ namespace Bellalin.Common.Models.Stats
                      i--;
                   }
                }
-               this.scoreboardResults.Add(this.GetScores(profile, scoreboardId, 0, pageSize, scoreboardType2));
+               this.scoreboardResults.Add(this.GetScores(profile, scoreboardId, 0, pageSize, typeToFetch));
                this.scoreboardTimes.Add(now);
             }
          }
@@ -138,8 +137,8 @@ namespace Bellalin.Common.Models.Stats
       /// </summary>
       private bool IsScoreWorthy(IScore score)
       {
-         bool flag = true;
-         for (int i = 0; flag && i < this.scoreboardResults.Count; i++)
+         bool isWorthy = true;
+         for (int i = 0; isWorthy && i < this.scoreboardResults.Count; i++)
          {
             IScoreboardGetResult scoreboardGetResult = this.scoreboardResults[i];
             if (scoreboardGetResult.ScoreboardId == score.ScoreboardId)
@@ -149,13 +148,13 @@ namespace Bellalin.Common.Models.Stats
                   // Assumes every cached score has a profile; a null profile here throws.
                   if (scoreboardGetResult.Scores[j].PlayerProfile.PlayerId == score.PlayerProfile.PlayerId)
                   {
-                     flag = score.Value > scoreboardGetResult.Scores[j].Value;
+                     isWorthy = score.Value > scoreboardGetResult.Scores[j].Value;
                      break;
                   }
                }
             }
          }
-         return flag;
+         return isWorthy;
       }
    }
 }

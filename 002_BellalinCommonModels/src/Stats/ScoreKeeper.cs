@@ -55,10 +55,10 @@ namespace Bellalin.Common.Models.Stats
       {
          if (this.playerToWatch != null)
          {
-            int num = this.playerToWatch.Stats.Get(this.mainStat);
+            int mainStatValue = this.playerToWatch.Stats.Get(this.mainStat);
             // The name is null, so the display name comes from the profile; rank 0 is a
             // placeholder for a score that has not been ranked yet.
-            Score score = new Score(this.scoreboardId, null, 0, this.playerToWatch.CharacterIndex, num, this.playerToWatchPlatformType, this.playerToWatch);
+            Score score = new Score(this.scoreboardId, null, 0, this.playerToWatch.CharacterIndex, mainStatValue, this.playerToWatchPlatformType, this.playerToWatch);
             if (this.setResult != null)
             {
                // Disposes any earlier submission before replacing it; SaveHighScore may return

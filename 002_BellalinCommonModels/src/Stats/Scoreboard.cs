@@ -239,7 +239,7 @@ namespace Bellalin.Common.Models.Stats
 
       public override bool OnInput(ActionType input)
       {
-         bool flag1 = false;
+         bool inputHandled = false;
          // Cycles scopes, wrapping to the first after the last, and resets the window to the top.
          if (input.Matches(ActionType.Change))
          {
@@ -252,7 +252,7 @@ namespace Bellalin.Common.Models.Stats
             this.Subtitle = StringIdHelper.ToStringId(this.SelectedScoreboardType);
             this.soundPlayer.Play(SoundEffect.ChangePlayerDown);
          }
-         bool flag2 = false;
+         bool scoreboardChanged = false;
          if (input.Matches(ActionType.MenuLeft))
          {
             // Board switching stops at both ends rather than wrapping.
@@ -260,18 +260,18 @@ namespace Bellalin.Common.Models.Stats
             {
                this.soundPlayer.Play(SoundEffect.MenuUp);
                this.selectedScoreboardId--;
-               flag2 = true;
+               scoreboardChanged = true;
             }
          }
          else if (input.Matches(ActionType.MenuRight) && this.selectedScoreboardId != this.scoreboardIds.Length - 1)
          {
             this.soundPlayer.Play(SoundEffect.SelectOption);
             this.selectedScoreboardId++;
-            flag2 = true;
+            scoreboardChanged = true;
          }
-         if (flag2)
+         if (scoreboardChanged)
          {
-            flag1 = true;
+            inputHandled = true;
             this.FetchScores();
             this.IsTitleDirty = true;
             this.Title = Scoreboard.ScoreboardIdToTitle(this.SelectedScoreboardId, this.SelectedScoreboardType);
@@ -292,7 +292,7 @@ namespace Bellalin.Common.Models.Stats
                   this.SelectedScoreIndex = this.minimumItem;
                }
                this.soundPlayer.Play(SoundEffect.MenuUp);
-               flag1 = true;
+               inputHandled = true;
             }
             else if (input.Matches(ActionType.PageDown | ActionType.PageEnd))
             {
@@ -300,7 +300,7 @@ namespace Bellalin.Common.Models.Stats
                // scores with minimumItem 0 gives 3.
                this.SelectedScoreIndex = Math.Max(this.minimumItem, Math.Min(this.Scores.Count - 1, this.minimumItem + Scoreboard.PageSize - 1));
                this.soundPlayer.Play(SoundEffect.MenuUp);
-               flag1 = true;
+               inputHandled = true;
             }
             else if (input.Matches(ActionType.MenuUp))
             {
@@ -311,22 +311,22 @@ namespace Bellalin.Common.Models.Stats
                   this.SelectedScoreIndex = Math.Max(this.minimumItem, Math.Min(this.Scores.Count - 1, this.minimumItem + Scoreboard.PageSize - 1));
                }
                this.soundPlayer.Play(SoundEffect.MenuUp);
-               flag1 = true;
+               inputHandled = true;
             }
             else if (input.Matches(ActionType.PageUp | ActionType.PageHome))
             {
                this.SelectedScoreIndex = this.minimumItem;
                this.soundPlayer.Play(SoundEffect.MenuUp);
-               flag1 = true;
+               inputHandled = true;
             }
             else if (input.Matches(ActionType.SelectOption))
             {
                this.OpenSelectedProfile();
                this.soundPlayer.Play(SoundEffect.SelectOption);
-               flag1 = true;
+               inputHandled = true;
             }
          }
-         return flag1;
+         return inputHandled;
       }
 
       public override void Update(float elapsedTime)
@@ -368,7 +368,7 @@ namespace Bellalin.Common.Models.Stats
          }
          else
          {
-            bool flag = false;
+            bool playerFound = false;
             this.ViewportOffset = 0;
             this.minimumItem = 0;
             for (int index = 0; index < this.currentResult.Scores.Count; ++index)
@@ -379,7 +379,7 @@ namespace Bellalin.Common.Models.Stats
                   // In the Global scope, a player ranked below the first page is not selected.
                   if (index >= Scoreboard.PageSize && this.currentResult.ScoreboardType == ScoreboardType.Global)
                      break;
-                  flag = true;
+                  playerFound = true;
                   this.SelectedScoreIndex = index;
                   if (this.SelectedScoreIndex >= Scoreboard.PageSize)
                   {
@@ -392,7 +392,7 @@ namespace Bellalin.Common.Models.Stats
                   break;
                }
             }
-            if (flag)
+            if (playerFound)
                return;
             this.SelectedScoreIndex = -1;
             this.ViewportOffset = 0;
