@@ -54,7 +54,7 @@ namespace Bellalin.Common.Models.Persistence
 
 		public static void LoadFromSaveBinary(byte[] data, IPlayerProfile profile, PlayerId playerId, out IPlayerSettings playerSettings, out IStatTracker stats, out ChallengeData challenges)
 		{
-			PlayerSettings playerSettings2 = new PlayerSettings(profile.IsFreeToPlay);
+			PlayerSettings loadedSettings = new PlayerSettings(profile.IsFreeToPlay);
 			StatTracker statTracker = new StatTracker(profile);
 			ChallengeData challengeData = new ChallengeData();
 			int settingsVersion = 0;
@@ -72,7 +72,7 @@ namespace Bellalin.Common.Models.Persistence
 					saveVersion = saveFileBitReader.ReadLSB(4);
 					uint id = saveFileBitReader.ReadUInt(32);
 					uint dateLastSynced = saveFileBitReader.ReadUInt(32);
-					PlayerRepositorySharedUtilities.ReadSettings(playerSettings2, saveFileBitReader, out settingsVersion, out levelVersion);
+					PlayerRepositorySharedUtilities.ReadSettings(loadedSettings, saveFileBitReader, out settingsVersion, out levelVersion);
 					PlayerRepositorySharedUtilities.ReadStats(statTracker, saveFileBitReader, out statsVersion);
 					statTracker.DateLastSynced = dateLastSynced;
 					statTracker.Id = id;
@@ -81,7 +81,7 @@ namespace Bellalin.Common.Models.Persistence
 					// added ReadSettings4. See the constants at the end of the class.
 					if (saveVersion >= 3)
 					{
-						PlayerRepositorySharedUtilities.ReadSettings3(playerSettings2, saveFileBitReader, ref settingsVersion);
+						PlayerRepositorySharedUtilities.ReadSettings3(loadedSettings, saveFileBitReader, ref settingsVersion);
 					}
 					if (saveVersion >= 4)
 					{
@@ -89,7 +89,7 @@ namespace Bellalin.Common.Models.Persistence
 					}
 					if (saveVersion >= 5)
 					{
-						PlayerRepositorySharedUtilities.ReadSettings4(playerSettings2, saveFileBitReader, ref settingsVersion);
+						PlayerRepositorySharedUtilities.ReadSettings4(loadedSettings, saveFileBitReader, ref settingsVersion);
 					}
 					// This branch follows the profile's free-to-play flag, while the writer
 					// follows LivesManager.HasLimitedLives. The section is read only when the
@@ -97,11 +97,11 @@ namespace Bellalin.Common.Models.Persistence
 					// will take bits that were never written.
 					if (profile.IsFreeToPlay)
 					{
-						PlayerRepositorySharedUtilities.ReadFreeToPlaySettings(playerSettings2, saveFileBitReader, ref settingsVersion);
+						PlayerRepositorySharedUtilities.ReadFreeToPlaySettings(loadedSettings, saveFileBitReader, ref settingsVersion);
 					}
 				}
 			}
-			playerSettings = playerSettings2;
+			playerSettings = loadedSettings;
 			stats = statTracker;
 			challenges = challengeData;
 		}
@@ -133,9 +133,9 @@ namespace Bellalin.Common.Models.Persistence
 				{
 					// A single Read call may return fewer bytes than requested. Its return value
 					// is not checked here.
-					byte[] array = new byte[stream.Length];
-					stream.Read(array, 0, array.Length);
-					PlayerRepositorySharedUtilities.LoadFromSaveBinary(array, profile, playerId, out playerSettings, out stats, out challenges);
+					byte[] saveData = new byte[stream.Length];
+					stream.Read(saveData, 0, saveData.Length);
+					PlayerRepositorySharedUtilities.LoadFromSaveBinary(saveData, profile, playerId, out playerSettings, out stats, out challenges);
 				}
 				// Returns true only when the combined save file existed. False means the values
 				// came from the separate legacy files, or defaults if those are also missing.
@@ -150,13 +150,13 @@ namespace Bellalin.Common.Models.Persistence
 
 		public static bool DeleteFile(PlayerId playerId, string directory, string extension)
 		{
-			string text = System.IO.Path.Combine(directory, string.Format("{0}.{1}", playerId.NetworkId, extension));
+			string path = System.IO.Path.Combine(directory, string.Format("{0}.{1}", playerId.NetworkId, extension));
 			bool result = true;
 			try
 			{
-				if (System.IO.File.Exists(text))
+				if (System.IO.File.Exists(path))
 				{
-					System.IO.File.Delete(text);
+					System.IO.File.Delete(path);
 				}
 			}
 			catch
@@ -171,10 +171,10 @@ namespace Bellalin.Common.Models.Persistence
 		{
 			BinaryXmlWriter<SettingsData> binaryXmlWriter = new BinaryXmlWriter<SettingsData>();
 			SettingsData data = SettingsData.Create(settings);
-			byte[] data2 = binaryXmlWriter.Write(data);
+			byte[] serializedData = binaryXmlWriter.Write(data);
 			try
 			{
-				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetSettingsFileName(directory), data2);
+				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetSettingsFileName(directory), serializedData);
 			}
 			catch (Exception)
 			{
@@ -185,10 +185,10 @@ namespace Bellalin.Common.Models.Persistence
 		{
 			BinaryXmlWriter<StatsData> binaryXmlWriter = new BinaryXmlWriter<StatsData>();
 			StatsData data = StatsData.Create(stats);
-			byte[] data2 = binaryXmlWriter.Write(data);
+			byte[] serializedData = binaryXmlWriter.Write(data);
 			try
 			{
-				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetStatsFileName(directory), data2);
+				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetStatsFileName(directory), serializedData);
 			}
 			catch (Exception)
 			{
@@ -199,10 +199,10 @@ namespace Bellalin.Common.Models.Persistence
 		{
 			BinaryXmlWriter<ChallengeData> binaryXmlWriter = new BinaryXmlWriter<ChallengeData>();
 			ChallengeData data = ChallengeData.Create(challenges);
-			byte[] data2 = binaryXmlWriter.Write(data);
+			byte[] serializedData = binaryXmlWriter.Write(data);
 			try
 			{
-				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetChallengesFileName(directory), data2);
+				PlayerRepositorySharedUtilities.WriteAllBytes(PlayerRepositorySharedUtilities.GetChallengesFileName(directory), serializedData);
 			}
 			catch (Exception)
 			{
@@ -215,8 +215,8 @@ namespace Bellalin.Common.Models.Persistence
 			PlayerSettings playerSettings = new PlayerSettings(false);
 			try
 			{
-				string text = PlayerRepositorySharedUtilities.GetSettingsFileName(directory);
-				PlayerRepositorySharedUtilities.LoadSettingsFromFile(playerSettings, text);
+				string filePath = PlayerRepositorySharedUtilities.GetSettingsFileName(directory);
+				PlayerRepositorySharedUtilities.LoadSettingsFromFile(playerSettings, filePath);
 			}
 			catch (Exception)
 			{
@@ -319,8 +319,8 @@ namespace Bellalin.Common.Models.Persistence
 			StatTracker statTracker = new StatTracker(profile);
 			try
 			{
-				string text = PlayerRepositorySharedUtilities.GetStatsFileName(directory);
-				PlayerRepositorySharedUtilities.LoadStatsFromFile(statTracker, text);
+				string filePath = PlayerRepositorySharedUtilities.GetStatsFileName(directory);
+				PlayerRepositorySharedUtilities.LoadStatsFromFile(statTracker, filePath);
 			}
 			catch (Exception)
 			{
@@ -334,11 +334,11 @@ namespace Bellalin.Common.Models.Persistence
 			{
 				// Maps each stat name to its ordinal in GetNames order. This assumes StatType
 				// values are declared consecutively from 0.
-				Dictionary<string, StatType> dictionary = new Dictionary<string, StatType>();
+				Dictionary<string, StatType> statTypesByName = new Dictionary<string, StatType>();
 				string[] names = Enum.GetNames(typeof(StatType));
 				for (int i = 0; i < names.Length; i++)
 				{
-					dictionary[names[i]] = (StatType)i;
+					statTypesByName[names[i]] = (StatType)i;
 				}
 				StatsData statsData = new StatsData();
 				using (System.IO.FileStream fileStream = System.IO.File.OpenRead(filePath))
@@ -348,18 +348,18 @@ namespace Bellalin.Common.Models.Persistence
 					xmlDocument.XmlResolver = null;
 					xmlDocument.Load(fileStream);
 					System.Xml.XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("d2p1:KeyValueOfStatTypeint");
-					foreach (object obj in elementsByTagName)
+					foreach (object node in elementsByTagName)
 					{
-						System.Xml.XmlElement xmlElement = (System.Xml.XmlElement)obj;
-						string innerText = xmlElement.ChildNodes[0].InnerText;
-						string innerText2 = xmlElement.ChildNodes[1].InnerText;
-						if (dictionary.ContainsKey(innerText))
+						System.Xml.XmlElement xmlElement = (System.Xml.XmlElement)node;
+						string statName = xmlElement.ChildNodes[0].InnerText;
+						string statValueText = xmlElement.ChildNodes[1].InnerText;
+						if (statTypesByName.ContainsKey(statName))
 						{
-							StatType key = dictionary[innerText];
+							StatType key = statTypesByName[statName];
 							int statValue;
 							// Only the first occurrence of each stat is kept, and values that are
 							// not numeric are skipped.
-							if (!statsData.Stats.ContainsKey(key) && int.TryParse(innerText2, out statValue))
+							if (!statsData.Stats.ContainsKey(key) && int.TryParse(statValueText, out statValue))
 							{
 								statsData.Stats.Add(key, statValue);
 							}
@@ -381,8 +381,8 @@ namespace Bellalin.Common.Models.Persistence
 			ChallengeData challengeData = null;
 			try
 			{
-				string text = PlayerRepositorySharedUtilities.GetChallengesFileName(directory);
-				challengeData = PlayerRepositorySharedUtilities.LoadChallengesFromFile(text);
+				string filePath = PlayerRepositorySharedUtilities.GetChallengesFileName(directory);
+				challengeData = PlayerRepositorySharedUtilities.LoadChallengesFromFile(filePath);
 			}
 			catch (Exception)
 			{
@@ -621,9 +621,9 @@ namespace Bellalin.Common.Models.Persistence
 					writer.WriteLSB(value, bitCount);
 					// A delta is stored only when it is positive and the tracker asks for it. The
 					// reader otherwise leaves the delta unset.
-					bool flag = delta > 0 && stats.ShouldIncludeDelta(statType);
-					writer.WriteBit(flag);
-					if (flag)
+					bool includeDelta = delta > 0 && stats.ShouldIncludeDelta(statType);
+					writer.WriteBit(includeDelta);
+					if (includeDelta)
 					{
 						writer.WriteLSB(delta, bitCount);
 					}
@@ -671,9 +671,9 @@ namespace Bellalin.Common.Models.Persistence
 					}
 					writer.WriteLSB(sizeCode, 2);
 					writer.WriteLSB(value, bitCount);
-					bool flag = delta > 0 && stats.ShouldIncludeDelta(statType);
-					writer.WriteBit(flag);
-					if (flag)
+					bool includeDelta = delta > 0 && stats.ShouldIncludeDelta(statType);
+					writer.WriteBit(includeDelta);
+					if (includeDelta)
 					{
 						writer.WriteLSB(delta, bitCount);
 					}
@@ -721,21 +721,21 @@ namespace Bellalin.Common.Models.Persistence
 		private static void WriteLevelData(Dictionary<int, LevelStatus> levels, SaveFileBitWriter writer)
 		{
 			int currentWorld = -1;
-			List<LevelStatus> list = new List<LevelStatus>(levels.Values);
-			list.Sort();
-			for (int i = 0; i < list.Count; i++)
+			List<LevelStatus> sortedLevels = new List<LevelStatus>(levels.Values);
+			sortedLevels.Sort();
+			for (int i = 0; i < sortedLevels.Count; i++)
 			{
-				LevelStatus levelStatus = list[i];
+				LevelStatus levelStatus = sortedLevels[i];
 				// Ids group into worlds by id / 100. For example, id 412 belongs to world 4, index
 				// 12. A header is written only when the world changes, so the list must be sorted
-				// by id first, which is why list.Sort() runs above.
+				// by id first, which is why sortedLevels.Sort() runs above.
 				if (currentWorld != levelStatus.Id / 100)
 				{
 					currentWorld = levelStatus.Id / 100;
 					int levelsInWorld = 1;
-					for (int j = i + 1; j < list.Count; j++)
+					for (int j = i + 1; j < sortedLevels.Count; j++)
 					{
-						if (currentWorld != list[j].Id / 100)
+						if (currentWorld != sortedLevels[j].Id / 100)
 						{
 							break;
 						}
@@ -773,9 +773,9 @@ namespace Bellalin.Common.Models.Persistence
 				// Level types 0, 3, 4 and 1000000 never store time spent or replay date. Any other
 				// type stores them only when TimeSpent is positive. ReadLevelData reads the same
 				// flag bit, so both sides stay aligned.
-				bool flag = levelStatus.Type != 3 && levelStatus.Type != 4 && levelStatus.Type != 0 && levelStatus.Type != 1000000 && levelStatus.TimeSpent > 0;
-				writer.WriteBit(flag);
-				if (flag)
+				bool storesTimeSpent = levelStatus.Type != 3 && levelStatus.Type != 4 && levelStatus.Type != 0 && levelStatus.Type != 1000000 && levelStatus.TimeSpent > 0;
+				writer.WriteBit(storesTimeSpent);
+				if (storesTimeSpent)
 				{
 					writer.WriteLSB(levelStatus.TimeSpent, 32);
 					writer.WriteUInt(levelStatus.ReplayStartDate, 32);
@@ -801,17 +801,17 @@ namespace Bellalin.Common.Models.Persistence
 
 		private static void WriteChallenges(IChallengeMaker challenges, SaveFileBitWriter writer)
 		{
-			HashSet<ChallengeAndMedalId> hashSet = new HashSet<ChallengeAndMedalId>(ChallengeAndMedalIdComparer.Instance);
+			HashSet<ChallengeAndMedalId> completedIds = new HashSet<ChallengeAndMedalId>(ChallengeAndMedalIdComparer.Instance);
 			for (int i = 0; i < challenges.CompletedChallengeIds.Count; i++)
 			{
-				hashSet.Add(challenges.CompletedChallengeIds[i]);
+				completedIds.Add(challenges.CompletedChallengeIds[i]);
 			}
 			// Writes exactly one bit for each id from 1 to 1953 in a fixed order. ReadChallenges
 			// reads the same range, so changing the bound shifts every field that follows.
 			for (int j = 1; j < 1954; j++)
 			{
-				ChallengeAndMedalId item = (ChallengeAndMedalId)j;
-				writer.WriteBit(hashSet.Contains(item));
+				ChallengeAndMedalId challengeId = (ChallengeAndMedalId)j;
+				writer.WriteBit(completedIds.Contains(challengeId));
 			}
 			for (int k = 0; k < 4; k++)
 			{
@@ -979,11 +979,11 @@ namespace Bellalin.Common.Models.Persistence
 			}
 			// This bit is always present, so it is consumed even when the multiplayer settings are
 			// null.
-			bool flag = reader.ReadBool();
+			bool lastBattleWasElimination = reader.ReadBool();
 			if (binaryPlayerSettings.MultiplayerSettings != null)
 			{
 				settingsRead++;
-				binaryPlayerSettings.MultiplayerSettings.BattleModeLastPlayed = ((!flag) ? ModeType.Freeplay : ModeType.Elimination);
+				binaryPlayerSettings.MultiplayerSettings.BattleModeLastPlayed = ((!lastBattleWasElimination) ? ModeType.Freeplay : ModeType.Elimination);
 			}
 			binaryPlayerSettings.MultiplayerSettingsVersion = reader.ReadUInt(32);
 			int cultureIndex = reader.ReadLSB(5);
@@ -1130,44 +1130,44 @@ namespace Bellalin.Common.Models.Persistence
 		private static void ReadChallenges(SaveFileBitReader reader, out ChallengeData challengeData, out int challengesRead)
 		{
 			challengesRead = 0;
-			List<ChallengeAndMedalId> list = new List<ChallengeAndMedalId>();
+			List<ChallengeAndMedalId> completedIds = new List<ChallengeAndMedalId>();
 			for (int i = 1; i < 1954; i++)
 			{
 				if (reader.ReadBit())
 				{
-					list.Add((ChallengeAndMedalId)i);
+					completedIds.Add((ChallengeAndMedalId)i);
 				}
 			}
-			List<ChallengeAndMedalId> list2 = new List<ChallengeAndMedalId>();
-			List<int> list3 = new List<int>();
+			List<ChallengeAndMedalId> activeIds = new List<ChallengeAndMedalId>();
+			List<int> startingValues = new List<int>();
 			for (int j = 0; j < 4; j++)
 			{
 				if (reader.ReadBit())
 				{
-					ChallengeAndMedalId item = (ChallengeAndMedalId)reader.ReadLSB(11);
-					int item2 = reader.ReadLSB(32);
-					list2.Add(item);
-					list3.Add(item2);
+					ChallengeAndMedalId activeId = (ChallengeAndMedalId)reader.ReadLSB(11);
+					int startingValue = reader.ReadLSB(32);
+					activeIds.Add(activeId);
+					startingValues.Add(startingValue);
 					challengesRead++;
 				}
 				else
 				{
 					// Empty slots keep their position as Null with a starting value of 0, so
 					// active challenge indices still line up with the four saved slots.
-					list2.Add(ChallengeAndMedalId.Null);
-					list3.Add(0);
+					activeIds.Add(ChallengeAndMedalId.Null);
+					startingValues.Add(0);
 				}
 			}
 			challengeData = new ChallengeData();
-			challengeData.CompletedChallengeIds = list.ToArray();
-			challengeData.ActiveChallengeIds = list2.ToArray();
-			challengeData.ActiveChallengeStartingValues = list3.ToArray();
+			challengeData.CompletedChallengeIds = completedIds.ToArray();
+			challengeData.ActiveChallengeIds = activeIds.ToArray();
+			challengeData.ActiveChallengeStartingValues = startingValues.ToArray();
 		}
 
 		private static Dictionary<int, LevelStatus> ReadLevelData(SaveFileBitReader reader, out int levelsRead)
 		{
 			levelsRead = 0;
-			Dictionary<int, LevelStatus> dictionary = new Dictionary<int, LevelStatus>();
+			Dictionary<int, LevelStatus> levels = new Dictionary<int, LevelStatus>();
 			// Caps the loop at 719 level records. A corrupt world count or a missing terminator
 			// bit then cannot make the reader run on without end.
 			int remainingIterations = 720;
@@ -1214,11 +1214,11 @@ namespace Bellalin.Common.Models.Persistence
 				}
 				// Dictionary.Add throws if the same id appears twice in the data, for example when
 				// two worlds decode to the same ids.
-				dictionary.Add(levelStatus.Id, levelStatus);
+				levels.Add(levelStatus.Id, levelStatus);
 				levelsLeftInWorld--;
 				levelsRead++;
 			}
-			return dictionary;
+			return levels;
 		}
 
 		private static int ReadLevelId(int world, SaveFileBitReader reader)
