@@ -79,15 +79,15 @@ namespace Bellalin.Common.Models.Persistence
 					PlayerRepositorySharedUtilities.ReadChallenges(saveFileBitReader, out challengeData, out challengeVersion);
 					// Version 3 added ReadSettings3, version 4 added ReadStats2, and version 5
 					// added ReadSettings4. See the constants at the end of the class.
-					if (saveVersion >= 3)
+					if (saveVersion >= PlayerRepositorySharedUtilities.VoiceVolumeMinVersion)
 					{
 						PlayerRepositorySharedUtilities.ReadSettings3(loadedSettings, saveFileBitReader, ref settingsVersion);
 					}
-					if (saveVersion >= 4)
+					if (saveVersion >= PlayerRepositorySharedUtilities.NewStatsVersion)
 					{
 						PlayerRepositorySharedUtilities.ReadStats2(statTracker, saveFileBitReader, out statsVersion);
 					}
-					if (saveVersion >= 5)
+					if (saveVersion >= PlayerRepositorySharedUtilities.RateGamePromptVersion)
 					{
 						PlayerRepositorySharedUtilities.ReadSettings4(loadedSettings, saveFileBitReader, ref settingsVersion);
 					}
@@ -792,9 +792,9 @@ namespace Bellalin.Common.Models.Persistence
 			// Index 99 will not fit in the 5-bit field, whose maximum is 31, so it is stored as
 			// 30. ReadLevelId maps 30 back to 99, which means a real index of 30 cannot be stored
 			// without becoming 99.
-			if (levelIndex == 99)
+			if (levelIndex == PlayerRepositorySharedUtilities.RealPracticeLevelId)
 			{
-				levelIndex = 30;
+				levelIndex = PlayerRepositorySharedUtilities.AdjustedPracticeLevelId;
 			}
 			writer.WriteLSB(levelIndex, 5);
 		}
@@ -1225,9 +1225,9 @@ namespace Bellalin.Common.Models.Persistence
 		{
 			int levelIndex = reader.ReadLSB(5);
 			// Reverses WriteLevelId's remapping. For example, world 3 with index 30 gives id 399.
-			if (levelIndex == 30)
+			if (levelIndex == PlayerRepositorySharedUtilities.AdjustedPracticeLevelId)
 			{
-				levelIndex = 99;
+				levelIndex = PlayerRepositorySharedUtilities.RealPracticeLevelId;
 			}
 			return world * 100 + levelIndex;
 		}
