@@ -1413,7 +1413,7 @@ namespace Bellalin.Common.Models.Boards
                     {
                         if (Columns[i][j].PieceType == PieceType.Block)
                         {
-                            IBlock block = (IBlock)Columns[i][j];
+                            IBlock block = Columns[i][j];
                             if (block.IsFlipping)
                             {
                                 containsPendingRowToAdd = true;
@@ -2171,10 +2171,10 @@ namespace Bellalin.Common.Models.Boards
                 var isMatchWithPuzzleSegmentDivider = false;
                 for (var i = 0; i < Columns.Length; i++)
                 {
-                    var column2 = Columns[i];
-                    for (var j = column2.Count - 1; j >= 0; j--)
+                    var currentColumn = Columns[i];
+                    for (var j = currentColumn.Count - 1; j >= 0; j--)
                     {
-                        var block = column2[j];
+                        var block = currentColumn[j];
                         if (block.BlockType.IsSmashable())
                             break;
                         // A shot blocker is removed once no other column has a smashable block at
@@ -2186,13 +2186,13 @@ namespace Bellalin.Common.Models.Boards
                             {
                                 if (k != i)
                                 {
-                                    var column3 = Columns[k];
-                                    for (int l = column3.Count - 1; l >= 0; l--)
+                                    var otherColumn = Columns[k];
+                                    for (int l = otherColumn.Count - 1; l >= 0; l--)
                                     {
-                                        var block2 = column3[l];
-                                        if (block2.BlockType.IsSmashable())
+                                        var otherBlock = otherColumn[l];
+                                        if (otherBlock.BlockType.IsSmashable())
                                         {
-                                            if (block2.Row < block.Row)
+                                            if (otherBlock.Row < block.Row)
                                             {
                                                 break;
                                             }
@@ -2230,7 +2230,7 @@ namespace Bellalin.Common.Models.Boards
                                 {
                                     alterations.Add(new BoardAlteration(AlterationType.RemoveBlock, i, j, block));
                                 }
-                                column2.RemoveAt(j);
+                                currentColumn.RemoveAt(j);
 
                                 // A lean run without alterations cannot be undone, so the piece
                                 // goes back to the pool at once.
@@ -2367,17 +2367,17 @@ namespace Bellalin.Common.Models.Boards
                     // Removing all floating blockers
                     for (var i = 0; i < Columns.Length; i++)
                     {
-                        var column3 = Columns[i];
-                        for (var j = column3.Count - 1; j >= 0; j--)
+                        var currentColumn = Columns[i];
+                        for (var j = currentColumn.Count - 1; j >= 0; j--)
                         {
-                            var block = column3[j];
+                            var block = currentColumn[j];
                             if (block.BlockType == BlockType.FloatingBlockerEven || block.BlockType == BlockType.FloatingBlockerOdd)
                             {
                                 if (alterations != null)
                                 {
                                     alterations.Add(new BoardAlteration(AlterationType.RemoveBlock, i, j, block));
                                 }
-                                column3.RemoveAt(j);
+                                currentColumn.RemoveAt(j);
                                 tempColumnsFloatingBlockerRemovalArray[i] = true;
                             }
                         }
@@ -2423,8 +2423,8 @@ namespace Bellalin.Common.Models.Boards
                             {
                                 for (int l = 0; l < Columns.Length; l++)
                                 {
-                                    var column4 = Columns[l];
-                                    for (int j = 0; j < column4.Count; j++)
+                                    var currentColumn = Columns[l];
+                                    for (int j = 0; j < currentColumn.Count; j++)
                                     {
                                         var block = Columns[l][j];
                                         if (block.BlockType.IsSmashable())
@@ -2443,8 +2443,8 @@ namespace Bellalin.Common.Models.Boards
 
                                 for (int l = 0; l < Columns.Length; l++)
                                 {
-                                    var column4 = Columns[l];
-                                    for (int j = 0; j < column4.Count; j++)
+                                    var currentColumn = Columns[l];
+                                    for (int j = 0; j < currentColumn.Count; j++)
                                     {
                                         var block = Columns[l][j];
                                         if (block.BlockType.IsSmashable())
@@ -2489,10 +2489,10 @@ namespace Bellalin.Common.Models.Boards
                 {
                     for (int i = 0; i < Columns.Length; i++)
                     {
-                        var column3 = Columns[i];
-                        for (int k = column3.Count - 1; k >= 0; k--)
+                        var currentColumn = Columns[i];
+                        for (int k = currentColumn.Count - 1; k >= 0; k--)
                         {
-                            var block = column3[k];
+                            var block = currentColumn[k];
                             if (block.BlockType.IsSmashable())
                                 break;
 
@@ -3075,15 +3075,13 @@ namespace Bellalin.Common.Models.Boards
                         {
                             IBlock floatingBlock = null;
 
-                            var resolvedPuzzle2 = puzzle.Value;
-                            if (resolvedPuzzle2.FloatingBlockersEven[column])
+                            if (puzzle.Value.FloatingBlockersEven[column])
                             {
                                 floatingBlock = PoolManager.GetNewBlock(settings, this.profile.Profile, column, -1, this, ParticleContainer, BlockType.FloatingBlockerEven, false, false, true, IsThumbnail, false);
                             }
                             else
                             {
-                                var resolvedPuzzle3 = puzzle.Value;
-                                if (resolvedPuzzle3.FloatingBlockersOdd[column])
+                                if (puzzle.Value.FloatingBlockersOdd[column])
                                 {
                                     floatingBlock = PoolManager.GetNewBlock(settings, this.profile.Profile, column, -1, this, ParticleContainer, BlockType.FloatingBlockerOdd, false, true, true, IsThumbnail, false);
                                 }
