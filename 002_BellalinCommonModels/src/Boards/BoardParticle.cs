@@ -106,7 +106,7 @@ namespace Bellalin.Common.Models.Boards
             {
                 // Lifetime is fixed at half a second; the multiplier turns age into progress from
                 // 0 to 1.
-                float progress = (float)this.totalTimeSinceParticleCreation / 0.5f;
+                float progress = this.totalTimeSinceParticleCreation / 0.5f;
                 if (progress >= 1)
                 {
                     // Past the lifetime the opacity is zero, which also makes IsActive false and

@@ -80,11 +80,11 @@ namespace Bellalin.Common.Models.Network.Presence
                     // kept until a send is allowed.
                     if (latestPresenceDataToFireWhenReady.ContainsKey(key))
                     {
-                        latestPresenceDataToFireWhenReady[key] = (PresenceData?) presenceData;
+                        latestPresenceDataToFireWhenReady[key] = presenceData;
                     }
                     else
                     {
-                        latestPresenceDataToFireWhenReady.Add(key, (PresenceData?) presenceData);
+                        latestPresenceDataToFireWhenReady.Add(key, presenceData);
                     }
                 }
             }

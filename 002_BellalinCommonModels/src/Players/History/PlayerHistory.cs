@@ -114,7 +114,7 @@ namespace Bellalin.Common.Models.Players.History
                     var previous = (HistoryType)HistoryData[historyPosition - 1];
                     // A trailing plain Move or None is overwritten. An unfired move only sets a
                     // position, so only the latest one matters.
-                    if ((HistoryType)(previous & HistoryType.Payload) == HistoryType.Move || previous == HistoryType.None)
+                    if ((previous & HistoryType.Payload) == HistoryType.Move || previous == HistoryType.None)
                     {
                         --historyPosition;
                     }
@@ -253,7 +253,7 @@ namespace Bellalin.Common.Models.Players.History
             if (historyPosition > 0)
             {
                 var previous = (HistoryType)HistoryData[historyPosition - 1];
-                if ((HistoryType)(previous & HistoryType.Payload) == HistoryType.AddRows || previous == HistoryType.None)
+                if ((previous & HistoryType.Payload) == HistoryType.AddRows || previous == HistoryType.None)
                 {
                     historyPosition--;
                     rowsLeftToAdd += (byte)(HistoryData[historyPosition] & 0x0F);
@@ -313,7 +313,7 @@ namespace Bellalin.Common.Models.Players.History
 
                 var playingAction = false;
 
-                HistoryType localHistoryType = (HistoryType)(historyType & HistoryType.Payload);
+                HistoryType localHistoryType = historyType & HistoryType.Payload;
                 switch (historyType)
                 {
                     case HistoryType.ResetPuzzle:
