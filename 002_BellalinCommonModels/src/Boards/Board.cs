@@ -4787,7 +4787,7 @@ namespace Bellalin.Common.Models.Boards
                 case 7:
                     newModifierType = ConfigurationModifier.StaggeredBlockLock;
                     break;
-                case 8:
+                case RowShiftLevel1229Segment:
                     newModifierType = ConfigurationModifier.RowShift;
 
                     UnlockAllBlocks(null, BlockType.ShotBlocker);
