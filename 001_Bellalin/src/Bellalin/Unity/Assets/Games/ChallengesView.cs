@@ -356,12 +356,12 @@ namespace Bellalin.Unity.Assets.Games
 
 		private static void OnDownClicked()
 		{
-			TouchController.Instance.AddInput(ActionType.NavUp);
+			TouchController.Instance.AddInput(ActionType.NavDown);
 		}
 
 		private static void OnUpClicked()
 		{
-			TouchController.Instance.AddInput(ActionType.NavDown);
+			TouchController.Instance.AddInput(ActionType.NavUp);
 		}
 
 		private static void OnRightArrowClicked()
