@@ -46,10 +46,12 @@ namespace Bellalin.Unity.Assets.Games.States
             GameObject errorMessage = this.transform.FindChild("ErrorMessage").gameObject;
             this.errorMessageText = errorMessage.GetComponent<TextMeshPro>();
 
+            // UpdateStatus hides the sprite when the status is already hidden, so it is found first.
+            this.sprite = this.transform.FindChild("Sprite").GetComponent<SpriteRenderer>();
+
             // Must run before the sessionState check below, which reads the value this call sets.
             this.UpdateStatus();
 
-            this.sprite = this.transform.FindChild("Sprite").GetComponent<SpriteRenderer>();
             // Only the loading animation turns the block, so other states keep this fixed
             // quarter-turn tilt for their whole run.
             if (this.sessionState != SessionState.Loading)
