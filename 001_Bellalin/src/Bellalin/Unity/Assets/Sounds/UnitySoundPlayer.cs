@@ -1480,6 +1480,18 @@ namespace Bellalin.Unity.Assets.Sounds
                 case Music.QueenBeeMap:
                     name = "TS_Map_BeeQueen";
                     break;
+                case Music.NileQueen1:
+                    name = "QueenOfTheNile";
+                    break;
+                case Music.NileQueen2:
+                    name = "TS_ext_1_nile_queen";
+                    break;
+                case Music.NileQueenSpedUp:
+                    name = "TS_ext_2_nile_queen";
+                    break;
+                case Music.NileQueenMap:
+                    name = "TS_Map_NileQueen";
+                    break;
                 case Music.SeaQueen1:
                     name = "SeaQueen";
                     break;
