@@ -64,8 +64,8 @@ namespace Dramelix.PlatformSpecific.Network
             }
          }
 
-         // The parent is dropped even when a result was already delivered, and OnScoreUploaded
-         // ignores any callback that arrives after this.
+         // The parent is dropped even when a result was already delivered, and the Play Games
+         // callbacks ignore any result that arrives after this.
          this.parentLeaderboard = null;
       }
 
@@ -138,6 +138,12 @@ namespace Dramelix.PlatformSpecific.Network
 
       void OnLeaderboardEntries(GooglePlayGames.BasicApi.LeaderboardScoreData data, ScoreboardId scoreboardId)
       {
+         if (this.parentLeaderboard == null)
+         {
+            // Player has left the game
+            return;
+         }
+
          var message = this.NetworkMessage as QueryScoresNetworkMessage;
          // The capacity is zero when the returned data is not valid.
          var entries = new List<NetworkScoreNetworkMessage>(data.Valid ? data.Scores.Length : 0);
