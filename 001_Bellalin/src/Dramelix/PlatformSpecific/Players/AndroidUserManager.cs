@@ -65,9 +65,10 @@ namespace Dramelix.PlatformSpecific.Players
 				}
 			}
 	
+			// A second request for an id already pending waits for the same load.
+			outstandingRequests.Add(new Tuple<string, Action<IUserProfile>, int>(userId, onProfileLoaded, 0));
 			if (!isNew)
 			{
-				outstandingRequests.Add(new Tuple<string, Action<IUserProfile>, int>(userId, onProfileLoaded, 0));
 				// Resends every outstanding id, not just this one.
 				LoadUsersInternal();
 			}
