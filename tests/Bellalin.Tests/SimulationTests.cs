@@ -66,6 +66,13 @@ namespace Bellalin.Tests
             Assert.Equal(3, board.Matches);
             Assert.Equal(0, board.Mismatches);
             Assert.True(board.Simulation.Board.IsEmpty);
+
+            // The match marks the winner, whose ship dances and lands back where it stood.
+            var ship = board.Simulation.Ship;
+            float y = ship.Y;
+            board.Simulation.MarkAsVictor(true, false);
+            Assert.True(board.RunUntil(() => !ship.IsDancing, 10));
+            Assert.Equal(y, ship.Y);
         }
 
         /// <summary>

@@ -94,8 +94,8 @@ namespace Bellalin.Common.Models.BoardPieces.States
 
             for (int i = 1; i < this.jumps.Length; i++)
             {
-                // The final entry is the middle column; its jump only rises, with no matching fall
-                // tween.
+                // The final entry is the middle column; its jump moves across while rising, then
+                // falls back.
                 if (i + 1 == this.jumps.Length)
                 {
                     // Last jump.
@@ -112,10 +112,10 @@ namespace Bellalin.Common.Models.BoardPieces.States
                     yUp.UpdateHandler = value => this.ship.Y = value;
                     tweens.Add(yUp);
 
-                    // No update handler is set here, so this tween changes no ship value.
-                    Tween extraMover = TweenFactory.Tween(this.jumps[1], this.jumps[i], halfDuration);
-                    extraMover.PreDelay = this.movementTime * (i - 1 + halfDuration);
-                    tweens.Add(extraMover);
+                    Tween yDown = TweenFactory.Tween(this.maxRows / 4, this.ship.Y, halfDuration);
+                    yDown.PreDelay = (this.movementTime * (i - 1)) + halfDuration;
+                    yDown.UpdateHandler = value => this.ship.Y = value;
+                    tweens.Add(yDown);
                 }
                 else
                 {
