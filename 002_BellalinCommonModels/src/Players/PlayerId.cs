@@ -13,6 +13,9 @@ namespace Bellalin.Common.Models.Players
 	{
 		public static readonly PlayerId Empty = new PlayerId(PlayerType.None, 0, 0);
 
+		/// <summary>Written by Serialize(writer, parent) for the parent itself; no PlayerType has this value.</summary>
+		private const byte SameAsParent = byte.MaxValue;
+
 		public readonly ulong NetworkId;
 		public readonly string NetworkIdString;
 		public readonly PlayerType PlayerType;		
@@ -20,14 +23,14 @@ namespace Bellalin.Common.Models.Players
 		public readonly bool IsFake;
 		
 		/// <summary>
-		/// Reads the form written by Serialize(writer, parent). A leading PlayerType.None means
+		/// Reads the form written by Serialize(writer, parent). A leading SameAsParent byte means
 		/// "same as parent", so nothing more is read. In that case NetworkIdString holds the
 		/// parent's full ToString form.
 		/// </summary>
 		public PlayerId(BinaryReader reader, PlayerId parentPlayerId)
 		{
 			PlayerType playerType = (PlayerType)reader.ReadByte();
-			if (playerType == PlayerType.None)
+			if ((byte)playerType == SameAsParent)
 			{
 				PlayerType = parentPlayerId.PlayerType;
 				NetworkId = parentPlayerId.NetworkId;
@@ -155,7 +158,7 @@ namespace Bellalin.Common.Models.Players
 		{			
 			if (parentPlayerId == this)
 			{
-				writer.Write( (byte)0 );
+				writer.Write( SameAsParent );
 			}
 			else
 			{

@@ -1,10 +1,9 @@
 namespace Bellalin.Common.Models.Players
 {
 	/// <summary>
-	/// Who occupies a seat. None is 0: a serialised PlayerId starting with it means "same as the
-	/// parent". Local through Network are the seats that play, with the robots declared
-	/// contiguously between them (see PlayerTypeExtensions); RobotBeginner is 2, the lobby steps
-	/// stronger robots down to it.
+	/// Who occupies a seat. None is 0. Local through Network are the seats that play, with the
+	/// robots declared contiguously between them (see PlayerTypeExtensions); RobotBeginner is 2,
+	/// the lobby steps stronger robots down to it.
 	/// </summary>
 	public enum PlayerType
 	{
