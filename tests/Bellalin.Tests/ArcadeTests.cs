@@ -15,7 +15,8 @@ namespace Bellalin.Tests
 {
     /// <summary>
     /// Solo arcade from the title, with the gamepad: a player who has won a story level picks
-    /// Arcade, then Marathon (the second entry of each menu).
+    /// Arcade, then Marathon (the second entry of each menu), the second with the stick tilted
+    /// only partway.
     /// </summary>
     [Collection("Host")]
     public class ArcadeTests
@@ -23,7 +24,7 @@ namespace Bellalin.Tests
         private static readonly string[] ToMarathon =
         {
             "frames 600", "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 120", "screen",
-            "axis Joy1-Vertical1 -1", "frames 5", "button Joy1-Fire", "frames 300", "screen",
+            "axis Joy1-Vertical1 -0.6", "frames 5", "button Joy1-Fire", "frames 300", "screen",
         };
 
         private static string NewPlayerWithAStoryVictory()

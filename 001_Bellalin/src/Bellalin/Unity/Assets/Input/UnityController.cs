@@ -139,16 +139,18 @@ namespace Bellalin.Unity.Assets.Input
                     throw new ArgumentOutOfRangeException("inputType", "InputType is not a valid axis input");
             }
 
-            // A later axis is read only when the earlier one is below 0.7 in magnitude, and the
-            // third only for gamepads. If none reaches 0.7, the last one read wins: readings 0.5,
-            // 0.3, 0.1 on a gamepad return 0.1, not 0.5.
+            // A later axis is read only when the earlier reading is below 0.7 in magnitude, and
+            // the third only for gamepads. A later axis replaces the reading only when it is
+            // further from zero: readings 0.5, 0.3, 0.1 on a gamepad return 0.5.
             float value = UnityEngine.Input.GetAxisRaw(axis1);
             if (Math.Abs(value) < 0.7f && axis2 != null)
             {
-                value = UnityEngine.Input.GetAxisRaw(axis2) * (invert ? -1 : 1);
+                float value2 = UnityEngine.Input.GetAxisRaw(axis2) * (invert ? -1 : 1);
+                value = Math.Abs(value2) > Math.Abs(value) ? value2 : value;
                 if (ControllerIdHelpers.IsGamepad(Id) && Math.Abs(value) < 0.7f && axis3 != null)
                 {
-                    value = UnityEngine.Input.GetAxisRaw(axis3);
+                    float value3 = UnityEngine.Input.GetAxisRaw(axis3);
+                    value = Math.Abs(value3) > Math.Abs(value) ? value3 : value;
                 }
             }
 
